@@ -1,0 +1,44 @@
+using UnityEngine;
+
+public class VehicleCollisionEvent : MonoBehaviour {
+
+    [SerializeField]
+    public VehicleView ParentVehicle;
+
+
+    public bool OnlyCollideWithPlayer;
+
+    public bool OnlySendDodgeEvent;
+
+    protected void OnTriggerEnter2D(Collider2D other)
+    {
+        var collider = other.transform.GetComponent<VehicleCollisionEvent>();
+        if (collider == null || collider.OnlySendDodgeEvent)
+        {
+            return;
+        }
+
+        // Should we send these collisions
+        bool do_send = !CanCollideWith(collider.ParentVehicle);
+        bool other_send = !collider.CanCollideWith(ParentVehicle);
+        if (do_send || other_send)
+        {
+            return;
+        }
+
+        Vector3 dodgePosition = Vector3.Lerp(other.transform.position, transform.position, 0.5f);
+        if (OnlySendDodgeEvent)
+        {
+            ParentVehicle.Model.OnDodge(collider.ParentVehicle.Model, dodgePosition);
+        }
+        else
+        {
+            ParentVehicle.Model.Controller.CollisionEventFromView(collider.ParentVehicle.Model, dodgePosition);
+        }
+    }
+
+    public bool CanCollideWith(VehicleView other)
+    {
+        return !OnlyCollideWithPlayer || other.Model.Team == Teams.Friendly;
+    }
+}

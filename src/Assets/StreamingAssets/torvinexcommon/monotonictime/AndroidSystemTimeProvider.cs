@@ -1,0 +1,30 @@
+using UnityEngine;
+
+namespace com.torvinex.pangolin.time
+{
+    public class AndroidSystemTimeProvider : ISystemTimeProvider
+    {
+        private AndroidJavaClass systemClockClass;
+
+        private AndroidJavaClass systemClass;
+
+        public AndroidSystemTimeProvider()
+        {
+            systemClockClass = new AndroidJavaClass("android.os.SystemClock");
+            systemClass = new AndroidJavaClass("java.lang.System");
+        }
+
+        public long GetMonotonicTime()
+        {
+            return systemClockClass.CallStatic<long>("elapsedRealtime");
+        }
+
+        public long GetBootTime()
+        {
+            long utcNow = systemClass.CallStatic<long>("currentTimeMillis");
+            long betweenNow = systemClockClass.CallStatic<long>("elapsedRealtime");
+
+            return (utcNow - betweenNow);
+        }
+    }
+}

@@ -1,0 +1,96 @@
+using Shared;
+using SpaceApe.AllianceApi.Model;
+using UnityEngine;
+
+public class BaseObstacleController : IController, IObstacleController, ITickable
+{
+    public GameSessionModel GameSession;
+    public ObstacleModel Model;
+
+    public BaseObstacleController()
+    {
+    }
+
+    public Buffable Buffs { get { return Model.Buffs; } }
+
+    public Health Health { get { return Model.Health; } }
+
+    public float FinalMoveSpeed { get { return (Model.Definition.movementSpeed + Buffs.SpeedBonus) * Buffs.SpeedModifier; } }
+
+    public virtual void Init(GameSessionModel gameSession, ObstacleModel obstacle)
+    {
+        GameSession = gameSession;
+        Model = obstacle;
+    }
+
+    public virtual void CleanUp()
+    {
+    }
+
+    public virtual void Tick(float deltaTime)
+    {
+        Model.TickComponents(deltaTime);
+
+        for (var i = 0; i < Model.Definition.weaponHardpoints.Length; ++i)
+        {
+            var buffable = Model.Definition.weaponHardpoints[i].affectedByBuffs ? Buffs : null;
+
+            Model.Weapons.TryShoot(GameSession, Model.Definition.weaponHardpoints[i], Model.Weapons.GetWeapon(i, 0), buffable, Model.Runner.Distance, Model.Runner.Position);
+        }
+
+        if (Model.Definition.speedRelativeToRoad)
+        {
+            Model.Runner.Distance -= (FinalMoveSpeed + GameSession.ActiveVehicle.FinalMoveSpeed * GameSession.FinalDifficultyModifier) * deltaTime;
+        }
+        else
+        {
+            Model.Runner.Distance -= FinalMoveSpeed * deltaTime;
+        }
+
+        // Player chasing behaviour
+
+        if (Model.FollowSpeed > 0 && Model.Runner.Distance >= Model.ForeshadowRunner.Distance + Model.Definition.lockOffset)
+        {
+            Model.Runner.Position = Mathf.MoveTowards(Model.Runner.Position, GameSession.ActiveVehicle.Runner.Position, Model.FollowSpeed * deltaTime);
+        }
+
+        switch (Model.Definition.foreshadowType)
+        {
+            case ForeshadowType.Screen:
+                Model.ForeshadowRunner.Distance = Model.Definition.foreshadowOffset;
+                Model.ForeshadowRunner.Position = Model.Runner.Position;
+                break;
+            case ForeshadowType.World:
+                Model.ForeshadowRunner.Distance = Model.Runner.Distance + Model.Definition.foreshadowOffset;
+                Model.ForeshadowRunner.Position = Model.Runner.Position;
+                break;
+        }
+
+        if (!Health.IsAlive)
+        {
+            GameSession.DestroyObstacleModel(Model);
+        }
+    }
+
+    public virtual void CollisionEventFromView(VehicleModel otherVehicle, Vector3 point)
+    {
+        if (otherVehicle == GameSession.ActiveVehicle)
+        {
+            GameSession.CollisionObstacleHitsVehicle(Model, otherVehicle, point);
+        }
+    }
+
+    public virtual void HandleCollision(ICollidable other)
+    {
+        if (other is VehicleModel)
+        {
+            var vehicle = other as VehicleModel;
+			Health.Kill(DamageSources.GetCollision(vehicle), vehicle.Buffs.Piercing);
+
+			if (vehicle.Template.weaponSystem != null)
+			{
+				Buffs.AddBuff(vehicle.Template.weaponSystem.onHitBuff);
+			}
+		}
+	}
+}

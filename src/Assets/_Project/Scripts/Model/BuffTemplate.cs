@@ -1,0 +1,15 @@
+using com.torvinex.pangolin.config;
+using raksha;
+
+public class BuffModel
+{
+	public BuffTemplate Template;
+	public float StartTime;
+	public float EndTime;
+	public float NextTick;
+
+	public BuffModel Clone()
+	{
+		return (BuffModel)MemberwiseClone();
+	}
+}

@@ -1,0 +1,10 @@
+using UnityEngine;
+
+public class GarageMenu : BaseDialog {
+
+    protected override bool CanCloseFromEscKey {
+        get {
+            return true;
+        }
+    }
+}

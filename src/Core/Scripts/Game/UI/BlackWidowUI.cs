@@ -1,0 +1,41 @@
+using com.torvinex.pangolin.events;
+using com.torvinex.pangolin.model;
+using com.torvinex.profile;
+using UnityEngine;
+
+namespace com.torvinex.pangolin.ui
+{
+	public class BlackWidowUI : MonoBehaviour
+	{
+		[SerializeField]
+		private GameObject[] enableWhenWidowed;
+
+		[SerializeField]
+		private GameObject[] disableWhenWidowed;
+
+		private void OnEnable () {
+			App.Instance.ProfileUtil.CurrentProfileBus.AddListener<GlobalLeaderboardMyPositionChanged> (HandleMyPositionChanged);
+			UpdateWidowed ();
+		}
+
+		private void OnDisable () {
+			App.Instance.ProfileUtil.CurrentProfileBus.RemoveListener<GlobalLeaderboardMyPositionChanged> (HandleMyPositionChanged);
+		}
+
+		private void HandleMyPositionChanged (GlobalLeaderboardMyPositionChanged obj) {
+			UpdateWidowed ();
+		}
+
+		private void UpdateWidowed()
+		{
+			GlobalLeaderboardModel globalLeaderboardModel = App.Instance.GlobalLeaderboard;
+			SetWidowed (globalLeaderboardModel.AmIABlackWidow ());
+		}
+
+		private void SetWidowed(bool widowed)
+		{
+			GameObjectUtils.SetAllActive (widowed, enableWhenWidowed);
+			GameObjectUtils.SetAllActive (!widowed, disableWhenWidowed);
+		}
+	}
+}

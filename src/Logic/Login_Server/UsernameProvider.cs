@@ -1,0 +1,15 @@
+using torvinex.rpc.userservice;
+using Agony;
+
+public class UsernameProvider : AuthTokenProvider
+{
+    public string Username;
+
+    public override void Populate(AllInOneLoginCommand command)
+    {
+        if(Enabled)
+        {
+            command.Username = Username;
+        }
+    }
+}

@@ -1,0 +1,10 @@
+namespace com.torvinex.pangolin.ui
+{
+	public class MissionsDialog : BaseDialog
+	{
+		protected override bool CanCloseFromEscKey
+		{
+			get { return true; }
+		}
+	}
+}

@@ -1,0 +1,9 @@
+namespace com.torvinex.pangolin
+{
+    public interface ITabContent
+    {
+        void TabContentActivated ();
+
+        void TabContentDisabled ();
+    }
+}

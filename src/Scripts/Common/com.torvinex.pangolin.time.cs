@@ -1,0 +1,8 @@
+namespace com.torvinex.pangolin.time
+{
+    public interface ISystemTimeProvider
+    {
+        long            GetMonotonicTime            ();
+        long            GetBootTime                 ();
+    }
+}

@@ -1,0 +1,4 @@
+public interface ILateTickable
+{
+	void LateTick(float deltaTime);
+}

@@ -1,0 +1,14 @@
+public enum Teams
+{
+	Friendly,
+	Enemy
+}
+
+/// <summary>
+/// Just describes an object that can "join a Team". 
+/// Used for both friendly/enemy and multiplayer team.
+/// </summary>
+public interface ITeamMember
+{
+	Teams Team { get; }
+}

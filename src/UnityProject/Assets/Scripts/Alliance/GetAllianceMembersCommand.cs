@@ -1,0 +1,43 @@
+using System;
+using com.torvinex.alliances;
+using com.torvinex.alliances.rpc;
+using com.torvinex.rpc;
+using com.torvinex.pangolin.alliances.events;
+
+namespace com.torvinex.pangolin.alliances {
+	public class GetAllianceMembersCommand : AbstractRpcCommand<GetAllianceMembersRequest, GetAllianceMembersResponse> {
+		protected IAlliance alliance;
+		private Action onSuccess;
+		private AllianceCommandError onError;
+		
+		public GetAllianceMembersCommand(IAlliance alliance, Action onSuccess, AllianceCommandError onError) {
+			this.alliance = alliance;
+			this.onSuccess = onSuccess;
+			this.onError = onError;
+		}
+
+		public override int RpcTypeCode {
+			get { return 17; }
+		}
+
+		protected override void PopulateRequest(GetAllianceMembersRequest request) {
+			request.allianceId = alliance.Id;
+		}
+
+		public override bool ReceivedError(RpcError error) {
+			var ret = base.ReceivedError(error);
+			if(onError != null) {
+				onError(error.code, error.message);
+			}
+			return ret;
+		}
+
+		protected override void HandleResponse(GetAllianceMembersResponse response) {
+			alliance.LoadMembers(response.members);
+
+			if(onSuccess != null) {
+				onSuccess();
+			}
+		}
+	}
+}

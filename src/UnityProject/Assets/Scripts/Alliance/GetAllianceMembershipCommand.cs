@@ -1,0 +1,31 @@
+using com.torvinex.alliances;
+using com.torvinex.alliances.rpc;
+using com.torvinex.pangolin.alliances.events;
+using com.torvinex.rpc;
+
+namespace com.torvinex.pangolin.alliances {
+	public class GetAllianceMembershipCommand : AbstractRpcCommand<GetAllianceMembershipRequest, GetAllianceMembershipResponse> {
+		protected IAllianceMember allianceMember;
+
+		public GetAllianceMembershipCommand(IAllianceMember allianceMember) {
+			this.allianceMember = allianceMember;
+		}
+
+		public override int RpcTypeCode {
+			get { return 20; }
+		}
+
+		protected override void PopulateRequest(GetAllianceMembershipRequest request) {
+		}
+
+		protected override void HandleResponse(GetAllianceMembershipResponse response) {
+			if(response.member != null) {
+				allianceMember.PopulateFromTO(response.member);
+			} else {
+				allianceMember = null;
+			}
+
+			AllianceEventBus.EventBus.Fire(new GetAllianceMembershipResult { allianceMember = allianceMember });
+		}
+	}
+}
