@@ -141,6 +141,18 @@ namespace raksha
             return items.ToArray();
         }
 
+        public int[] ReadInts()
+        {
+            var items = new List<int>();
+            int arrayLimit = PushLimit();
+            while (_position < _limit)
+            {
+                items.Add((int)ReadLongZ());
+            }
+            PopLimit(arrayLimit);
+            return items.ToArray();
+        }
+
         public CheckpointItem StartCheckPoint()
         {
             return new CheckpointItem { position = _position, wireType = _wireType, pendingLength = _pendingLength };

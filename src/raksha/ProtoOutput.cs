@@ -149,5 +149,16 @@ namespace raksha
             WriteKey(key, WireLengthDelimited);
             WriteLengthDelimited(array._stream.ToArray());
         }
+
+        public void Write(int key, int[] values)
+        {
+            var array = new ProtoOutput();
+            foreach (var value in values)
+            {
+                array.WriteVarint(ZigZag(value));
+            }
+            WriteKey(key, WireLengthDelimited);
+            WriteLengthDelimited(array._stream.ToArray());
+        }
     }
 }

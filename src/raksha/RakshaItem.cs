@@ -17,5 +17,11 @@ namespace raksha
         {
             Root = root;
         }
+
+        /// <summary>The database of the given type that this item's root holds.</summary>
+        public T GetDb<T>() where T : RakshaItem
+        {
+            return Root.GetDb<T>();
+        }
     }
 }

@@ -1,0 +1,46 @@
+using raksha;
+
+
+using System.ComponentModel;
+
+namespace com.torvinex.pangolin.config
+{
+    public class PlayerUpgrades : RakshaItem
+    {
+
+
+        public UpgradeItem[] upgradeOptions = new UpgradeItem[] {};
+        public PlayerUpgrades()
+        {
+        }
+
+        protected override void ReadKey(int _key, ProtoInput _input)
+        {
+            switch (_key)
+            {
+
+                case 1:
+                    {
+                        upgradeOptions = (UpgradeItem[])_input.ReadObjects(typeof(UpgradeItem));
+                        break;
+                    }
+                default:
+                    _input.Skip();
+                    break;
+            }
+        }
+
+        
+
+        public override void Write(ProtoOutput _output)
+        {
+            if (upgradeOptions != null)
+            {
+                _output.Write(1, upgradeOptions);
+            }
+
+        }
+    }
+
+
+}

@@ -1,0 +1,54 @@
+using raksha;
+
+
+using System.ComponentModel;
+
+namespace com.torvinex.pangolin.config
+{
+    public class VehicleLevelSystem : RakshaItem
+    {
+
+
+        [DefaultValue(UpgradeType.None)]
+        public UpgradeType armorUpgrade = UpgradeType.None;
+        public int[] armorLevels = new int[] {};
+        public VehicleLevelSystem()
+        {
+        }
+
+        protected override void ReadKey(int _key, ProtoInput _input)
+        {
+            switch (_key)
+            {
+
+                case 1:
+                    armorUpgrade = (UpgradeType)_input.ReadInt();
+                    break;
+                case 2:
+                    armorLevels = _input.ReadInts();
+                    break;
+                default:
+                    _input.Skip();
+                    break;
+            }
+        }
+
+        
+
+        public override void Write(ProtoOutput _output)
+        {
+            if (armorUpgrade != UpgradeType.None)
+            {
+                _output.Write(1, (int)armorUpgrade);
+            }
+
+            if (armorLevels != null)
+            {
+                _output.Write(2, armorLevels);
+            }
+
+        }
+    }
+
+
+}
