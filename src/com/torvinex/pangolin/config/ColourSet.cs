@@ -12,6 +12,10 @@ namespace com.torvinex.pangolin.config
         public string[] colours = new string[] {};
         [DefaultValue(1f)]
         public float brightness = 1f;
+        [DefaultValue("")]
+        public string Livery = "";
+        [DefaultValue("")]
+        public string Specular = "";
         public ColourSet()
         {
         }
@@ -26,6 +30,12 @@ namespace com.torvinex.pangolin.config
                     break;
                 case 2:
                     brightness = _input.ReadFloat();
+                    break;
+                case 3:
+                    Livery = _input.ReadString();
+                    break;
+                case 4:
+                    Specular = _input.ReadString();
                     break;
                 default:
                     _input.Skip();
@@ -45,6 +55,16 @@ namespace com.torvinex.pangolin.config
             if (brightness != 1f)
             {
                 _output.Write(2, brightness);
+            }
+
+            if (!string.IsNullOrEmpty(Livery))
+            {
+                _output.Write(3, Livery);
+            }
+
+            if (!string.IsNullOrEmpty(Specular))
+            {
+                _output.Write(4, Specular);
             }
 
         }

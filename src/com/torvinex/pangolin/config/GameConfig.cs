@@ -61,7 +61,8 @@ namespace com.torvinex.pangolin.config
         public TutorialTemplate[] TutorialDatabase = new TutorialTemplate[] {};
         public TutorialPhaseTemplate[] TutorialPhaseDatabase = new TutorialPhaseTemplate[] {};
         public OnboardingFlowTemplate[] OnboardingFlowDatabase = new OnboardingFlowTemplate[] {};
-        public NewsConfig[] NewsConfig = new NewsConfig[] {};
+        [DefaultValue(null)]
+        public NewsConfig NewsConfig;
         public CrewLogoConfig[] CrewLogos = new CrewLogoConfig[] {};
         public LocalNotificationConfig[] LocalNotifications = new LocalNotificationConfig[] {};
         public FeatureFlag[] FeatureFlagDatabase = new FeatureFlag[] {};
@@ -394,10 +395,8 @@ namespace com.torvinex.pangolin.config
                         break;
                     }
                 case 43:
-                    {
-                        NewsConfig = (NewsConfig[])_input.ReadObjects(typeof(NewsConfig));
-                        break;
-                    }
+                    NewsConfig = (NewsConfig)_input.ReadObject(typeof(NewsConfig));
+                    break;
                 case 44:
                     {
                         CrewLogos = (CrewLogoConfig[])_input.ReadObjects(typeof(CrewLogoConfig));
@@ -640,7 +639,7 @@ namespace com.torvinex.pangolin.config
 
             if (NewsConfig != null)
             {
-                _output.Write(43, NewsConfig);
+                _output.Write(43, NewsConfig, true);
             }
 
             if (CrewLogos != null)

@@ -9,6 +9,27 @@ namespace com.torvinex.pangolin.config
     {
 
 
+        [DefaultValue(0)]
+        public int RecoveryCodeFieldMaxCharacters;
+        [DefaultValue("")]
+        public string ServerAwardedChestConfig_id = "";
+        [DefaultValue("")]
+        public string TransformationLootTable_id = "";
+        [DefaultValue(0)]
+        public int SaveVersion;
+        [DefaultValue(0)]
+        public int MinimumSaveVersion;
+        [DefaultValue("")]
+        public string StartingVehicle_id = "";
+        [DefaultValue(0)]
+        public int KeyRechargeSeconds;
+        [DefaultValue("")]
+        public string InvulnerableBuff_id = "";
+        [DefaultValue("")]
+        public string ContinueBuff_id = "";
+        [DefaultValue(null)]
+        public TopLeaderboardConstants TopLeaderboardConstants;
+        public string[] Table = new string[] {};
         [DefaultValue(null)]
         public BalanceConstants BalanceConstants;
         [DefaultValue(null)]
@@ -44,6 +65,26 @@ namespace com.torvinex.pangolin.config
         public string[] PreCacheSprites = new string[] {};
         public string[] PreCacheTextures = new string[] {};
         public string[] PreCacheDialogs = new string[] {};
+        public ChestTemplate ServerAwardedChestConfig
+        {
+            get { return GetDb<GameConfig>().GetChestDatabaseById(ServerAwardedChestConfig_id); }
+        }
+        public LootTableTemplate TransformationLootTable
+        {
+            get { return GetDb<GameConfig>().GetLootTableDatabaseById(TransformationLootTable_id); }
+        }
+        public VehicleTemplate StartingVehicle
+        {
+            get { return GetDb<GameConfig>().GetPlayerVehicleDatabaseById(StartingVehicle_id); }
+        }
+        public BuffTemplate InvulnerableBuff
+        {
+            get { return GetDb<GameConfig>().GetBuffDatabaseById(InvulnerableBuff_id); }
+        }
+        public BuffTemplate ContinueBuff
+        {
+            get { return GetDb<GameConfig>().GetBuffDatabaseById(ContinueBuff_id); }
+        }
         public BuffTemplate EndLevelInvulnerableBuff
         {
             get { return GetDb<GameConfig>().GetBuffDatabaseById(EndLevelInvulnerableBuff_id); }
@@ -70,65 +111,98 @@ namespace com.torvinex.pangolin.config
             {
 
                 case 1:
-                    BalanceConstants = (BalanceConstants)_input.ReadObject(typeof(BalanceConstants));
+                    RecoveryCodeFieldMaxCharacters = _input.ReadIntZ();
                     break;
                 case 2:
-                    VideoAdConstants = (VideoAdConstants)_input.ReadObject(typeof(VideoAdConstants));
+                    ServerAwardedChestConfig_id = _input.ReadString();
                     break;
                 case 3:
-                    PlayerUpgradeSet = (PlayerUpgrades)_input.ReadObject(typeof(PlayerUpgrades));
+                    TransformationLootTable_id = _input.ReadString();
                     break;
                 case 4:
-                    DistanceScoreMod = _input.ReadFloat();
+                    SaveVersion = _input.ReadIntZ();
                     break;
                 case 5:
-                    PlayerLevelScoreMultiplier = _input.ReadFloat();
+                    MinimumSaveVersion = _input.ReadIntZ();
                     break;
                 case 6:
-                    MaxPremiumPerRace = _input.ReadIntZ();
+                    StartingVehicle_id = _input.ReadString();
                     break;
                 case 7:
-                    ActiveMissionCount = _input.ReadIntZ();
+                    KeyRechargeSeconds = _input.ReadIntZ();
                     break;
                 case 8:
-                    JobRechargeSeconds = _input.ReadIntZ();
+                    InvulnerableBuff_id = _input.ReadString();
                     break;
                 case 9:
-                    MaxPlayersPerRoom = _input.ReadIntZ();
+                    ContinueBuff_id = _input.ReadString();
                     break;
                 case 10:
+                    TopLeaderboardConstants = (TopLeaderboardConstants)_input.ReadObject(typeof(TopLeaderboardConstants));
+                    break;
+                case 11:
+                    Table = _input.ReadStrings();
+                    break;
+                case 12:
+                    BalanceConstants = (BalanceConstants)_input.ReadObject(typeof(BalanceConstants));
+                    break;
+                case 13:
+                    VideoAdConstants = (VideoAdConstants)_input.ReadObject(typeof(VideoAdConstants));
+                    break;
+                case 14:
+                    PlayerUpgradeSet = (PlayerUpgrades)_input.ReadObject(typeof(PlayerUpgrades));
+                    break;
+                case 15:
+                    DistanceScoreMod = _input.ReadFloat();
+                    break;
+                case 16:
+                    PlayerLevelScoreMultiplier = _input.ReadFloat();
+                    break;
+                case 17:
+                    MaxPremiumPerRace = _input.ReadIntZ();
+                    break;
+                case 18:
+                    ActiveMissionCount = _input.ReadIntZ();
+                    break;
+                case 19:
+                    JobRechargeSeconds = _input.ReadIntZ();
+                    break;
+                case 20:
+                    MaxPlayersPerRoom = _input.ReadIntZ();
+                    break;
+                case 21:
                     {
                         DefaultBots = (BotTemplate[])_input.ReadObjects(typeof(BotTemplate));
                         break;
                     }
-                case 11:
+                case 22:
                     RewardForRating = (Resource)_input.ReadObject(typeof(Resource));
                     break;
-                case 12:
+                case 23:
                     AndroidRatingURL = _input.ReadString();
                     break;
-                case 13:
+                case 24:
                     EndLevelInvulnerableBuff_id = _input.ReadString();
                     break;
-                case 14:
+                case 25:
                     TimedBoostBuffTag_id = _input.ReadString();
                     break;
-                case 15:
+                case 26:
                     RaceLimitedXpBuffTag_id = _input.ReadString();
                     break;
-                case 16:
+                case 27:
                     onboardingFlows_id = _input.ReadStrings();
                     break;
-                case 17:
+                case 28:
                     LoadingScreenConfig = (LoadingScreenConfig)_input.ReadObject(typeof(LoadingScreenConfig));
                     break;
-                case 18:
+                case 29:
                     PreCacheSprites = _input.ReadStrings();
                     break;
-                case 19:
+                case 30:
                     PreCacheTextures = _input.ReadStrings();
                     break;
-                case 20:
+                case 31:
                     PreCacheDialogs = _input.ReadStrings();
                     break;
                 default:
@@ -141,104 +215,159 @@ namespace com.torvinex.pangolin.config
 
         public override void Write(ProtoOutput _output)
         {
+            if (RecoveryCodeFieldMaxCharacters != 0)
+            {
+                _output.WriteZ(1, RecoveryCodeFieldMaxCharacters);
+            }
+
+            if (!string.IsNullOrEmpty(ServerAwardedChestConfig_id))
+            {
+                _output.Write(2, ServerAwardedChestConfig_id);
+            }
+
+            if (!string.IsNullOrEmpty(TransformationLootTable_id))
+            {
+                _output.Write(3, TransformationLootTable_id);
+            }
+
+            if (SaveVersion != 0)
+            {
+                _output.WriteZ(4, SaveVersion);
+            }
+
+            if (MinimumSaveVersion != 0)
+            {
+                _output.WriteZ(5, MinimumSaveVersion);
+            }
+
+            if (!string.IsNullOrEmpty(StartingVehicle_id))
+            {
+                _output.Write(6, StartingVehicle_id);
+            }
+
+            if (KeyRechargeSeconds != 0)
+            {
+                _output.WriteZ(7, KeyRechargeSeconds);
+            }
+
+            if (!string.IsNullOrEmpty(InvulnerableBuff_id))
+            {
+                _output.Write(8, InvulnerableBuff_id);
+            }
+
+            if (!string.IsNullOrEmpty(ContinueBuff_id))
+            {
+                _output.Write(9, ContinueBuff_id);
+            }
+
+            if (TopLeaderboardConstants != null)
+            {
+                _output.Write(10, TopLeaderboardConstants, true);
+            }
+
+            if (Table != null)
+            {
+                _output.Write(11, Table);
+            }
+
             if (BalanceConstants != null)
             {
-                _output.Write(1, BalanceConstants, true);
+                _output.Write(12, BalanceConstants, true);
             }
 
             if (VideoAdConstants != null)
             {
-                _output.Write(2, VideoAdConstants, true);
+                _output.Write(13, VideoAdConstants, true);
             }
 
             if (PlayerUpgradeSet != null)
             {
-                _output.Write(3, PlayerUpgradeSet, true);
+                _output.Write(14, PlayerUpgradeSet, true);
             }
 
             if (DistanceScoreMod != 1f)
             {
-                _output.Write(4, DistanceScoreMod);
+                _output.Write(15, DistanceScoreMod);
             }
 
             if (PlayerLevelScoreMultiplier != 0f)
             {
-                _output.Write(5, PlayerLevelScoreMultiplier);
+                _output.Write(16, PlayerLevelScoreMultiplier);
             }
 
             if (MaxPremiumPerRace != 0)
             {
-                _output.WriteZ(6, MaxPremiumPerRace);
+                _output.WriteZ(17, MaxPremiumPerRace);
             }
 
             if (ActiveMissionCount != 0)
             {
-                _output.WriteZ(7, ActiveMissionCount);
+                _output.WriteZ(18, ActiveMissionCount);
             }
 
             if (JobRechargeSeconds != 0)
             {
-                _output.WriteZ(8, JobRechargeSeconds);
+                _output.WriteZ(19, JobRechargeSeconds);
             }
 
             if (MaxPlayersPerRoom != 0)
             {
-                _output.WriteZ(9, MaxPlayersPerRoom);
+                _output.WriteZ(20, MaxPlayersPerRoom);
             }
 
             if (DefaultBots != null)
             {
-                _output.Write(10, DefaultBots);
+                _output.Write(21, DefaultBots);
             }
 
             if (RewardForRating != null)
             {
-                _output.Write(11, RewardForRating, true);
+                _output.Write(22, RewardForRating, true);
             }
 
             if (!string.IsNullOrEmpty(AndroidRatingURL))
             {
-                _output.Write(12, AndroidRatingURL);
+                _output.Write(23, AndroidRatingURL);
             }
 
             if (!string.IsNullOrEmpty(EndLevelInvulnerableBuff_id))
             {
-                _output.Write(13, EndLevelInvulnerableBuff_id);
+                _output.Write(24, EndLevelInvulnerableBuff_id);
             }
 
             if (!string.IsNullOrEmpty(TimedBoostBuffTag_id))
             {
-                _output.Write(14, TimedBoostBuffTag_id);
+                _output.Write(25, TimedBoostBuffTag_id);
             }
 
             if (!string.IsNullOrEmpty(RaceLimitedXpBuffTag_id))
             {
-                _output.Write(15, RaceLimitedXpBuffTag_id);
+                _output.Write(26, RaceLimitedXpBuffTag_id);
             }
 
             if (onboardingFlows_id != null)
             {
-                _output.Write(16, onboardingFlows_id);
+                _output.Write(27, onboardingFlows_id);
             }
 
             if (LoadingScreenConfig != null)
             {
-                _output.Write(17, LoadingScreenConfig, true);
+                _output.Write(28, LoadingScreenConfig, true);
             }
 
             if (PreCacheSprites != null)
             {
-                _output.Write(18, PreCacheSprites);
+                _output.Write(29, PreCacheSprites);
             }
 
             if (PreCacheTextures != null)
             {
-                _output.Write(19, PreCacheTextures);
+                _output.Write(30, PreCacheTextures);
             }
 
             if (PreCacheDialogs != null)
             {
-                _output.Write(20, PreCacheDialogs);
+                _output.Write(31, PreCacheDialogs);
             }
 
         }

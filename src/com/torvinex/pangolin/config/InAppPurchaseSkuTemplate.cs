@@ -17,6 +17,8 @@ namespace com.torvinex.pangolin.config
         public string googlePlaySku = "";
         [DefaultValue(0)]
         public int nominalUsdCentsValue;
+        [DefaultValue(false)]
+        public bool isSubscription;
         public InAppPurchaseSkuTemplate()
         {
         }
@@ -37,6 +39,9 @@ namespace com.torvinex.pangolin.config
                     break;
                 case 4:
                     nominalUsdCentsValue = _input.ReadIntZ();
+                    break;
+                case 5:
+                    isSubscription = _input.ReadBool();
                     break;
                 default:
                     _input.Skip();
@@ -66,6 +71,11 @@ namespace com.torvinex.pangolin.config
             if (nominalUsdCentsValue != 0)
             {
                 _output.WriteZ(4, nominalUsdCentsValue);
+            }
+
+            if (isSubscription)
+            {
+                _output.Write(5, isSubscription);
             }
 
         }

@@ -17,6 +17,10 @@ namespace com.torvinex.pangolin.config
         public string androidTicker = "";
         [DefaultValue("")]
         public string iosBody = "";
+        [DefaultValue("")]
+        public string icon = "";
+        [DefaultValue("")]
+        public string backgroundColour = "";
         public LocalNotificationPayload()
         {
         }
@@ -37,6 +41,12 @@ namespace com.torvinex.pangolin.config
                     break;
                 case 4:
                     iosBody = _input.ReadString();
+                    break;
+                case 5:
+                    icon = _input.ReadString();
+                    break;
+                case 6:
+                    backgroundColour = _input.ReadString();
                     break;
                 default:
                     _input.Skip();
@@ -66,6 +76,16 @@ namespace com.torvinex.pangolin.config
             if (!string.IsNullOrEmpty(iosBody))
             {
                 _output.Write(4, iosBody);
+            }
+
+            if (!string.IsNullOrEmpty(icon))
+            {
+                _output.Write(5, icon);
+            }
+
+            if (!string.IsNullOrEmpty(backgroundColour))
+            {
+                _output.Write(6, backgroundColour);
             }
 
         }

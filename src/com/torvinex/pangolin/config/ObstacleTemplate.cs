@@ -31,6 +31,8 @@ namespace com.torvinex.pangolin.config
         public bool speedRelativeToRoad;
         [DefaultValue(ForeshadowType.Screen)]
         public ForeshadowType foreshadowType;
+        [DefaultValue("")]
+        public string foreshadowPrefab = "";
         [DefaultValue(0f)]
         public float foreshadowOffset;
         [DefaultValue(0f)]
@@ -107,30 +109,33 @@ namespace com.torvinex.pangolin.config
                     foreshadowType = (ForeshadowType)_input.ReadInt();
                     break;
                 case 12:
-                    foreshadowOffset = _input.ReadFloat();
+                    foreshadowPrefab = _input.ReadString();
                     break;
                 case 13:
-                    lockOffset = _input.ReadFloat();
+                    foreshadowOffset = _input.ReadFloat();
                     break;
                 case 14:
-                    activeBuff_id = _input.ReadString();
+                    lockOffset = _input.ReadFloat();
                     break;
                 case 15:
-                    onHitBuff_id = _input.ReadString();
+                    activeBuff_id = _input.ReadString();
                     break;
                 case 16:
-                    portalDestination_id = _input.ReadString();
+                    onHitBuff_id = _input.ReadString();
                     break;
                 case 17:
-                    lootTable_id = _input.ReadString();
+                    portalDestination_id = _input.ReadString();
                     break;
                 case 18:
-                    DodgedStat = (StatType)_input.ReadInt();
+                    lootTable_id = _input.ReadString();
                     break;
                 case 19:
-                    DodgeAwardDelay = _input.ReadFloat();
+                    DodgedStat = (StatType)_input.ReadInt();
                     break;
                 case 20:
+                    DodgeAwardDelay = _input.ReadFloat();
+                    break;
+                case 21:
                     {
                         weaponHardpoints = (WeaponHardpointItem[])_input.ReadObjects(typeof(WeaponHardpointItem));
                         break;
@@ -200,49 +205,54 @@ namespace com.torvinex.pangolin.config
                 _output.Write(11, (int)foreshadowType);
             }
 
+            if (!string.IsNullOrEmpty(foreshadowPrefab))
+            {
+                _output.Write(12, foreshadowPrefab);
+            }
+
             if (foreshadowOffset != 0f)
             {
-                _output.Write(12, foreshadowOffset);
+                _output.Write(13, foreshadowOffset);
             }
 
             if (lockOffset != 0f)
             {
-                _output.Write(13, lockOffset);
+                _output.Write(14, lockOffset);
             }
 
             if (!string.IsNullOrEmpty(activeBuff_id))
             {
-                _output.Write(14, activeBuff_id);
+                _output.Write(15, activeBuff_id);
             }
 
             if (!string.IsNullOrEmpty(onHitBuff_id))
             {
-                _output.Write(15, onHitBuff_id);
+                _output.Write(16, onHitBuff_id);
             }
 
             if (!string.IsNullOrEmpty(portalDestination_id))
             {
-                _output.Write(16, portalDestination_id);
+                _output.Write(17, portalDestination_id);
             }
 
             if (!string.IsNullOrEmpty(lootTable_id))
             {
-                _output.Write(17, lootTable_id);
+                _output.Write(18, lootTable_id);
             }
 
             if (DodgedStat != StatType.None)
             {
-                _output.Write(18, (int)DodgedStat);
+                _output.Write(19, (int)DodgedStat);
             }
 
             if (DodgeAwardDelay != 0f)
             {
-                _output.Write(19, DodgeAwardDelay);
+                _output.Write(20, DodgeAwardDelay);
             }
 
             if (weaponHardpoints != null)
             {
-                _output.Write(20, weaponHardpoints);
+                _output.Write(21, weaponHardpoints);
             }
 
         }

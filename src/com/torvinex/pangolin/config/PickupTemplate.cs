@@ -173,6 +173,12 @@ namespace com.torvinex.pangolin.config
         public string buff_id = "";
         [DefaultValue("")]
         public string transformation_id = "";
+        [DefaultValue(false)]
+        public bool randomOwnedTransformation;
+        [DefaultValue("")]
+        public string drone_id = "";
+        [DefaultValue(false)]
+        public bool randomOwnedDrone;
         public BuffTemplate buff
         {
             get { return GetDb<GameConfig>().GetBuffDatabaseById(buff_id); }
@@ -180,6 +186,10 @@ namespace com.torvinex.pangolin.config
         public VehicleTemplate transformation
         {
             get { return GetDb<GameConfig>().GetTransformationVehicleDatabaseById(transformation_id); }
+        }
+        public DroneTemplate drone
+        {
+            get { return GetDb<GameConfig>().GetDroneDatabaseById(drone_id); }
         }
         public PickupProgressionItem()
         {
@@ -198,6 +208,15 @@ namespace com.torvinex.pangolin.config
                     break;
                 case 3:
                     transformation_id = _input.ReadString();
+                    break;
+                case 4:
+                    randomOwnedTransformation = _input.ReadBool();
+                    break;
+                case 5:
+                    drone_id = _input.ReadString();
+                    break;
+                case 6:
+                    randomOwnedDrone = _input.ReadBool();
                     break;
                 default:
                     _input.Skip();
@@ -222,6 +241,21 @@ namespace com.torvinex.pangolin.config
             if (!string.IsNullOrEmpty(transformation_id))
             {
                 _output.Write(3, transformation_id);
+            }
+
+            if (randomOwnedTransformation)
+            {
+                _output.Write(4, randomOwnedTransformation);
+            }
+
+            if (!string.IsNullOrEmpty(drone_id))
+            {
+                _output.Write(5, drone_id);
+            }
+
+            if (randomOwnedDrone)
+            {
+                _output.Write(6, randomOwnedDrone);
             }
 
         }

@@ -9,6 +9,8 @@ namespace com.torvinex.pangolin.config
     {
 
 
+        [DefaultValue("")]
+        public string id = "";
         public UpgradeItem[] upgradeOptions = new UpgradeItem[] {};
         public PlayerUpgrades()
         {
@@ -20,6 +22,9 @@ namespace com.torvinex.pangolin.config
             {
 
                 case 1:
+                    id = _input.ReadString();
+                    break;
+                case 2:
                     {
                         upgradeOptions = (UpgradeItem[])_input.ReadObjects(typeof(UpgradeItem));
                         break;
@@ -34,9 +39,14 @@ namespace com.torvinex.pangolin.config
 
         public override void Write(ProtoOutput _output)
         {
+            if (!string.IsNullOrEmpty(id))
+            {
+                _output.Write(1, id);
+            }
+
             if (upgradeOptions != null)
             {
-                _output.Write(1, upgradeOptions);
+                _output.Write(2, upgradeOptions);
             }
 
         }

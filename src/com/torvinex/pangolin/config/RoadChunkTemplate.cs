@@ -13,6 +13,8 @@ namespace com.torvinex.pangolin.config
         public string prefab = "";
         [DefaultValue(0f)]
         public float length;
+        [DefaultValue(0f)]
+        public float position;
         [DefaultValue(1f)]
         public float weighting = 1f;
         public RoadChunkTemplate()
@@ -31,6 +33,9 @@ namespace com.torvinex.pangolin.config
                     length = _input.ReadFloat();
                     break;
                 case 3:
+                    position = _input.ReadFloat();
+                    break;
+                case 4:
                     weighting = _input.ReadFloat();
                     break;
                 default:
@@ -53,9 +58,14 @@ namespace com.torvinex.pangolin.config
                 _output.Write(2, length);
             }
 
+            if (position != 0f)
+            {
+                _output.Write(3, position);
+            }
+
             if (weighting != 1f)
             {
-                _output.Write(3, weighting);
+                _output.Write(4, weighting);
             }
 
         }

@@ -11,6 +11,8 @@ namespace com.torvinex.pangolin.config
 
         [DefaultValue(0)]
         public int TimeLimitedBundleDisplayAmount;
+        [DefaultValue(0)]
+        public int TimeLimitedBundleCooldown;
         public ShopConfig()
         {
         }
@@ -22,6 +24,9 @@ namespace com.torvinex.pangolin.config
 
                 case 1:
                     TimeLimitedBundleDisplayAmount = _input.ReadIntZ();
+                    break;
+                case 2:
+                    TimeLimitedBundleCooldown = _input.ReadIntZ();
                     break;
                 default:
                     _input.Skip();
@@ -36,6 +41,11 @@ namespace com.torvinex.pangolin.config
             if (TimeLimitedBundleDisplayAmount != 0)
             {
                 _output.WriteZ(1, TimeLimitedBundleDisplayAmount);
+            }
+
+            if (TimeLimitedBundleCooldown != 0)
+            {
+                _output.WriteZ(2, TimeLimitedBundleCooldown);
             }
 
         }

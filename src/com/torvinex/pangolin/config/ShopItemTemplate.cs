@@ -21,6 +21,8 @@ namespace com.torvinex.pangolin.config
         public string Image = "";
         [DefaultValue("")]
         public string Prefab = "";
+        [DefaultValue(0)]
+        public int Order;
         [DefaultValue(1)]
         public int NumPerRow = 1;
         [DefaultValue(null)]
@@ -84,50 +86,53 @@ namespace com.torvinex.pangolin.config
                     Prefab = _input.ReadString();
                     break;
                 case 7:
-                    NumPerRow = _input.ReadIntZ();
+                    Order = _input.ReadIntZ();
                     break;
                 case 8:
-                    Cost = (Resource)_input.ReadObject(typeof(Resource));
+                    NumPerRow = _input.ReadIntZ();
                     break;
                 case 9:
-                    Chest_id = _input.ReadString();
+                    Cost = (Resource)_input.ReadObject(typeof(Resource));
                     break;
                 case 10:
-                    IapChest_id = _input.ReadStrings();
+                    Chest_id = _input.ReadString();
                     break;
                 case 11:
-                    Duration = _input.ReadIntZ();
+                    IapChest_id = _input.ReadStrings();
                     break;
                 case 12:
-                    Weighting = _input.ReadFloat();
+                    Duration = _input.ReadIntZ();
                     break;
                 case 13:
-                    ShowConfirmation = _input.ReadBool();
+                    Weighting = _input.ReadFloat();
                     break;
                 case 14:
-                    IsSpecialOffer = _input.ReadBool();
+                    ShowConfirmation = _input.ReadBool();
                     break;
                 case 15:
-                    IsDroneMenuItem = _input.ReadBool();
+                    IsSpecialOffer = _input.ReadBool();
                     break;
                 case 16:
-                    IsInsufficientFundsUpsell = _input.ReadBool();
+                    IsDroneMenuItem = _input.ReadBool();
                     break;
                 case 17:
-                    IsAppleMusicUpsell = _input.ReadBool();
+                    IsInsufficientFundsUpsell = _input.ReadBool();
                     break;
                 case 18:
-                    MinBoxGacha = _input.ReadIntZ();
+                    IsAppleMusicUpsell = _input.ReadBool();
                     break;
                 case 19:
-                    MaxBoxGacha = _input.ReadIntZ();
+                    MinBoxGacha = _input.ReadIntZ();
                     break;
                 case 20:
+                    MaxBoxGacha = _input.ReadIntZ();
+                    break;
+                case 21:
                     {
                         VisibleRequirement = (StatCondition[])_input.ReadObjects(typeof(StatCondition));
                         break;
                     }
-                case 21:
+                case 22:
                     {
                         UnlockedRequirement = (StatCondition[])_input.ReadObjects(typeof(StatCondition));
                         break;
@@ -172,79 +177,84 @@ namespace com.torvinex.pangolin.config
                 _output.Write(6, Prefab);
             }
 
+            if (Order != 0)
+            {
+                _output.WriteZ(7, Order);
+            }
+
             if (NumPerRow != 1)
             {
-                _output.WriteZ(7, NumPerRow);
+                _output.WriteZ(8, NumPerRow);
             }
 
             if (Cost != null)
             {
-                _output.Write(8, Cost, true);
+                _output.Write(9, Cost, true);
             }
 
             if (!string.IsNullOrEmpty(Chest_id))
             {
-                _output.Write(9, Chest_id);
+                _output.Write(10, Chest_id);
             }
 
             if (IapChest_id != null)
             {
-                _output.Write(10, IapChest_id);
+                _output.Write(11, IapChest_id);
             }
 
             if (Duration != 0)
             {
-                _output.WriteZ(11, Duration);
+                _output.WriteZ(12, Duration);
             }
 
             if (Weighting != 1f)
             {
-                _output.Write(12, Weighting);
+                _output.Write(13, Weighting);
             }
 
             if (ShowConfirmation)
             {
-                _output.Write(13, ShowConfirmation);
+                _output.Write(14, ShowConfirmation);
             }
 
             if (IsSpecialOffer)
             {
-                _output.Write(14, IsSpecialOffer);
+                _output.Write(15, IsSpecialOffer);
             }
 
             if (IsDroneMenuItem)
             {
-                _output.Write(15, IsDroneMenuItem);
+                _output.Write(16, IsDroneMenuItem);
             }
 
             if (IsInsufficientFundsUpsell)
             {
-                _output.Write(16, IsInsufficientFundsUpsell);
+                _output.Write(17, IsInsufficientFundsUpsell);
             }
 
             if (IsAppleMusicUpsell)
             {
-                _output.Write(17, IsAppleMusicUpsell);
+                _output.Write(18, IsAppleMusicUpsell);
             }
 
             if (MinBoxGacha != 0)
             {
-                _output.WriteZ(18, MinBoxGacha);
+                _output.WriteZ(19, MinBoxGacha);
             }
 
             if (MaxBoxGacha != 0)
             {
-                _output.WriteZ(19, MaxBoxGacha);
+                _output.WriteZ(20, MaxBoxGacha);
             }
 
             if (VisibleRequirement != null)
             {
-                _output.Write(20, VisibleRequirement);
+                _output.Write(21, VisibleRequirement);
             }
 
             if (UnlockedRequirement != null)
             {
-                _output.Write(21, UnlockedRequirement);
+                _output.Write(22, UnlockedRequirement);
             }
 
         }

@@ -32,8 +32,12 @@ namespace com.torvinex.pangolin.config
         public bool ShowRadio;
         [DefaultValue(false)]
         public bool ShowResources;
+        [DefaultValue(false)]
+        public bool IsCheckpoint;
         [DefaultValue("")]
         public string RaceZoneOverride_id = "";
+        [DefaultValue(null)]
+        public TutorialAction OnCloseAction;
         public ZoneTemplate RaceZoneOverride
         {
             get { return GetDb<GameConfig>().GetZoneDatabaseById(RaceZoneOverride_id); }
@@ -84,7 +88,13 @@ namespace com.torvinex.pangolin.config
                     ShowResources = _input.ReadBool();
                     break;
                 case 13:
+                    IsCheckpoint = _input.ReadBool();
+                    break;
+                case 14:
                     RaceZoneOverride_id = _input.ReadString();
+                    break;
+                case 15:
+                    OnCloseAction = (TutorialAction)_input.ReadObject(typeof(TutorialAction));
                     break;
                 default:
                     _input.Skip();
@@ -156,9 +166,19 @@ namespace com.torvinex.pangolin.config
                 _output.Write(12, ShowResources);
             }
 
+            if (IsCheckpoint)
+            {
+                _output.Write(13, IsCheckpoint);
+            }
+
             if (!string.IsNullOrEmpty(RaceZoneOverride_id))
             {
-                _output.Write(13, RaceZoneOverride_id);
+                _output.Write(14, RaceZoneOverride_id);
+            }
+
+            if (OnCloseAction != null)
+            {
+                _output.Write(15, OnCloseAction, true);
             }
 
         }

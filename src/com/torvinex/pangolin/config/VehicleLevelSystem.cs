@@ -12,6 +12,13 @@ namespace com.torvinex.pangolin.config
         [DefaultValue(UpgradeType.None)]
         public UpgradeType armorUpgrade = UpgradeType.None;
         public int[] armorLevels = new int[] {};
+        [DefaultValue(UpgradeType.None)]
+        public UpgradeType buffUpgrade = UpgradeType.None;
+        public string[] buffLevels_id = new string[] {};
+        public BuffTemplate[] buffLevels
+        {
+            get { return System.Array.ConvertAll(buffLevels_id, GetDb<GameConfig>().GetBuffDatabaseById); }
+        }
         public VehicleLevelSystem()
         {
         }
@@ -26,6 +33,12 @@ namespace com.torvinex.pangolin.config
                     break;
                 case 2:
                     armorLevels = _input.ReadInts();
+                    break;
+                case 3:
+                    buffUpgrade = (UpgradeType)_input.ReadInt();
+                    break;
+                case 4:
+                    buffLevels_id = _input.ReadStrings();
                     break;
                 default:
                     _input.Skip();
@@ -45,6 +58,16 @@ namespace com.torvinex.pangolin.config
             if (armorLevels != null)
             {
                 _output.Write(2, armorLevels);
+            }
+
+            if (buffUpgrade != UpgradeType.None)
+            {
+                _output.Write(3, (int)buffUpgrade);
+            }
+
+            if (buffLevels_id != null)
+            {
+                _output.Write(4, buffLevels_id);
             }
 
         }

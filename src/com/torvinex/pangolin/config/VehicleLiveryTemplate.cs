@@ -12,7 +12,9 @@ namespace com.torvinex.pangolin.config
         [DefaultValue(LiverySlot.None)]
         public LiverySlot slot;
         [DefaultValue("")]
-        public string sprite = "";
+        public string mask = "";
+        [DefaultValue("")]
+        public string icon = "";
         public VehicleLiveryTemplate()
         {
         }
@@ -26,7 +28,10 @@ namespace com.torvinex.pangolin.config
                     slot = (LiverySlot)_input.ReadInt();
                     break;
                 case 2:
-                    sprite = _input.ReadString();
+                    mask = _input.ReadString();
+                    break;
+                case 3:
+                    icon = _input.ReadString();
                     break;
                 default:
                     _input.Skip();
@@ -43,9 +48,14 @@ namespace com.torvinex.pangolin.config
                 _output.Write(1, (int)slot);
             }
 
-            if (!string.IsNullOrEmpty(sprite))
+            if (!string.IsNullOrEmpty(mask))
             {
-                _output.Write(2, sprite);
+                _output.Write(2, mask);
+            }
+
+            if (!string.IsNullOrEmpty(icon))
+            {
+                _output.Write(3, icon);
             }
 
         }

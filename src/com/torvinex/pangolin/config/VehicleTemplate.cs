@@ -29,6 +29,8 @@ namespace com.torvinex.pangolin.config
         public string SFXLoop = "";
         [DefaultValue("")]
         public string explosionSfx = "";
+        [DefaultValue(MissionTagType.NA)]
+        public MissionTagType missionTag;
         [DefaultValue(0f)]
         public float worldSize;
         [DefaultValue(0f)]
@@ -72,7 +74,7 @@ namespace com.torvinex.pangolin.config
         [DefaultValue(EventPrefabOverrideType.None)]
         public EventPrefabOverrideType eventPrefabOverride = EventPrefabOverrideType.None;
         [DefaultValue(null)]
-        public WeaponSystem weaponSystem;
+        public WeaponSystemTemplate weaponSystem;
         [DefaultValue(null)]
         public VehicleLevelSystem levelSystem;
         [DefaultValue(null)]
@@ -83,6 +85,8 @@ namespace com.torvinex.pangolin.config
         public string lootTable_id = "";
         [DefaultValue(1f)]
         public float weighting = 1f;
+        [DefaultValue(0f)]
+        public float weightingScalingFactor;
         [DefaultValue(0f)]
         public float minDistance;
         [DefaultValue(0f)]
@@ -163,127 +167,133 @@ namespace com.torvinex.pangolin.config
                     explosionSfx = _input.ReadString();
                     break;
                 case 11:
-                    worldSize = _input.ReadFloat();
+                    missionTag = (MissionTagType)_input.ReadInt();
                     break;
                 case 12:
-                    speed = _input.ReadFloat();
+                    worldSize = _input.ReadFloat();
                     break;
                 case 13:
-                    health = _input.ReadFloat();
+                    speed = _input.ReadFloat();
                     break;
                 case 14:
-                    healthType = (HealthType)_input.ReadInt();
+                    health = _input.ReadFloat();
                     break;
                 case 15:
-                    collisionDamage = _input.ReadFloat();
+                    healthType = (HealthType)_input.ReadInt();
                     break;
                 case 16:
-                    pointsValue = _input.ReadLongZ();
+                    collisionDamage = _input.ReadFloat();
                     break;
                 case 17:
-                    distanceScoreMultiplier = _input.ReadFloat();
+                    pointsValue = _input.ReadLongZ();
                     break;
                 case 18:
-                    DodgedStat = (StatType)_input.ReadInt();
+                    distanceScoreMultiplier = _input.ReadFloat();
                     break;
                 case 19:
-                    DodgeAwardDelay = _input.ReadFloat();
+                    DodgedStat = (StatType)_input.ReadInt();
                     break;
                 case 20:
-                    handlingType = (HandlingType)_input.ReadInt();
+                    DodgeAwardDelay = _input.ReadFloat();
                     break;
                 case 21:
-                    handlingDirection = (HandlingDirection)_input.ReadInt();
+                    handlingType = (HandlingType)_input.ReadInt();
                     break;
                 case 22:
-                    handlingMultiplier = _input.ReadFloat();
+                    handlingDirection = (HandlingDirection)_input.ReadInt();
                     break;
                 case 23:
-                    handlingPosition = _input.ReadFloat();
+                    handlingMultiplier = _input.ReadFloat();
                     break;
                 case 24:
-                    handlingDelay = _input.ReadFloat();
+                    handlingPosition = _input.ReadFloat();
                     break;
                 case 25:
-                    playerDriveDistance = _input.ReadFloat();
+                    handlingDelay = _input.ReadFloat();
                     break;
                 case 26:
-                    permanent = _input.ReadBool();
+                    playerDriveDistance = _input.ReadFloat();
                     break;
                 case 27:
-                    duration = _input.ReadFloat();
+                    permanent = _input.ReadBool();
                     break;
                 case 28:
-                    droneCount = _input.ReadIntZ();
+                    duration = _input.ReadFloat();
                     break;
                 case 29:
-                    activeBuff_id = _input.ReadString();
+                    droneCount = _input.ReadIntZ();
                     break;
                 case 30:
-                    forcedZoneChange_id = _input.ReadString();
+                    activeBuff_id = _input.ReadString();
                     break;
                 case 31:
-                    eventPrefabOverride = (EventPrefabOverrideType)_input.ReadInt();
+                    forcedZoneChange_id = _input.ReadString();
                     break;
                 case 32:
-                    weaponSystem = (WeaponSystem)_input.ReadObject(typeof(WeaponSystem));
+                    eventPrefabOverride = (EventPrefabOverrideType)_input.ReadInt();
                     break;
                 case 33:
-                    levelSystem = (VehicleLevelSystem)_input.ReadObject(typeof(VehicleLevelSystem));
+                    weaponSystem = (WeaponSystemTemplate)_input.ReadObject(typeof(WeaponSystemTemplate));
                     break;
                 case 34:
-                    destruction = (VehicleDestruction)_input.ReadObject(typeof(VehicleDestruction));
+                    levelSystem = (VehicleLevelSystem)_input.ReadObject(typeof(VehicleLevelSystem));
                     break;
                 case 35:
-                    explodeSettings = (ExplodeSettings)_input.ReadObject(typeof(ExplodeSettings));
+                    destruction = (VehicleDestruction)_input.ReadObject(typeof(VehicleDestruction));
                     break;
                 case 36:
-                    lootTable_id = _input.ReadString();
+                    explodeSettings = (ExplodeSettings)_input.ReadObject(typeof(ExplodeSettings));
                     break;
                 case 37:
-                    weighting = _input.ReadFloat();
+                    lootTable_id = _input.ReadString();
                     break;
                 case 38:
-                    minDistance = _input.ReadFloat();
+                    weighting = _input.ReadFloat();
                     break;
                 case 39:
-                    nextSpawnDelay = _input.ReadFloat();
+                    weightingScalingFactor = _input.ReadFloat();
                     break;
                 case 40:
-                    hasLaneRestriction = _input.ReadBool();
+                    minDistance = _input.ReadFloat();
                     break;
                 case 41:
-                    laneRestriction = _input.ReadIntZ();
+                    nextSpawnDelay = _input.ReadFloat();
                     break;
                 case 42:
-                    spawnRestriction = (SpawnRestriction)_input.ReadObject(typeof(SpawnRestriction));
+                    hasLaneRestriction = _input.ReadBool();
                     break;
                 case 43:
-                    defaultLivery = (LiverySlot)_input.ReadInt();
+                    laneRestriction = _input.ReadIntZ();
                     break;
                 case 44:
-                    defaultSkin_id = _input.ReadString();
+                    spawnRestriction = (SpawnRestriction)_input.ReadObject(typeof(SpawnRestriction));
                     break;
                 case 45:
+                    defaultLivery = (LiverySlot)_input.ReadInt();
+                    break;
+                case 46:
+                    defaultSkin_id = _input.ReadString();
+                    break;
+                case 47:
                     {
                         liveries = (VehicleLiveryTemplate[])_input.ReadObjects(typeof(VehicleLiveryTemplate));
                         break;
                     }
-                case 46:
+                case 48:
                     unlockCost = (Resource)_input.ReadObject(typeof(Resource));
                     break;
-                case 47:
+                case 49:
                     {
                         upgradeOptions = (UpgradeItem[])_input.ReadObjects(typeof(UpgradeItem));
                         break;
                     }
-                case 48:
+                case 50:
                     requireOtherVehicle = (VehicleUnlockRequirementOtherVehicle)_input.ReadObject(typeof(VehicleUnlockRequirementOtherVehicle));
                     break;
-                case 49:
+                case 51:
                     requirePlayerLevel = (VehicleUnlockRequirementPlayerLevel)_input.ReadObject(typeof(VehicleUnlockRequirementPlayerLevel));
                     break;
-                case 50:
+                case 52:
                     requireStat = (VehicleUnlockRequirementStat)_input.ReadObject(typeof(VehicleUnlockRequirementStat));
                     break;
                 default:
@@ -346,204 +356,214 @@ namespace com.torvinex.pangolin.config
                 _output.Write(10, explosionSfx);
             }
 
+            if (missionTag != 0)
+            {
+                _output.Write(11, (int)missionTag);
+            }
+
             if (worldSize != 0f)
             {
-                _output.Write(11, worldSize);
+                _output.Write(12, worldSize);
             }
 
             if (speed != 0f)
             {
-                _output.Write(12, speed);
+                _output.Write(13, speed);
             }
 
             if (health != 0f)
             {
-                _output.Write(13, health);
+                _output.Write(14, health);
             }
 
             if (healthType != 0)
             {
-                _output.Write(14, (int)healthType);
+                _output.Write(15, (int)healthType);
             }
 
             if (collisionDamage != 0f)
             {
-                _output.Write(15, collisionDamage);
+                _output.Write(16, collisionDamage);
             }
 
             if (pointsValue != 0L)
             {
-                _output.WriteZ(16, pointsValue);
+                _output.WriteZ(17, pointsValue);
             }
 
             if (distanceScoreMultiplier != 1f)
             {
-                _output.Write(17, distanceScoreMultiplier);
+                _output.Write(18, distanceScoreMultiplier);
             }
 
             if (DodgedStat != StatType.None)
             {
-                _output.Write(18, (int)DodgedStat);
+                _output.Write(19, (int)DodgedStat);
             }
 
             if (DodgeAwardDelay != 0f)
             {
-                _output.Write(19, DodgeAwardDelay);
+                _output.Write(20, DodgeAwardDelay);
             }
 
             if (handlingType != 0)
             {
-                _output.Write(20, (int)handlingType);
+                _output.Write(21, (int)handlingType);
             }
 
             if (handlingDirection != 0)
             {
-                _output.Write(21, (int)handlingDirection);
+                _output.Write(22, (int)handlingDirection);
             }
 
             if (handlingMultiplier != 1f)
             {
-                _output.Write(22, handlingMultiplier);
+                _output.Write(23, handlingMultiplier);
             }
 
             if (handlingPosition != 0f)
             {
-                _output.Write(23, handlingPosition);
+                _output.Write(24, handlingPosition);
             }
 
             if (handlingDelay != 0f)
             {
-                _output.Write(24, handlingDelay);
+                _output.Write(25, handlingDelay);
             }
 
             if (playerDriveDistance != 0f)
             {
-                _output.Write(25, playerDriveDistance);
+                _output.Write(26, playerDriveDistance);
             }
 
             if (permanent)
             {
-                _output.Write(26, permanent);
+                _output.Write(27, permanent);
             }
 
             if (duration != 0f)
             {
-                _output.Write(27, duration);
+                _output.Write(28, duration);
             }
 
             if (droneCount != 0)
             {
-                _output.WriteZ(28, droneCount);
+                _output.WriteZ(29, droneCount);
             }
 
             if (!string.IsNullOrEmpty(activeBuff_id))
             {
-                _output.Write(29, activeBuff_id);
+                _output.Write(30, activeBuff_id);
             }
 
             if (!string.IsNullOrEmpty(forcedZoneChange_id))
             {
-                _output.Write(30, forcedZoneChange_id);
+                _output.Write(31, forcedZoneChange_id);
             }
 
             if (eventPrefabOverride != EventPrefabOverrideType.None)
             {
-                _output.Write(31, (int)eventPrefabOverride);
+                _output.Write(32, (int)eventPrefabOverride);
             }
 
             if (weaponSystem != null)
             {
-                _output.Write(32, weaponSystem, true);
+                _output.Write(33, weaponSystem, true);
             }
 
             if (levelSystem != null)
             {
-                _output.Write(33, levelSystem, true);
+                _output.Write(34, levelSystem, true);
             }
 
             if (destruction != null)
             {
-                _output.Write(34, destruction, true);
+                _output.Write(35, destruction, true);
             }
 
             if (explodeSettings != null)
             {
-                _output.Write(35, explodeSettings, true);
+                _output.Write(36, explodeSettings, true);
             }
 
             if (!string.IsNullOrEmpty(lootTable_id))
             {
-                _output.Write(36, lootTable_id);
+                _output.Write(37, lootTable_id);
             }
 
             if (weighting != 1f)
             {
-                _output.Write(37, weighting);
+                _output.Write(38, weighting);
+            }
+
+            if (weightingScalingFactor != 0f)
+            {
+                _output.Write(39, weightingScalingFactor);
             }
 
             if (minDistance != 0f)
             {
-                _output.Write(38, minDistance);
+                _output.Write(40, minDistance);
             }
 
             if (nextSpawnDelay != 0f)
             {
-                _output.Write(39, nextSpawnDelay);
+                _output.Write(41, nextSpawnDelay);
             }
 
             if (hasLaneRestriction)
             {
-                _output.Write(40, hasLaneRestriction);
+                _output.Write(42, hasLaneRestriction);
             }
 
             if (laneRestriction != 0)
             {
-                _output.WriteZ(41, laneRestriction);
+                _output.WriteZ(43, laneRestriction);
             }
 
             if (spawnRestriction != null)
             {
-                _output.Write(42, spawnRestriction, true);
+                _output.Write(44, spawnRestriction, true);
             }
 
             if (defaultLivery != 0)
             {
-                _output.Write(43, (int)defaultLivery);
+                _output.Write(45, (int)defaultLivery);
             }
 
             if (!string.IsNullOrEmpty(defaultSkin_id))
             {
-                _output.Write(44, defaultSkin_id);
+                _output.Write(46, defaultSkin_id);
             }
 
             if (liveries != null)
             {
-                _output.Write(45, liveries);
+                _output.Write(47, liveries);
             }
 
             if (unlockCost != null)
             {
-                _output.Write(46, unlockCost, true);
+                _output.Write(48, unlockCost, true);
             }
 
             if (upgradeOptions != null)
             {
-                _output.Write(47, upgradeOptions);
+                _output.Write(49, upgradeOptions);
             }
 
             if (requireOtherVehicle != null)
             {
-                _output.Write(48, requireOtherVehicle, true);
+                _output.Write(50, requireOtherVehicle, true);
             }
 
             if (requirePlayerLevel != null)
             {
-                _output.Write(49, requirePlayerLevel, true);
+                _output.Write(51, requirePlayerLevel, true);
             }
 
             if (requireStat != null)
             {
-                _output.Write(50, requireStat, true);
+                _output.Write(52, requireStat, true);
             }
 
         }

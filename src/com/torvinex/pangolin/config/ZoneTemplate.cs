@@ -26,7 +26,7 @@ namespace com.torvinex.pangolin.config
         public RoadChunkTemplate transitionChunk;
         [DefaultValue(null)]
         public RoadChunkTemplate endChunk;
-        public string[] overlays = new string[] {};
+        public RoadChunkTemplate[] overlays = new RoadChunkTemplate[] {};
         [DefaultValue(DifficultyType.Scaling)]
         public DifficultyType enemyDifficulty;
         [DefaultValue(1f)]
@@ -78,8 +78,10 @@ namespace com.torvinex.pangolin.config
                     endChunk = (RoadChunkTemplate)_input.ReadObject(typeof(RoadChunkTemplate));
                     break;
                 case 10:
-                    overlays = _input.ReadStrings();
-                    break;
+                    {
+                        overlays = (RoadChunkTemplate[])_input.ReadObjects(typeof(RoadChunkTemplate));
+                        break;
+                    }
                 case 11:
                     enemyDifficulty = (DifficultyType)_input.ReadInt();
                     break;

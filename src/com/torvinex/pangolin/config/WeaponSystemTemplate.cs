@@ -5,7 +5,7 @@ using System.ComponentModel;
 
 namespace com.torvinex.pangolin.config
 {
-    public class WeaponSystem : RakshaItem
+    public class WeaponSystemTemplate : RakshaItem
     {
 
 
@@ -20,7 +20,7 @@ namespace com.torvinex.pangolin.config
         {
             get { return GetDb<GameConfig>().GetBuffDatabaseById(onHitBuff_id); }
         }
-        public WeaponSystem()
+        public WeaponSystemTemplate()
         {
         }
 
