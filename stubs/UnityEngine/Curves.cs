@@ -1,0 +1,20 @@
+// Stands in for the Unity engine: colour gradients and animation curves as serialized on scripts.
+using System;
+
+namespace UnityEngine
+{
+    [Serializable]
+    public class Gradient
+    {
+        // Unity's default gradient, white from end to end; nothing here sets other keys.
+        public Color Evaluate(float time)
+        {
+            return Color.white;
+        }
+    }
+
+    [Serializable]
+    public class AnimationCurve
+    {
+    }
+}

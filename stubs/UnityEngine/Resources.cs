@@ -1,0 +1,159 @@
+// Stands in for the Unity engine: loading from the game's Resources folder (src/Assets/Resources, copied beside
+// the build output as Resources/).
+// - TextAsset: a .txt, .bytes or .json file of that path.
+// - Art (Sprite, Texture2D, Material, ...): a blank placeholder named after the path.
+// - A prefab: the file "<path>.prefab.txt" names the component types on its root object, one a line (blank lines
+//   and lines starting with # are skipped); each is looked up by its full or plain name in the loaded assemblies.
+//   Loaded by type with no such file, a prefab is a blank object carrying the component asked for.
+// Prefabs are wired as their scripts' serialized fields would be, and stay out of the scene until instantiated.
+// Each path loads once; later loads hand back the same asset.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using StandIn;
+
+namespace UnityEngine
+{
+    public static class Resources
+    {
+        private static readonly string[] TextExtensions = { ".txt", ".bytes", ".json" };
+        private static readonly Dictionary<string, Object> loaded = new Dictionary<string, Object>();
+
+        private static string Folder
+        {
+            get { return Path.Combine(AppContext.BaseDirectory, "Resources"); }
+        }
+
+        public static Object Load(string path)
+        {
+            return Load(path, typeof(Object));
+        }
+
+        public static T Load<T>(string path) where T : Object
+        {
+            return (T)Load(path, typeof(T));
+        }
+
+        public static Object Load(string path, Type systemTypeInstance)
+        {
+            Type type = systemTypeInstance;
+            bool wantsPrefab = type == typeof(Object) || type == typeof(GameObject) || typeof(Component).IsAssignableFrom(type);
+            if (wantsPrefab)
+            {
+                GameObject prefab = LoadPrefab(path, type);
+                if (prefab == null) return type == typeof(Object) ? LoadText(path) : null;
+                if (type == typeof(Object) || type == typeof(GameObject)) return prefab;
+                Component component = prefab.GetComponent(type);
+                return component;
+            }
+            if (type == typeof(TextAsset)) return LoadText(path);
+            return LoadArt(path, type);
+        }
+
+        public static T[] LoadAll<T>(string path) where T : Object
+        {
+            return new T[0];
+        }
+
+        public static AsyncOperation UnloadUnusedAssets()
+        {
+            return new AsyncOperation();
+        }
+
+        private static GameObject LoadPrefab(string path, Type type)
+        {
+            string key = "prefab:" + path;
+            if (loaded.TryGetValue(key, out Object cached))
+            {
+                var go = (GameObject)cached;
+                if (typeof(Component).IsAssignableFrom(type) && go.GetComponent(type) == null && !File.Exists(PrefabFile(path)))
+                {
+                    go.AddComponentQuietly(type);
+                    Wiring.FillTree(go);
+                }
+                return go;
+            }
+            string file = PrefabFile(path);
+            GameObject prefab;
+            if (File.Exists(file))
+            {
+                prefab = new GameObject(Path.GetFileName(path), false, false);
+                foreach (string line in File.ReadAllLines(file))
+                {
+                    string name = line.Trim();
+                    if (name.Length == 0 || name.StartsWith("#")) continue;
+                    prefab.AddComponentQuietly(FindType(name, file));
+                }
+            }
+            else if (type == typeof(GameObject) || (typeof(Component).IsAssignableFrom(type) && !type.IsAbstract))
+            {
+                prefab = new GameObject(Path.GetFileName(path), false, false);
+                if (type != typeof(GameObject)) prefab.AddComponentQuietly(type);
+            }
+            else
+            {
+                return null;
+            }
+            Wiring.FillTree(prefab);
+            loaded[key] = prefab;
+            return prefab;
+        }
+
+        private static string PrefabFile(string path)
+        {
+            return Path.Combine(Folder, path + ".prefab.txt");
+        }
+
+        private static Type FindType(string name, string file)
+        {
+            Type[] matches = AppDomain.CurrentDomain.GetAssemblies()
+                .SelectMany(a => { try { return a.GetTypes(); } catch (System.Reflection.ReflectionTypeLoadException e) { return e.Types.Where(t => t != null).ToArray(); } })
+                .Where(t => typeof(Component).IsAssignableFrom(t) && (t.FullName == name || t.Name == name))
+                .ToArray();
+            Type exact = matches.FirstOrDefault(t => t.FullName == name);
+            if (exact != null) return exact;
+            if (matches.Length != 1) throw new InvalidDataException(file + ": " + (matches.Length == 0 ? "no component type " : "more than one component type ") + name);
+            return matches[0];
+        }
+
+        private static TextAsset LoadText(string path)
+        {
+            string key = "text:" + path;
+            if (loaded.TryGetValue(key, out Object cached)) return (TextAsset)cached;
+            foreach (string ext in TextExtensions)
+            {
+                string file = Path.Combine(Folder, path + ext);
+                if (!File.Exists(file)) continue;
+                var asset = new TextAsset(Path.GetFileName(path), File.ReadAllBytes(file));
+                loaded[key] = asset;
+                return asset;
+            }
+            return null;
+        }
+
+        private static Object LoadArt(string path, Type type)
+        {
+            string key = type.FullName + ":" + path;
+            if (loaded.TryGetValue(key, out Object cached)) return cached;
+            string name = Path.GetFileName(path);
+            Object art;
+            if (type == typeof(Sprite)) art = new Sprite(name);
+            else if (type == typeof(Material)) art = new Material(name);
+            else if (type == typeof(Texture2D) || type == typeof(Texture)) art = new Texture2D(100, 100) { name = name };
+            else art = (Object)Activator.CreateInstance(type, true);
+            art.name = name;
+            loaded[key] = art;
+            return art;
+        }
+
+        internal static void Clear()
+        {
+            loaded.Clear();
+        }
+    }
+
+    public class AsyncOperation : YieldInstruction
+    {
+    }
+}
