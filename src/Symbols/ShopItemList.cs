@@ -3,7 +3,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
-using UnityEngine.Assertions;
 using com.torvinex.pangolin.events;
 
 public class ShopItemList : MonoBehaviour {

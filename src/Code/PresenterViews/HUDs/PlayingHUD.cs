@@ -8,7 +8,6 @@ using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 
-using UnityEngineInternal;
 
 public class PlayingHUD : BaseHUD
 {

@@ -9,7 +9,6 @@ using com.torvinex.pangolin.config;
 using com.torvinex.pangolin.events;
 using DG.Tweening;
 using UnityEngine;
-using UnityEngine.Assertions;
 
 
 #pragma warning restore 649

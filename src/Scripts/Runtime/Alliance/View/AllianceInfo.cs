@@ -3,7 +3,6 @@ using com.torvinex.alliances.model;
 using com.torvinex.pangolin.config;
 using com.torvinex.pangolin.model;
 using UnityEngine;
-using UnityEngine.Analytics;
 using UnityEngine.UI;
 
 namespace com.torvinex.pangolin.ui.alliance
