@@ -37,14 +37,14 @@ namespace com.torvinex.pangolin.config
         public bool critical;
         [DefaultValue(false)]
         public bool invulnerable;
-        [DefaultValue(0f)]
-        public float heal;
-        [DefaultValue(0f)]
-        public float shields;
-        [DefaultValue(0f)]
-        public float damage;
-        [DefaultValue(0f)]
-        public float damageBonus;
+        [DefaultValue(0)]
+        public int heal;
+        [DefaultValue(0)]
+        public int shields;
+        [DefaultValue(0)]
+        public int damage;
+        [DefaultValue(0)]
+        public int damageBonus;
         [DefaultValue(1f)]
         public float damageModifier = 1f;
         [DefaultValue(0f)]
@@ -53,8 +53,8 @@ namespace com.torvinex.pangolin.config
         public float speedModifer = 1f;
         [DefaultValue(1f)]
         public float fireRateModifier = 1f;
-        [DefaultValue(1f)]
-        public float shotCountModifier = 1f;
+        [DefaultValue(1)]
+        public int shotCountModifier = 1;
         [DefaultValue(0)]
         public int extraShots;
         [DefaultValue(0f)]
@@ -121,16 +121,16 @@ namespace com.torvinex.pangolin.config
                     invulnerable = _input.ReadBool();
                     break;
                 case 15:
-                    heal = _input.ReadFloat();
+                    heal = _input.ReadIntZ();
                     break;
                 case 16:
-                    shields = _input.ReadFloat();
+                    shields = _input.ReadIntZ();
                     break;
                 case 17:
-                    damage = _input.ReadFloat();
+                    damage = _input.ReadIntZ();
                     break;
                 case 18:
-                    damageBonus = _input.ReadFloat();
+                    damageBonus = _input.ReadIntZ();
                     break;
                 case 19:
                     damageModifier = _input.ReadFloat();
@@ -145,7 +145,7 @@ namespace com.torvinex.pangolin.config
                     fireRateModifier = _input.ReadFloat();
                     break;
                 case 23:
-                    shotCountModifier = _input.ReadFloat();
+                    shotCountModifier = _input.ReadIntZ();
                     break;
                 case 24:
                     extraShots = _input.ReadIntZ();
@@ -248,24 +248,24 @@ namespace com.torvinex.pangolin.config
                 _output.Write(14, invulnerable);
             }
 
-            if (heal != 0f)
+            if (heal != 0)
             {
-                _output.Write(15, heal);
+                _output.WriteZ(15, heal);
             }
 
-            if (shields != 0f)
+            if (shields != 0)
             {
-                _output.Write(16, shields);
+                _output.WriteZ(16, shields);
             }
 
-            if (damage != 0f)
+            if (damage != 0)
             {
-                _output.Write(17, damage);
+                _output.WriteZ(17, damage);
             }
 
-            if (damageBonus != 0f)
+            if (damageBonus != 0)
             {
-                _output.Write(18, damageBonus);
+                _output.WriteZ(18, damageBonus);
             }
 
             if (damageModifier != 1f)
@@ -288,9 +288,9 @@ namespace com.torvinex.pangolin.config
                 _output.Write(22, fireRateModifier);
             }
 
-            if (shotCountModifier != 1f)
+            if (shotCountModifier != 1)
             {
-                _output.Write(23, shotCountModifier);
+                _output.WriteZ(23, shotCountModifier);
             }
 
             if (extraShots != 0)

@@ -13,8 +13,8 @@ namespace com.torvinex.pangolin.config
         public string id = "";
         [DefaultValue("")]
         public string prefab = "";
-        [DefaultValue(0f)]
-        public float health;
+        [DefaultValue(0)]
+        public int health;
         [DefaultValue(HealthType.Scaling)]
         public HealthType healthType;
         [DefaultValue(0f)]
@@ -82,7 +82,7 @@ namespace com.torvinex.pangolin.config
                     prefab = _input.ReadString();
                     break;
                 case 3:
-                    health = _input.ReadFloat();
+                    health = _input.ReadIntZ();
                     break;
                 case 4:
                     healthType = (HealthType)_input.ReadInt();
@@ -160,9 +160,9 @@ namespace com.torvinex.pangolin.config
                 _output.Write(2, prefab);
             }
 
-            if (health != 0f)
+            if (health != 0)
             {
-                _output.Write(3, health);
+                _output.WriteZ(3, health);
             }
 
             if (healthType != 0)

@@ -35,8 +35,8 @@ namespace com.torvinex.pangolin.config
         public float worldSize;
         [DefaultValue(0f)]
         public float speed;
-        [DefaultValue(0f)]
-        public float health;
+        [DefaultValue(0)]
+        public int health;
         [DefaultValue(HealthType.Scaling)]
         public HealthType healthType;
         [DefaultValue(0f)]
@@ -176,7 +176,7 @@ namespace com.torvinex.pangolin.config
                     speed = _input.ReadFloat();
                     break;
                 case 14:
-                    health = _input.ReadFloat();
+                    health = _input.ReadIntZ();
                     break;
                 case 15:
                     healthType = (HealthType)_input.ReadInt();
@@ -371,9 +371,9 @@ namespace com.torvinex.pangolin.config
                 _output.Write(13, speed);
             }
 
-            if (health != 0f)
+            if (health != 0)
             {
-                _output.Write(14, health);
+                _output.WriteZ(14, health);
             }
 
             if (healthType != 0)
