@@ -2,6 +2,7 @@ using System.Collections;
 using com.torvinex.pangolin.config;
 using com.torvinex.pangolin.events;
 using UnityEngine;
+using UIState = com.torvinex.pangolin.config.UIStates;
 
 public class RewardHandler
 {
