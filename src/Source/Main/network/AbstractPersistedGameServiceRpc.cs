@@ -1,7 +1,6 @@
 using System;
 
 using raksha;
-using raksha.extension;
 using com.torvinex.network;
 using com.torvinex.pangolin.commands;
 using com.torvinex.pangolin.model;
