@@ -2,7 +2,6 @@ using System;
 using System.Diagnostics;
 using com.torvinex.pangolin.commands;
 using com.torvinex.pangolin.config;
-using com.torvinex.pangolin.config.gameconfig;
 using Debug = UnityEngine.Debug;
 using UnityEngine;
 using torvinex.rpc;

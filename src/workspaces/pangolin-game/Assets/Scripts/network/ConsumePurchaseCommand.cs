@@ -8,8 +8,6 @@ using com.torvinex.pangolin.config;
 using com.torvinex.pangolin.events;
 using com.torvinex.pangolin.model;
 using com.torvinex.pangolin.utils;
-using com.torvinex.pangolin.config.awards;
-using com.torvinex.pangolin.config.awards.transformers;
 using com.torvinex.rpc;
 
 public class ConsumePurchaseCommand : AbstractGameServiceRpc<ConsumePurchaseReq, ConsumePurchaseResp
