@@ -8,6 +8,7 @@ using com.torvinex.pangolin.model;
 using DG.Tweening;
 using UnityEngine;
 using UnityEngine.UI;
+using UpgradeItem = UI.UpgradeItem;
 
 public class UpgradePanel : IMonoBehaviour
 {

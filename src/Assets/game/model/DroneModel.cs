@@ -1,5 +1,6 @@
 using com.torvinex.pangolin.config;
 using com.torvinex.pangolin.model;
+using UpgradeItem = com.torvinex.pangolin.config.UpgradeItem;
 public class DroneModel : BaseModel<DroneProfileTO, BaseDroneController>, IRoadRunner, ITeamMember
 {
     public GameSessionModel GameSession { get; private set; }

@@ -4,6 +4,7 @@ using com.torvinex.pangolin.config;
 using com.torvinex.pangolin.events;
 using com.torvinex.pangolin.model;
 using UnityEngine;
+using UpgradeItem = com.torvinex.pangolin.model.UpgradeItem;
 
 public class PlayerGarage : IDisposable, IProfileComponent
 {

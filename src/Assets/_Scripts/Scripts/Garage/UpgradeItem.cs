@@ -6,6 +6,7 @@ using com.torvinex.pangolin.model;
 using UI;
 using com.torvinex.unityui;
 using UpgradeOption = com.torvinex.pangolin.config.UpgradeItem;
+namespace UI;
 #pragma warning disable 0108
 
 public class UpgradeItem : MonoBehaviour
