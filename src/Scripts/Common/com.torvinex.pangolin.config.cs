@@ -3,6 +3,7 @@ namespace com.torvinex.pangolin.config
     public enum AISpawnMode
     {
         StandardLanes,
+        OutsideLanes = StandardLanes,
         RightSideLanes,
         BottomLanes,
         LeftSideLanes
@@ -11,6 +12,7 @@ namespace com.torvinex.pangolin.config
     public enum BuffLifetimeType
     {
         Timed = 0,
+        TimeBased = Timed,
         Permanent = 1,
         SingleUse = 2
     }
@@ -25,6 +27,7 @@ namespace com.torvinex.pangolin.config
     public enum DifficultyType
     {
         Scaling = 0,
+        TimeScaling = Scaling,
         Fixed = 1
     }
 
@@ -100,6 +103,7 @@ namespace com.torvinex.pangolin.config
     public enum LiverySlot
     {
         None = 0,
+        Default = None,
         Plain = 1,
 
         TwoTone1 = 2,
@@ -136,6 +140,8 @@ namespace com.torvinex.pangolin.config
     public enum MissionTagType
     {
         NA = 0,
+        Empty = NA,
+        None = NA,
 
         LowHealth = 1,
         HighHealth = 2,
@@ -181,6 +187,7 @@ namespace com.torvinex.pangolin.config
     public enum ResourceType
     {
         NA = 0,
+        None = NA,
         PremiumCurrency = 1,
         SoftCurrency1 = 2,
         Level = 3,
@@ -289,6 +296,8 @@ namespace com.torvinex.pangolin.config
         IapBundle3 = 162,
         IapBundle4 = 163,
         IapBundle5 = 164,
+        IapBundle1Count = IapBundle1,
+        IapBundle5Count = IapBundle5,
 
         ClientVersionMajor = 165,
         ClientVersionMinor = 166,
@@ -311,6 +320,8 @@ namespace com.torvinex.pangolin.config
         IapBundle13 = 180,
         IapBundle14 = 181,
         IapBundle15 = 182,
+        IapBundle1StackSize = IapBundle6,
+        IapBundle10StackSize = IapBundle15,
 
         MaxDistanceTravelled_alsodontuse = 183,
         MaxVehiclesDestroyed_alsodontuse = 184,
@@ -361,6 +372,7 @@ namespace com.torvinex.pangolin.config
     public enum UIStates
     {
 		None        =  0,
+		Undefined = None,
         MainMenu    =  1,
         Garage      =  2,
         Drones      =  3,
@@ -460,6 +472,7 @@ namespace com.torvinex.pangolin.config
     public enum VideoEventType
     {
         AfterFirstRace = 0,
+        Special = AfterFirstRace,
         OnMainMenu = 1,
         OnRaceResults = 2,
         Interstitial = 3
