@@ -26,6 +26,14 @@ namespace raksha
             return ProtoOutput.ToBytes(this);
         }
 
+        /// <summary>A copy of this item, written to bytes and read back into a new item of the same type.</summary>
+        public ProtoItem DeepCopy()
+        {
+            var copy = (ProtoItem)Activator.CreateInstance(GetType());
+            copy.ReadFields(new ProtoInput(ToBytes()));
+            return copy;
+        }
+
         public static T FromBytes<T>(byte[] bytes, Func<ProtoInput, T> create = null) where T : ProtoItem
         {
             return ProtoInput.FromBytes(bytes, create);

@@ -1,6 +1,7 @@
 using System.Collections;
 using com.torvinex.pangolin.config;
 using com.torvinex.pangolin.events;
+using com.torvinex.pangolin.model;
 using UnityEngine;
 
 public class RewardHandler

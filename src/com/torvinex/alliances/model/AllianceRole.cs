@@ -1,0 +1,8 @@
+namespace com.torvinex.alliances.model
+{
+    public enum AllianceRole
+    {
+        MEMBER = 0,
+        LEADER = 1
+    }
+}

@@ -1,0 +1,8 @@
+namespace com.torvinex.alliances.model
+{
+    public enum AllianceType
+    {
+        UNKNOWN = 0,
+        OPEN = 1
+    }
+}

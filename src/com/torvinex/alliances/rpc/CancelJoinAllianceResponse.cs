@@ -1,0 +1,34 @@
+using raksha;
+
+
+
+
+namespace com.torvinex.alliances.rpc
+{
+    public class CancelJoinAllianceResponse : ProtoItem
+    {
+
+        public CancelJoinAllianceResponse()
+        {
+        }
+
+        protected override void ReadKey(int _key, ProtoInput _input)
+        {
+            switch (_key)
+            {
+
+                default:
+                    _input.Skip();
+                    break;
+            }
+        }
+
+        
+
+        public override void Write(ProtoOutput _output)
+        {
+        }
+    }
+
+
+}

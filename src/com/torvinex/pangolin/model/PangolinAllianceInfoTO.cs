@@ -1,0 +1,74 @@
+using raksha;
+
+
+using System.ComponentModel;
+
+namespace com.torvinex.pangolin.model
+{
+    public class PangolinAllianceInfoTO : com.torvinex.alliances.model.AllianceInfoTO
+    {
+
+
+        [DefaultValue("")]
+        public string logo = "";
+        public PangolinAllianceInfoTO()
+        {
+        }
+
+        public PangolinAllianceInfoTO(RakshaRoot root) : base(root)
+        {
+        }
+        bool _rwself = false;
+        protected override void ReadKey(int _key, ProtoInput _input)
+        {
+            if (_rwself)
+            {
+                switch (_key)
+                {
+
+                    case 1:
+                        logo = _input.ReadString();
+                        break;
+                    default:
+                        _input.Skip();
+                        break;
+                }
+            }
+            else
+            {
+                if (_key == 10)
+                {
+                    _rwself = true;
+                    _input.ReadObject(this);
+                    _rwself = false;
+                }
+                else
+                {
+                    base.ReadKey(_key, _input);
+                }
+            }
+        }
+
+        
+        public override void Write(ProtoOutput _output)
+        {
+            if (!_rwself)
+            {
+                base.Write(_output);
+                _rwself = true;
+                _output.Write(10, this, true);
+                _rwself = false;
+            }
+            else
+            {
+                if (!string.IsNullOrEmpty(logo))
+                {
+                    _output.Write(1, logo);
+                }
+
+            }
+        }
+    }
+
+
+}
