@@ -6,7 +6,6 @@ using com.torvinex.network;
 using com.torvinex.pangolin.commands;
 using com.torvinex.pangolin.model;
 using UnityEngine;
-using DateTimeExtensions = com.torvinex.pangolin.DateTimeExtensions;
 
 public abstract class AbstractPersistedGameServiceRpc<ReqType, RespType, PersistedType> : AbstractGameServiceRpc<ReqType, RespType>, IPersistedNetworkRequest
     where ReqType : ProtoItem, new()
