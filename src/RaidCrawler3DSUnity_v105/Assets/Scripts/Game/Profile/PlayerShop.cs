@@ -5,7 +5,6 @@ using Castle.Core.Internal;
 using com.torvinex.pangolin;
 using com.torvinex.pangolin.config;
 using com.torvinex.pangolin.events;
-using com.torvinex.pangolin.logger;
 using com.torvinex.pangolin.model;
 using JsonFx.Json;
 using UnityEngine;
