@@ -61,12 +61,14 @@ namespace UnityEngine
     {
         private readonly Dictionary<string, float> floats = new Dictionary<string, float>();
         private readonly Dictionary<string, Texture> textures = new Dictionary<string, Texture>();
+        private readonly Dictionary<string, Color> colors = new Dictionary<string, Color>();
 
         public Material(Material source)
         {
             name = source.name;
             floats = new Dictionary<string, float>(source.floats);
             textures = new Dictionary<string, Texture>(source.textures);
+            colors = new Dictionary<string, Color>(source.colors);
         }
 
         internal Material(string name)
@@ -87,6 +89,11 @@ namespace UnityEngine
         public void SetTexture(string name, Texture value)
         {
             textures[name] = value;
+        }
+
+        public void SetColor(string name, Color value)
+        {
+            colors[name] = value;
         }
     }
 

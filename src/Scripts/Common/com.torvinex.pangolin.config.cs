@@ -181,6 +181,7 @@ namespace com.torvinex.pangolin.config
     public enum ResourceType
     {
         NA = 0,
+        None = 0,
         PremiumCurrency = 1,
         SoftCurrency1 = 2,
         Level = 3,

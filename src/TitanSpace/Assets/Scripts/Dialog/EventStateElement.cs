@@ -2,7 +2,7 @@ using System;
 
 using com.torvinex.pangolin.config;
 using com.torvinex.pangolin.ui;
-using com.torvinex.pangolin.Utility;
+using pangolin.Utility;
 using com.torvinex.pangolin.model;
 
 using UnityEngine;

@@ -23,6 +23,11 @@ public static class UnityStringUtils
         return new Color32(ParseByte(hex, 0), ParseByte(hex, 2), ParseByte(hex, 4), alpha);
     }
 
+    public static Color GetColorFromHexString(this string hex)
+    {
+        return GetColor32FromHexString(hex);
+    }
+
     private static byte ParseByte(string hex, int index)
     {
         return byte.Parse(hex.Substring(index, 2), NumberStyles.HexNumber, CultureInfo.InvariantCulture);
