@@ -4,14 +4,14 @@ using System.Collections.Generic;
 
 namespace Amazon.KinesisFirehose
 {
-	public class AmazonKinesisFirehoseClient
-	{
-		public AmazonKinesisFirehoseClient(string identityPoolId, RegionEndpoint region)
-		{
-		}
+    public class AmazonKinesisFirehoseClient
+    {
+        public AmazonKinesisFirehoseClient(string identityPoolId, RegionEndpoint region)
+        {
+        }
 
-		public void PutRecordBatch(string deliveryStreamName, IList<string> records)
-		{
-		}
-	}
+        public void PutRecordBatch(string deliveryStreamName, IList<string> records)
+        {
+        }
+    }
 }

@@ -4,32 +4,32 @@ using System.Collections.Generic;
 
 public class AppsFlyer
 {
-	public static void setAppsFlyerKey(string key)
-	{
-	}
+    public static void setAppsFlyerKey(string key)
+    {
+    }
 
-	public static void setAppID(string appleAppId)
-	{
-	}
+    public static void setAppID(string appleAppId)
+    {
+    }
 
-	public static void setCustomerUserID(string id)
-	{
-	}
+    public static void setCustomerUserID(string id)
+    {
+    }
 
-	public static void init(string devKey, string callbackObject)
-	{
-	}
+    public static void init(string devKey, string callbackObject)
+    {
+    }
 
-	public static void trackAppLaunch()
-	{
-	}
+    public static void trackAppLaunch()
+    {
+    }
 
-	public static void trackRichEvent(string eventName, Dictionary<string, string> eventValues)
-	{
-	}
+    public static void trackRichEvent(string eventName, Dictionary<string, string> eventValues)
+    {
+    }
 
-	public static string getAppsFlyerId()
-	{
-		return string.Empty;
-	}
+    public static string getAppsFlyerId()
+    {
+        return string.Empty;
+    }
 }

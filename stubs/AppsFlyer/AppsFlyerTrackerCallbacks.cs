@@ -3,7 +3,7 @@
 // (as by the developer menu's test entries) is accepted and dropped.
 public class AppsFlyerTrackerCallbacks
 {
-	public static void RespondToFirstTimeInstallDeepLink(string conversionData)
-	{
-	}
+    public static void RespondToFirstTimeInstallDeepLink(string conversionData)
+    {
+    }
 }

@@ -2,24 +2,24 @@
 // There is no ad network here: starting it does nothing, and every ad request answers that no ad is available.
 namespace FyberPlugin
 {
-	public class Fyber
-	{
-		private Fyber()
-		{
-		}
+    public class Fyber
+    {
+        private Fyber()
+        {
+        }
 
-		public static Fyber With(string appId)
-		{
-			return new Fyber();
-		}
+        public static Fyber With(string appId)
+        {
+            return new Fyber();
+        }
 
-		public Fyber WithSecurityToken(string securityToken)
-		{
-			return this;
-		}
+        public Fyber WithSecurityToken(string securityToken)
+        {
+            return this;
+        }
 
-		public void Start()
-		{
-		}
-	}
+        public void Start()
+        {
+        }
+    }
 }

@@ -3,17 +3,17 @@ using System;
 
 namespace FyberPlugin
 {
-	public class FyberCallback
-	{
-		public static event Action<Ad> AdAvailable;
-		public static event Action<AdFormat> AdNotAvailable;
+    public class FyberCallback
+    {
+        public static event Action<Ad> AdAvailable;
+        public static event Action<AdFormat> AdNotAvailable;
 
-		internal static void OnAdNotAvailable(AdFormat format)
-		{
-			if (AdNotAvailable != null)
-			{
-				AdNotAvailable(format);
-			}
-		}
-	}
+        internal static void OnAdNotAvailable(AdFormat format)
+        {
+            if (AdNotAvailable != null)
+            {
+                AdNotAvailable(format);
+            }
+        }
+    }
 }

@@ -3,15 +3,15 @@ using System.Text.Json;
 
 namespace JsonFx.Json
 {
-	public class JsonReader
-	{
-		public static T Deserialize<T>(string value)
-		{
-			if (string.IsNullOrWhiteSpace(value))
-			{
-				return default(T);
-			}
-			return JsonSerializer.Deserialize<T>(value, JsonFxOptions.Plain);
-		}
-	}
+    public class JsonReader
+    {
+        public static T Deserialize<T>(string value)
+        {
+            if (string.IsNullOrWhiteSpace(value))
+            {
+                return default(T);
+            }
+            return JsonSerializer.Deserialize<T>(value, JsonFxOptions.Plain);
+        }
+    }
 }

@@ -3,20 +3,20 @@ using System.Text.Json;
 
 namespace JsonFx.Json
 {
-	public class JsonWriter
-	{
-		public static string Serialize(object value)
-		{
-			return Serialize(value, new JsonWriterSettings());
-		}
+    public class JsonWriter
+    {
+        public static string Serialize(object value)
+        {
+            return Serialize(value, new JsonWriterSettings());
+        }
 
-		public static string Serialize(object value, JsonWriterSettings settings)
-		{
-			if (value == null)
-			{
-				return "null";
-			}
-			return JsonSerializer.Serialize(value, value.GetType(), settings.PrettyPrint ? JsonFxOptions.Pretty : JsonFxOptions.Plain);
-		}
-	}
+        public static string Serialize(object value, JsonWriterSettings settings)
+        {
+            if (value == null)
+            {
+                return "null";
+            }
+            return JsonSerializer.Serialize(value, value.GetType(), settings.PrettyPrint ? JsonFxOptions.Pretty : JsonFxOptions.Plain);
+        }
+    }
 }

@@ -4,28 +4,28 @@ using System.Collections.Generic;
 
 namespace OnePF
 {
-	public class Inventory
-	{
-		private readonly List<Purchase> purchases;
+    public class Inventory
+    {
+        private readonly List<Purchase> purchases;
 
-		public Inventory(IEnumerable<Purchase> purchases)
-		{
-			this.purchases = new List<Purchase>(purchases);
-		}
+        public Inventory(IEnumerable<Purchase> purchases)
+        {
+            this.purchases = new List<Purchase>(purchases);
+        }
 
-		public List<Purchase> GetAllPurchases()
-		{
-			return new List<Purchase>(purchases);
-		}
+        public List<Purchase> GetAllPurchases()
+        {
+            return new List<Purchase>(purchases);
+        }
 
-		public bool HasDetails(string sku)
-		{
-			return false;
-		}
+        public bool HasDetails(string sku)
+        {
+            return false;
+        }
 
-		public SkuDetails GetSkuDetails(string sku)
-		{
-			return null;
-		}
-	}
+        public SkuDetails GetSkuDetails(string sku)
+        {
+            return null;
+        }
+    }
 }

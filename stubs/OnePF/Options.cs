@@ -3,9 +3,9 @@ using System.Collections.Generic;
 
 namespace OnePF
 {
-	public class Options
-	{
-		public Dictionary<string, string> storeKeys = new Dictionary<string, string>();
-		public bool simulateAskToBuyInSandbox;
-	}
+    public class Options
+    {
+        public Dictionary<string, string> storeKeys = new Dictionary<string, string>();
+        public bool simulateAskToBuyInSandbox;
+    }
 }

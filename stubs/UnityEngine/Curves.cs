@@ -16,5 +16,10 @@ namespace UnityEngine
     [Serializable]
     public class AnimationCurve
     {
+        // A curve with no keys, as nothing here sets any: Unity evaluates it to 0 everywhere.
+        public float Evaluate(float time)
+        {
+            return 0f;
+        }
     }
 }

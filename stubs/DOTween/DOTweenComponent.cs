@@ -1,0 +1,26 @@
+// Stands in for DOTween's DOTweenComponent (DG.Tweening): the hidden object, kept across scene loads, whose
+// Update moves every playing tween by the frame's time.
+using UnityEngine;
+
+namespace DG.Tweening
+{
+    internal class DOTweenComponent : MonoBehaviour
+    {
+        private static DOTweenComponent instance;
+
+        public static void Ensure()
+        {
+            if (instance == null)
+            {
+                var go = new GameObject("[DOTween]");
+                DontDestroyOnLoad(go);
+                instance = go.AddComponent<DOTweenComponent>();
+            }
+        }
+
+        private void Update()
+        {
+            TweenManager.Update(Time.deltaTime, Time.unscaledDeltaTime);
+        }
+    }
+}
