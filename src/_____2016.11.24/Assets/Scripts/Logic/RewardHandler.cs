@@ -3,6 +3,7 @@ using com.torvinex.pangolin.config;
 using com.torvinex.pangolin.events;
 using com.torvinex.pangolin.model;
 using UnityEngine;
+using UIState = com.torvinex.pangolin.config.UIStates;
 
 public class RewardHandler
 {
