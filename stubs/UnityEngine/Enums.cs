@@ -29,6 +29,7 @@ namespace UnityEngine
     public enum KeyCode
     {
         Tab = 9,
+        Escape = 27,
         B = 98,
         C = 99,
         H = 104,

@@ -47,6 +47,16 @@ namespace UnityEngine
     {
         public float orthographicSize { get; set; } = 5f;
 
+        // The camera looks straight down its z axis as an orthographic one: half the screen's height is
+        // orthographicSize world units either side of the camera.
+        public Vector3 WorldToScreenPoint(Vector3 position)
+        {
+            Vector3 offset = position - transform.position;
+            float halfHeight = orthographicSize;
+            float halfWidth = halfHeight * Screen.width / Screen.height;
+            return new Vector3((offset.x / halfWidth + 1f) * 0.5f * Screen.width, (offset.y / halfHeight + 1f) * 0.5f * Screen.height, offset.z);
+        }
+
         // The enabled camera tagged MainCamera; the scene's main camera is made when first asked for.
         public static Camera main
         {
@@ -70,7 +80,16 @@ namespace UnityEngine
         {
         }
 
+        public void Stop()
+        {
+        }
+
         public bool IsAlive()
+        {
+            return false;
+        }
+
+        public bool IsAlive(bool withChildren)
         {
             return false;
         }

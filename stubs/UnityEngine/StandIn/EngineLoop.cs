@@ -53,6 +53,7 @@ namespace StandIn
                 string loaded = sceneAsked;
                 sceneAsked = null;
                 if (sceneReplaces) Scene.DestroyAll(true);
+                UnityEngine.SceneManagement.SceneManager.Loaded(loaded, sceneReplaces ? UnityEngine.SceneManagement.LoadSceneMode.Single : UnityEngine.SceneManagement.LoadSceneMode.Additive);
                 SceneLoaded?.Invoke(loaded);
             }
             if (quitAsked) Quit();
