@@ -1,7 +1,6 @@
 using com.torvinex.unityui;
 using UnityEngine;
 using UnityEngine.UI;
-using com.torvinex.unityui.transition;
 
 public class ShaderTransition : SAUITransition
 {

@@ -1,6 +1,5 @@
 using com.torvinex.unityui;
 using UnityEngine.UI;
-using com.torvinex.unityui.transition;
 public class UIAnimSequenceTransition : SAUITransition
 {
     [UnityEngine.SerializeField]
