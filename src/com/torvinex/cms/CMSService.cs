@@ -1,0 +1,15 @@
+using com.torvinex.rpc;
+
+namespace com.torvinex.cms
+{
+    /// <summary>
+    /// The content service: tells the game which version of each config the server has, and hands out newer ones.
+    /// </summary>
+    public class CMSService : AbstractRpcService<BatchRequestHeader, BatchResponseHeader, RequestHeader, ResponseHeader>
+    {
+        public override string ServiceName
+        {
+            get { return "cms"; }
+        }
+    }
+}
