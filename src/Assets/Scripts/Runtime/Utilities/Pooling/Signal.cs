@@ -42,6 +42,15 @@ public class Signal<T1, T2, T3>
         }
     }
 
+    /// <summary>
+    /// Takes the handler off: signal -= handler.
+    /// </summary>
+    public static Signal<T1, T2, T3> operator -(Signal<T1, T2, T3> signal, Action<T1, T2, T3> handler)
+    {
+        signal.handlers.Remove(handler);
+        return signal;
+    }
+
     public void Dispatch(T1 arg1, T2 arg2, T3 arg3)
     {
         foreach (Action<T1, T2, T3> handler in handlers.ToArray())
