@@ -7,7 +7,6 @@ using System.IO;
 using RakshaBCL;
 using SpaceApe.Common;
 using Fabric;
-using com.torvinex.jsonfx.Json;
 using com.torvinex.network.proto;
 using com.torvinex.pangolin;
 using com.torvinex.pangolin.config;
