@@ -1,5 +1,5 @@
 using com.torvinex.pangolin.config;
-using com.torvinex.pangolin.debug;
+using eTeam = Teams;
 using UnityEngine;
 
 public class ProjectileController : ICollidable, IController, IProjectileController, ITickable

@@ -68,7 +68,8 @@ namespace com.torvinex.pangolin.config
     public enum HandlingDirection
     {
         Horizontal = 0,
-        Vertical = 1
+        Vertical = 1,
+        Lateral = Horizontal
     }
 
     public enum HandlingType

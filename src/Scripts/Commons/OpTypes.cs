@@ -1,5 +1,6 @@
 public enum OpTypes
 {
 	Real,
-	Fake
+	Fake,
+	None = Real
 }

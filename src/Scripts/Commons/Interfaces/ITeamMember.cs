@@ -1,7 +1,8 @@
 public enum Teams
 {
 	Friendly,
-	Enemy
+	Enemy,
+	Player = Friendly
 }
 
 /// <summary>

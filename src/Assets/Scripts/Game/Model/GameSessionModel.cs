@@ -12,7 +12,6 @@ using com.torvinex.pangolin.config;
 using com.torvinex.pangolin.model;
 
 using pangolin.Utility;
-using pangolin.Data;
 
 public class GameSessionModel : ITickable
 {
@@ -82,6 +81,8 @@ public class GameSessionModel : ITickable
     private ZoneTemplate activeZoneTemplate;
 
    
+    public const int LaneCount = 5;
+    public const float LaneWidth = 187f;
     public bool[] LaneVehicleDisable = new bool[5];
 
     public string LastObstacleSpawned = "none";

@@ -1,8 +1,5 @@
 using DG.Tweening;
-using Shared;
-using SpaceApe.AllianceApi.Model;
 using UnityEngine;
-using UnityCommon;
 using com.torvinex.pangolin.config;
 
 public class AutoPlayVehicleController : BaseVehicleController

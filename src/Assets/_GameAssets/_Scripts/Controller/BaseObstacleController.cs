@@ -1,5 +1,4 @@
-using Shared;
-using SpaceApe.AllianceApi.Model;
+using com.torvinex.pangolin.config;
 using UnityEngine;
 
 public class BaseObstacleController : IController, IObstacleController, ITickable

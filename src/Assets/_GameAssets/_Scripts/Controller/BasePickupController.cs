@@ -1,5 +1,5 @@
-using Shared;
-using SpaceApe.AllianceApi.Model;
+using com.torvinex.pangolin.config;
+using VelocityDirection = com.torvinex.pangolin.config.HandlingDirection;
 using UnityEngine;
 
 public class BasePickupController : IController, IPickupController, ITickable

@@ -13,7 +13,9 @@ public class WorldBuilderStrategy : ITickable, IWorldBuilderStrategy
 	{
 		Difficulty,
 		Vehicle,
-		Obstacle
+		Obstacle,
+		GameSpeed = Difficulty,
+		GetReady = Obstacle
 	}
 
 	public readonly Command<ZoneTemplate, ZoneNotifyTypes> OnZoneChanged = new Command<ZoneTemplate, ZoneNotifyTypes>();
