@@ -4,13 +4,17 @@
 // - Art (Sprite, Texture2D, Material, ...): a blank placeholder named after the path.
 // - A prefab: the file "<path>.prefab.txt" names the component types on its root object, one a line (blank lines
 //   and lines starting with # are skipped); each is looked up by its full or plain name in the loaded assemblies.
+//   A line "Type.member = value" sets a field or property of that component as the prefab would: the value is true,
+//   false, a number, or the name of another component type on the root, which it then points at.
 //   Loaded by type with no such file, a prefab is a blank object carrying the component asked for.
+//   A prefab's sprite renderers show its art: a blank sprite.
 // Prefabs are wired as their scripts' serialized fields would be, and stay out of the scene until instantiated.
 // Each path loads once; later loads hand back the same asset.
 using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using StandIn;
 
 namespace UnityEngine
@@ -79,12 +83,15 @@ namespace UnityEngine
             if (File.Exists(file))
             {
                 prefab = new GameObject(Path.GetFileName(path), false, false);
+                var settings = new List<string>();
                 foreach (string line in File.ReadAllLines(file))
                 {
                     string name = line.Trim();
                     if (name.Length == 0 || name.StartsWith("#")) continue;
-                    prefab.AddComponentQuietly(FindType(name, file));
+                    if (name.Contains('=')) settings.Add(name);
+                    else prefab.AddComponentQuietly(FindType(name, file));
                 }
+                foreach (string setting in settings) Set(prefab, setting, file);
             }
             else if (type == typeof(GameObject) || (typeof(Component).IsAssignableFrom(type) && !type.IsAbstract))
             {
@@ -95,9 +102,40 @@ namespace UnityEngine
             {
                 return null;
             }
+            foreach (SpriteRenderer renderer in prefab.GetComponents<SpriteRenderer>())
+            {
+                if (renderer.sprite == null) renderer.sprite = new Sprite(Path.GetFileName(path));
+            }
             Wiring.FillTree(prefab);
             loaded[key] = prefab;
             return prefab;
+        }
+
+        // "Type.member = value" on the prefab's root.
+        private static void Set(GameObject prefab, string setting, string file)
+        {
+            string target = setting.Substring(0, setting.IndexOf('=')).Trim();
+            string text = setting.Substring(setting.IndexOf('=') + 1).Trim();
+            int dot = target.LastIndexOf('.');
+            Component component = dot > 0 ? prefab.GetComponent(FindType(target.Substring(0, dot), file)) : null;
+            if (component == null) throw new InvalidDataException(file + ": nothing on the prefab to set in " + setting);
+            const BindingFlags any = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
+            string member = target.Substring(dot + 1);
+            FieldInfo field = null;
+            PropertyInfo property = null;
+            for (Type t = component.GetType(); t != null && field == null && property == null; t = t.BaseType)
+            {
+                field = t.GetField(member, any | BindingFlags.DeclaredOnly);
+                property = field == null ? t.GetProperty(member, any | BindingFlags.DeclaredOnly) : null;
+            }
+            Type type = field != null ? field.FieldType : property != null ? property.PropertyType : null;
+            if (type == null) throw new InvalidDataException(file + ": no member " + member + " in " + setting);
+            object value;
+            if (type == typeof(bool)) value = bool.Parse(text);
+            else if (type.IsPrimitive) value = Convert.ChangeType(double.Parse(text, System.Globalization.CultureInfo.InvariantCulture), type);
+            else value = prefab.GetComponent(FindType(text, file));
+            if (field != null) field.SetValue(component, value);
+            else property.SetValue(component, value);
         }
 
         private static string PrefabFile(string path)

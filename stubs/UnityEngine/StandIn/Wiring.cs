@@ -1,6 +1,7 @@
 // Stands in for the Unity engine: hands a script the wiring its prefab would have given it. Each serialized
-// reference to a component or game object that nothing set gets a blank child object carrying it; null arrays
-// and lists become empty; serializable plain objects (UnityEvent, ...) are created.
+// reference to a component or game object that nothing set gets a blank child object carrying it (a sprite
+// renderer with a blank sprite); null arrays and lists become empty; serializable plain objects (UnityEvent, ...)
+// are created.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -91,7 +92,9 @@ namespace StandIn
             if (owner.live) Scene.Register(child);
             child.transform.Reparent(owner.transform, false);
             if (isObject) return child;
-            return child.AddComponentQuietly(type);
+            Component added = child.AddComponentQuietly(type);
+            if (added is SpriteRenderer renderer) renderer.sprite = new Sprite(name);
+            return added;
         }
 
         private static bool IsSerializableClass(Type type)

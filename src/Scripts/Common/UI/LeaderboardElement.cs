@@ -12,6 +12,18 @@ public class LeaderboardPlayer
     public Text Score;
     public Pop Popper;
 
+    private LeagueRoomEntryModel shown;
+
+    /// <summary>
+    /// Shows the score; the name and picture only when the entry changes, or when forced
+    /// </summary>
+    public void Set(LeagueRoomEntryModel playerTO, long score, bool force)
+    {
+        bool changed = force || playerTO != shown;
+        shown = playerTO;
+        Set(playerTO, score, changed, changed, true);
+    }
+
     public void Set(LeagueRoomEntryModel playerTO, long score, bool updateName = true, bool updatePicture = true, bool updateScore = true)
     {
         if (playerTO == null)

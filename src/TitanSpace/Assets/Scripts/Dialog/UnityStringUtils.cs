@@ -6,7 +6,7 @@ using UnityEngine;
 /// </summary>
 public static class UnityStringUtils
 {
-    public static string GetHexFromColor(Color color)
+    public static string GetHexFromColor(this Color color)
     {
         return ToHex(color.r) + ToHex(color.g) + ToHex(color.b) + ToHex(color.a);
     }

@@ -27,6 +27,8 @@ namespace com.torvinex.pangolin.config
         public int EndOfRacePremiumBonusPercent;
         [DefaultValue(0)]
         public int EndOfRaceXPBonusPercent;
+        [DefaultValue(0)]
+        public int JobRechargeRateBonusPercent;
         public Tag Tag
         {
             get { return GetDb<GameConfig>().GetTagDatabaseById(Tag_id); }
@@ -74,6 +76,9 @@ namespace com.torvinex.pangolin.config
                     break;
                 case 9:
                     EndOfRaceXPBonusPercent = _input.ReadIntZ();
+                    break;
+                case 10:
+                    JobRechargeRateBonusPercent = _input.ReadIntZ();
                     break;
                 default:
                     _input.Skip();
@@ -128,6 +133,11 @@ namespace com.torvinex.pangolin.config
             if (EndOfRaceXPBonusPercent != 0)
             {
                 _output.WriteZ(9, EndOfRaceXPBonusPercent);
+            }
+
+            if (JobRechargeRateBonusPercent != 0)
+            {
+                _output.WriteZ(10, JobRechargeRateBonusPercent);
             }
 
         }

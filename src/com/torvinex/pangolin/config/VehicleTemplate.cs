@@ -95,6 +95,8 @@ namespace com.torvinex.pangolin.config
         public bool hasLaneRestriction;
         [DefaultValue(0)]
         public int laneRestriction;
+        [DefaultValue(false)]
+        public bool tierFlagship;
         [DefaultValue(null)]
         public SpawnRestriction spawnRestriction;
         [DefaultValue(LiverySlot.None)]
@@ -295,6 +297,9 @@ namespace com.torvinex.pangolin.config
                     break;
                 case 52:
                     requireStat = (VehicleUnlockRequirementStat)_input.ReadObject(typeof(VehicleUnlockRequirementStat));
+                    break;
+                case 53:
+                    tierFlagship = _input.ReadBool();
                     break;
                 default:
                     _input.Skip();
@@ -564,6 +569,11 @@ namespace com.torvinex.pangolin.config
             if (requireStat != null)
             {
                 _output.Write(52, requireStat, true);
+            }
+
+            if (tierFlagship)
+            {
+                _output.Write(53, tierFlagship);
             }
 
         }

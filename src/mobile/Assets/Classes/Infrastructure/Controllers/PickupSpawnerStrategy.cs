@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using com.torvinex.pangolin.config;
-using Synapse.Unity;
 using UnityEngine;
 
 public class PickupSpawnerStrategy : IPickupSpawnerStrategy, IRoadRunner, ITickable {

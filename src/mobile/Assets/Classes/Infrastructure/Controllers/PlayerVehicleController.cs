@@ -1,6 +1,5 @@
 using UnityEngine;
 using com.torvinex.pangolin.config;
-using com.torvinex.motorstorm.asset_bundles;
 using DG.Tweening;
 
 public class PlayerVehicleController : BaseVehicleController {
