@@ -5,7 +5,8 @@
 // - A prefab: the file "<path>.prefab.txt" names the component types on its root object, one a line (blank lines
 //   and lines starting with # are skipped); each is looked up by its full or plain name in the loaded assemblies.
 //   A line "Type.member = value" sets a field or property of that component as the prefab would: the value is true,
-//   false, a number, or the name of another component type on the root, which it then points at.
+//   false, a number, null (a reference the prefab leaves empty), or the name of another component type on the root,
+//   which it then points at.
 //   Loaded by type with no such file, a prefab is a blank object carrying the component asked for.
 //   A prefab's sprite renderers show its art: a blank sprite.
 // Prefabs are wired as their scripts' serialized fields would be, and stay out of the scene until instantiated.
@@ -131,11 +132,13 @@ namespace UnityEngine
             Type type = field != null ? field.FieldType : property != null ? property.PropertyType : null;
             if (type == null) throw new InvalidDataException(file + ": no member " + member + " in " + setting);
             object value;
-            if (type == typeof(bool)) value = bool.Parse(text);
+            if (text == "null") value = null;
+            else if (type == typeof(bool)) value = bool.Parse(text);
             else if (type.IsPrimitive) value = Convert.ChangeType(double.Parse(text, System.Globalization.CultureInfo.InvariantCulture), type);
             else value = prefab.GetComponent(FindType(text, file));
             if (field != null) field.SetValue(component, value);
             else property.SetValue(component, value);
+            if (value == null) Wiring.LeaveEmpty(component, member);
         }
 
         private static string PrefabFile(string path)

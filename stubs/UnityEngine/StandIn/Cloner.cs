@@ -1,5 +1,6 @@
 // Stands in for the Unity engine: Instantiate's copy of an object, its children, its components and their
-// serialized values; references inside the copied tree point at the copies.
+// serialized values; references inside the copied tree point at the copies, and a copied script keeps the wiring
+// of the one it copies.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -45,6 +46,7 @@ namespace StandIn
             {
                 if (c is Transform || c.destroyed) continue;
                 var cc = (Component)Activator.CreateInstance(c.GetType(), true);
+                if (c is MonoBehaviour wired) ((MonoBehaviour)cc).wired = wired.wired;
                 copy.Attach(cc);
                 map[c] = cc;
                 pairs.Add(new KeyValuePair<Component, Component>(c, cc));

@@ -16,6 +16,14 @@ namespace StandIn
         private const int MaxPlaceholderDepth = 5;
         private const int MaxNesting = 7;
 
+        // References a prefab leaves empty on purpose.
+        private static readonly HashSet<(object, string)> empty = new HashSet<(object, string)>();
+
+        public static void LeaveEmpty(object target, string field)
+        {
+            empty.Add((target, field));
+        }
+
         public static void Fill(MonoBehaviour mb)
         {
             Fill(mb, mb.GetType(), mb.gameObject, 0);
@@ -46,7 +54,7 @@ namespace StandIn
                 object value = field.GetValue(target);
                 if (typeof(Object).IsAssignableFrom(ft))
                 {
-                    if (value as Object != null) continue;
+                    if (value as Object != null || empty.Contains((target, field.Name))) continue;
                     Object blank = Placeholder(ft, field.Name, owner);
                     if (blank != null) field.SetValue(target, blank);
                 }
