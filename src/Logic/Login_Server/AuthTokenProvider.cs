@@ -1,5 +1,4 @@
 using System.Collections;
-using torvinex.rpc.userservice;
 
 /// <summary>
 /// Class to handle the storage of user identity above the client device level.

@@ -1,9 +1,6 @@
 using System;
 using System.Collections;
-using com.torvinex.abtest;
 using com.torvinex.rpc.userservice;
-using TorviNex.NetworkCore;
-using torvinex.rpc.userservice;
 using UnityEngine;
 
 

@@ -1,5 +1,4 @@
 using UnityEngine;
-using torvinex.rpc.userservice;
 using FyberPlugin;
 
 public class CintaProvider : AuthTokenProvider {

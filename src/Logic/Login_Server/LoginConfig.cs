@@ -1,6 +1,5 @@
 using System;
 using com.torvinex.rpc.userservice;
-using torvinex.rpc.userservice;
 
 [Serializable]
 public class LoginConfig

@@ -3,12 +3,7 @@ using System.Collections;
 using JsonFx.Json;
 using System;
 using System.Collections.Generic;
-using TorviNex.NetworkCore;
-using TorviNex.NetworkCore.Tasking;
-using UnityTest;
 using com.torvinex.rpc.userservice;
-using torvinex.rpc.userservice;
-using TorviNex.Pangolin;
 
 
 public class LoginManager : IEnvLogins

@@ -1,5 +1,3 @@
-using torvinex.rpc.userservice;
-using Agony;
 
 public class UsernameProvider : AuthTokenProvider
 {

@@ -10,7 +10,6 @@ using com.torvinex.pangolin.commands;
 using com.torvinex.pangolin.config;
 using com.torvinex.pangolin.events;
 using com.torvinex.pangolin.model;
-using com.torvinex.raksha;
 using com.torvinex.rpc;
 
 public class NetworkManager
@@ -495,7 +494,7 @@ public class NetworkManager
 
 		Logger.InfoCh("auth", "Attempting account recovery with a recovery code");
 
-		RecoverLoginCommand cmd = new RecoverLoginCommand(recoveryCode, isUserInitiated:true);
+		RecoverLoginCommand cmd = new RecoverLoginCommand(recoveryCode, detachOldCintas:true);
 
 		yield return ConnectionProvider.UserService.ExecuteCoroutine(cmd);
 

@@ -114,7 +114,7 @@ public class ConnectionProvider : IRpcServicesHandler, INetworkLoggable, IConnec
 		string upgradeUrl = latestVersion.appleUpgradeUrl;
 	upgradeUrl = latestVersion.androidUpgradeUrl;
 		BasicDialog.AppendSequence(Lang.Tran("upgradedialog-message", "Your app is out of date, please update!"),
-			cancelable: !force,
+			closeOnClick: !force,
 			buttons: new BasicDialog.Button[] {
 				new BasicDialog.Button {
 					Action = () => {

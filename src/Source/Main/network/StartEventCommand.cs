@@ -1,11 +1,8 @@
 using System;
-using com.torvinex.localisation;
-using com.torvinex.logging;
 using com.torvinex.pangolin.commands;
 using com.torvinex.pangolin.config;
 using com.torvinex.pangolin.events;
 using com.torvinex.pangolin.model;
-using com.torvinex.pangolin.utils;
 using com.torvinex.rpc;
 
 public class StartEventCommand : AbstractGameServiceRpc<StartEventReq, StartEventResp

@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using com.torvinex.network;
+using com.torvinex.rpc;
 using UnityEngine;
 
 namespace com.torvinex.cms

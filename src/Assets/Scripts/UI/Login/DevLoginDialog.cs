@@ -2,9 +2,6 @@ using UnityEngine;
 using System.Collections.Generic;
 using UnityEngine.UI;
 using System;
-using TorviNex.NetworkCore;
-using torvinex.rpc.userservice;
-using TorviNex.Pangolin;
 using com.torvinex.unityui;
 
 

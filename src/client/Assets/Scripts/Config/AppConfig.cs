@@ -1,8 +1,5 @@
 using System.Collections.Generic;
 using UnityEngine;
-using com.torvinex.network.location.tcp;
-using Kingpin.Server.ServerList.Client.Model;
-using Kingpin.Server.Location.Client.Model;
 
 using com.torvinex.pangolin.config;
 using com.torvinex.sharedlang;

@@ -12,7 +12,7 @@ public class EnvLogins : IEnvLogins
 
     public bool IsStartOffline { get; set; }
 
-    public LoginConfig DefaultLogin { get { return AppConfig.envConfigs["prod"].Login; } }
+    public LoginConfig DefaultLogin { get { return AppConfig.Selected().Login; } }
 
     public Dictionary<string, LoginConfig> EnvironmentLogins
     {

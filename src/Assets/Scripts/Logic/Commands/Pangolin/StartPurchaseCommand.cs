@@ -1,4 +1,3 @@
-using torvinex.rpc;
 using com.torvinex.pangolin.commands;
 using System;
 using com.torvinex.pangolin.model;

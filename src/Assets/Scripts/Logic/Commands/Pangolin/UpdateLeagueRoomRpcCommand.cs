@@ -4,13 +4,9 @@ using com.torvinex.pangolin.commands;
 using com.torvinex.pangolin.config;
 using Debug = UnityEngine.Debug;
 using UnityEngine;
-using torvinex.rpc;
 using com.torvinex.pangolin.model;
-using SPJson = torvinex.rpc.json;
-using AlrilioTabUtils;
-using CmsService.Service;
 
-public class UpdateLeagueRoomRpcCommand : AbstractPersistedGameServiceRpc<UpdateLeagueRoomReq, UpdateLeagueRoomResp, PersistedUpdateLeagueRoom>
+public class UpdateLeagueRoomRpcCommand : AbstractPersistedGameServiceRpc<UpdateLeagueRoomReq, UpdateLeagueRoomResp, PersistedUpdateLeagueRoom>, com.torvinex.pangolin.network.IProfileAttachedCommand
 {
 
     private LeagueRoomTemplate WantedTier;

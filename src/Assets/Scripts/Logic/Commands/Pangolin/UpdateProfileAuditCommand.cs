@@ -3,16 +3,11 @@ using System.Diagnostics;
 using com.torvinex.pangolin.commands;
 using Debug = UnityEngine.Debug;
 using UnityEngine;
-using torvinex.rpc;
 using com.torvinex.pangolin.model;
-using SPJson = torvinex.rpc.json;
-using AlrilioTabUtils;
 using com.torvinex.pangolin.events;
 using raksha;
-using com.torvinex.abtest;
-using CmsService.Service;
 
-public class UpdateProfileAuditCommand : AbstractPersistedGameServiceRpc<UpdateProfileAudit, ProtoItem, PersistedUpdateProfileAudit>
+public class UpdateProfileAuditCommand : AbstractPersistedGameServiceRpc<UpdateProfileAudit, ProtoItem, PersistedUpdateProfileAudit>, com.torvinex.pangolin.network.IProfileAttachedCommand
 {
     private const string CINTA_KEY = "CINTA";
     private UserProfileTO Profile;

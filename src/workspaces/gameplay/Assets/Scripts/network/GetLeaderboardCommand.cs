@@ -2,7 +2,6 @@ using System.Collections;
 using com.torvinex.rpc;
 using com.torvinex.pangolin.commands;
 using com.torvinex.pangolin.network;
-using com.torvinex.logging;
 using com.torvinex.pangolin.model;
 using Util;
 

@@ -1,13 +1,9 @@
 using System;
-using com.torvinex.ebutils;
 using com.torvinex.eventbus;
-using com.torvinex.localisation;
-using com.torvinex.logging;
 using com.torvinex.pangolin.commands;
 using com.torvinex.pangolin.config;
 using com.torvinex.pangolin.events;
 using com.torvinex.pangolin.model;
-using com.torvinex.pangolin.utils;
 using com.torvinex.rpc;
 
 public class ConsumePurchaseCommand : AbstractGameServiceRpc<ConsumePurchaseReq, ConsumePurchaseResp

@@ -1,15 +1,11 @@
 using System;
 using System.Linq;
-using com.torvinex.ebutils;
 using com.torvinex.eventbus;
-using com.torvinex.localisation;
-using com.torvinex.logging;
 using com.torvinex.network;
 using com.torvinex.pangolin.commands;
 using com.torvinex.pangolin.config;
 using com.torvinex.pangolin.events;
 using com.torvinex.pangolin.model;
-using com.torvinex.pangolin.utils;
 using com.torvinex.rpc;
 
 public class ConsumeRewardsCommand : AbstractPersistedGameServiceRpc<ConsumeRewardsReq, ConsumeRewardsResp, PersistedConsumeRewards>

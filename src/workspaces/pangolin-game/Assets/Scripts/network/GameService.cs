@@ -2,9 +2,7 @@ using System;
 using com.torvinex.rpc;
 using com.torvinex.pangolin.commands;
 using com.torvinex.pangolin.network;
-using com.torvinex.logging;
 using com.torvinex.pangolin.model;
-using com.torvinex.rpc.enhanced;
 
 public class GameService : AbstractRpcService<BatchRequestHeader, BatchResponseHeader, RequestHeader, ResponseHeader>
 {

@@ -1,6 +1,6 @@
-using com.torvinex.rpc;
+using com.torvinex.cms;
 
-namespace com.torvinex.cms
+namespace com.torvinex.rpc
 {
     /// <summary>
     /// The content service: tells the game which version of each config the server has, and hands out newer ones.
