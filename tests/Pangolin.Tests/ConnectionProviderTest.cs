@@ -1,0 +1,95 @@
+using System;
+using System.Diagnostics;
+using System.Net;
+using System.Net.Sockets;
+using System.Threading;
+using StandIn;
+using UnityEngine;
+using Xunit;
+
+namespace Pangolin.Tests
+{
+    // The game's own login on start: App's NetworkManager logs in through ConnectionProvider to the environment that
+    // EnvironmentPrefs chooses; here the "local" one, moved to a free port.
+    public class ConnectionProviderTest : EngineTest
+    {
+        private sealed class LocalEnvironment : IDisposable
+        {
+            private readonly LoginConfig login = AppConfig.envConfigs["local"].Login;
+            private readonly int port;
+
+            public LocalEnvironment(int port)
+            {
+                this.port = login.port;
+                login.port = port;
+                EnvironmentPrefs.environment = "local";
+            }
+
+            public void Dispose()
+            {
+                login.port = port;
+            }
+        }
+
+        private static int FreePort()
+        {
+            var listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            int port = ((IPEndPoint)listener.LocalEndpoint).Port;
+            listener.Stop();
+            return port;
+        }
+
+        private static App Boot()
+        {
+            return new GameObject("Startup").AddComponent<App>();
+        }
+
+        private static void RunUntil(Func<bool> done)
+        {
+            var clock = Stopwatch.StartNew();
+            while (!done() && clock.Elapsed < TimeSpan.FromSeconds(20))
+            {
+                EngineLoop.Step();
+                Thread.Sleep(1);
+            }
+            Assert.True(done());
+        }
+
+        [Fact]
+        public void TheGameLogsInToTheServerAndTheSyncReachesItsNetworkManager()
+        {
+            using (var server = new GameServer.Server(0))
+            using (new LocalEnvironment(server.Port))
+            {
+                var app = Boot();
+
+                RunUntil(() => app.Network != null && app.Network.HaveDoneInitialSync);
+
+                var connection = app.Network.ConnectionProvider;
+                Assert.True(connection.IsAuthenticated);
+                Assert.False(string.IsNullOrEmpty(connection.Services.Authentication.Ticket));
+                // a first sync with no profile on the server gives the profile the account's clide
+                Assert.Equal(connection.Services.Authentication.Clide, app.Profile.ServerClide);
+            }
+        }
+
+        [Fact]
+        public void WithNoServerTheLoginEndsInOfflineMode()
+        {
+            using (new LocalEnvironment(FreePort()))
+            {
+                var app = Boot();
+                RunUntil(() => app.Network != null && app.Network.ConnectionProvider != null &&
+                    app.Network.ConnectionProvider.LoginManager != null && app.Network.State == NetworkManager.NetworkState.Disconnected);
+
+                LoginResult result = null;
+                app.Network.ConnectionProvider.Connect(AppConfig.Selected().Login, r => result = r);
+                RunUntil(() => result != null);
+
+                Assert.Equal(LoginResult.Code.OfflineMode, result.code);
+                Assert.False(app.Network.HaveDoneInitialSync);
+            }
+        }
+    }
+}
