@@ -54,7 +54,7 @@ namespace GameServer
                     return new SyncResp
                     {
                         userProfile = account.Profile,
-                        leagueRoom = account.LeagueTierId.Length > 0 ? LeagueRoom(account.LeagueTierId) : null,
+                        leagueRoom = account.LeagueTierId.Length > 0 ? LeagueRoom(account.LeagueTierId) : new LeagueRoomTO(),
                         alliance = AllianceOf(account)
                     };
                 case RpcType.UpdateProfileAudit:
