@@ -1,5 +1,5 @@
 // Stands in for DOTween's DOTweenComponent (DG.Tweening): the hidden object, kept across scene loads, whose
-// Update moves every playing tween by the frame's time.
+// Update moves every playing tween by the frame's time. When it goes, so do the tweens.
 using UnityEngine;
 
 namespace DG.Tweening
@@ -21,6 +21,15 @@ namespace DG.Tweening
         private void Update()
         {
             TweenManager.Update(Time.deltaTime, Time.unscaledDeltaTime);
+        }
+
+        // The tweens go with the object that plays them (when the game quits)
+        private void OnDestroy()
+        {
+            if (instance == this)
+            {
+                TweenManager.KillAll();
+            }
         }
     }
 }

@@ -61,6 +61,14 @@ namespace DG.Tweening
             }
         }
 
+        public static void KillAll()
+        {
+            foreach (Tween tween in tweens.ToArray())
+            {
+                Kill(tween);
+            }
+        }
+
         // Kills the tweens on a target, optionally sending them to their end first
         public static void KillTarget(object target, bool complete)
         {

@@ -36,6 +36,12 @@ namespace OnePF
             }
         }
 
+        // Answers still on their way when the object goes (when the game quits) are lost
+        private void OnDestroy()
+        {
+            OpenIAB.answers.Clear();
+        }
+
         internal static void OnBillingSupported()
         {
             if (billingSupportedEvent != null)
