@@ -7,6 +7,7 @@ using com.torvinex.pangolin.model;
 using DG.Tweening;
 using UnityEngine;
 using UnityEngine.UI;
+using UpgradeItem = UI.UpgradeItem;
 
 public class UpgradePanel : IMonoBehaviour
 {
