@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using com.torvinex.pangolin.config;
 using com.torvinex.pangolin;
-using com.torvinex.pangolin.parameters;
 using com.torvinex.pangolin.events;
 using System;
 using com.torvinex.unityui;

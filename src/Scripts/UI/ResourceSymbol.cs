@@ -168,7 +168,7 @@ public class ResourceSymbol : MonoBehaviour, IPoolableGameObject, UISymbolic, UI
         }
     }
 
-    public virtual void Set(ResourceType type, int amount, int delta = 0, int bonusDelta = 0)
+    public virtual void Set(ResourceType type, int amount, int notificationNum = 0, int bonusNum = 0)
     {
         lastType = type;
         if (NameAndAmountLabel)
@@ -187,7 +187,7 @@ public class ResourceSymbol : MonoBehaviour, IPoolableGameObject, UISymbolic, UI
         }
         if (AmountLabel)
         {
-            sequenceRunner.QueueAppend<ResourceType, int, int, int>(UpdateAmountSequence, type, amount, delta, bonusDelta);
+            sequenceRunner.QueueAppend<ResourceType, int, int, int>(UpdateAmountSequence, type, amount, notificationNum, bonusNum);
         }
     }
 

@@ -12,6 +12,11 @@ public class LeaderboardPlayer
     public Text Score;
     public Pop Popper;
 
+    public void Set(LeagueRoomEntryModel playerTO, long score, bool force)
+    {
+        Set(playerTO, score, force, force);
+    }
+
     public void Set(LeagueRoomEntryModel playerTO, long score, bool updateName = true, bool updatePicture = true, bool updateScore = true)
     {
         if (playerTO == null)

@@ -33,10 +33,10 @@ public class ConfirmDialog : BaseDialog
       DebugName = debugName;
     }
 
-    public Parameters(string message, string button, Action confirmAction, Action cancelAction, string resourcePath = "UIPrefabs/ConfirmDialog", string debugName = "")
+    public Parameters(string message = null, string button = null, Action confirmAction = null, Action cancelAction = null, string prefabPath = "UIPrefabs/ConfirmDialog", string debugName = "")
     {
       Message = message;
-      ResourcePath = resourcePath;
+      ResourcePath = prefabPath;
       Resource = null;
       Button = button;
       ConfirmAction = confirmAction;

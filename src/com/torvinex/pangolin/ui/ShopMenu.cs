@@ -3,7 +3,6 @@ using com.torvinex.pangolin;
 using com.torvinex.pangolin.config;
 using UnityEngine;
 using UnityEngine.SceneManagement;
-using com.torvinex.pangolin.parameters;
 using UnityEngine.UI;
 
 public class ShopMenu : BaseDialog {
