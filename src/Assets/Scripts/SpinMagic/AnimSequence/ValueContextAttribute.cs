@@ -7,6 +7,11 @@ using System;
 [AttributeUsage(AttributeTargets.Field)]
 public class ValueContextAttribute : Attribute
 {
+    public ValueContextAttribute(string field, object value)
+        : this(field, value.GetType(), value)
+    {
+    }
+
     public ValueContextAttribute(string field, Type type, object value)
     {
         Field = field;
