@@ -202,7 +202,7 @@ public class UIAnimSequence : MonoBehaviour, IPointerClickHandler
 			for (int j = 0; j < Steps.Count; j++)
 			{
 				UIAnimSequenceStep uIAnimSequenceStep2 = Steps[j];
-				if (j > 0 && uIAnimSequenceStep2.ContinueType == UIAnimSequenceStep.ContinueTypes.WithLast)
+				if (j > 0 && uIAnimSequenceStep2.ContinueType == UIAnimSequenceStep.FlowTypes.StartWithPrevious)
 				{
 					float num3 = 0f;
 					float num4 = 0f;
