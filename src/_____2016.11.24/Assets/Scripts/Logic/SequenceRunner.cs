@@ -9,28 +9,33 @@ using UnityEngine;
 /// </summary>
 public class SequenceRunner
 {
+    // A loop over the queue, running on a coroutine runner; it dies with the runner's object.
+    private class Loop
+    {
+        public int LastTick = -1;
+    }
+
+    private class Running
+    {
+        public Loop Loop;
+        public bool Done;
+    }
+
     private readonly List<Func<IEnumerator>> queue = new List<Func<IEnumerator>>();
     private int insertedCount;
     private IPangolinCoroutineRunner runner;
-    private int generation;
-    private int lastTickFrame = -1;
+    private Loop owner;
+    private Running current;
     private bool paused;
-    private bool sequenceRunning;
 
     /// <summary>
-    /// Runs the queue on the runner, unless it already runs there.
+    /// Runs the queue on the runner from now on. A loop run before goes once the sequence it has under way ends.
     /// </summary>
     public void Activate(IPangolinCoroutineRunner coroutineRunner)
     {
-        // A runner whose object was disabled has dropped the loop: it no longer ticks.
-        if (runner == coroutineRunner && lastTickFrame >= Time.frameCount - 1)
-        {
-            return;
-        }
         runner = coroutineRunner;
-        generation++;
-        sequenceRunning = false;
-        runner.StartProfiledCoroutine("SequenceRunner", Run(generation));
+        owner = new Loop();
+        runner.StartProfiledCoroutine("SequenceRunner", Run(owner));
     }
 
     public void Pause(bool pause)
@@ -49,7 +54,7 @@ public class SequenceRunner
 
     public bool HasAnythingToDo()
     {
-        return sequenceRunning || queue.Count > 0;
+        return current != null || queue.Count > 0;
     }
 
     public void QueueAppend(Func<IEnumerator> sequence)
@@ -101,12 +106,25 @@ public class SequenceRunner
         InsertAppend(() => sequence(arg1, arg2, arg3, arg4));
     }
 
-    private IEnumerator Run(int runGeneration)
+    private IEnumerator Run(Loop loop)
     {
-        while (runGeneration == generation)
+        while (true)
         {
-            lastTickFrame = Time.frameCount;
-            if (!paused && !sequenceRunning && queue.Count > 0)
+            loop.LastTick = Time.frameCount;
+            // A sequence is over once it has ended, or once its loop stopped ticking: its runner dropped both.
+            if (current != null && (current.Done || current.Loop.LastTick < Time.frameCount - 1))
+            {
+                current = null;
+            }
+
+            if (loop != owner)
+            {
+                if (current == null || current.Loop != loop)
+                {
+                    yield break;
+                }
+            }
+            else if (!paused && current == null && queue.Count > 0)
             {
                 Func<IEnumerator> sequence = queue[0];
                 queue.RemoveAt(0);
@@ -114,19 +132,16 @@ public class SequenceRunner
                 {
                     insertedCount--;
                 }
-                sequenceRunning = true;
-                runner.StartProfiledCoroutine("SequenceRunner sequence", RunSequence(sequence(), runGeneration));
+                current = new Running { Loop = loop };
+                runner.StartProfiledCoroutine("SequenceRunner sequence", RunSequence(sequence(), current));
             }
             yield return null;
         }
     }
 
-    private IEnumerator RunSequence(IEnumerator sequence, int runGeneration)
+    private IEnumerator RunSequence(IEnumerator sequence, Running running)
     {
         yield return sequence;
-        if (runGeneration == generation)
-        {
-            sequenceRunning = false;
-        }
+        running.Done = true;
     }
 }
