@@ -7,10 +7,8 @@ using com.torvinex.alliances.model;
 using com.torvinex.pangolin.alliances;
 using com.torvinex.pangolin.alliances.events;
 using com.torvinex.pangolin.config;
-using com.torvinex.pangolin.coroutine;
 using com.torvinex.pangolin.events;
 using com.torvinex.pangolin.model;
-using com.torvinex.pangolin.Utility;
 using com.torvinex.rpc;
 using raksha;
 using UnityEngine;
@@ -138,12 +136,12 @@ namespace com.torvinex.pangolin.model
 		void HandleGotAlliance(GetAllianceResult got)
 		{
 			if (got.alliance != null)
-				allianceCache[got.alliance.Id] = got.alliance;
+				allianceCache[got.alliance.Id] = (Alliance)got.alliance;
 		}
 		
 		void HandleGotMyAlliance(GotMyAlliance got)
 		{
-			MyAlliance = got.alliance;
+			MyAlliance = (Alliance)got.alliance;
 		}
 
 		public void StartCreateAlliance(AllianceInfoTO info, Action<Alliance> onSuccess, AllianceCommandError onError)
@@ -191,7 +189,7 @@ namespace com.torvinex.pangolin.model
 		
 		private void HandleAllianceCreated(AllianceCreated created)
 		{
-			MyAlliance = created.alliance;
+			MyAlliance = (Alliance)created.alliance;
 		}
 
 		public Coroutine StartGetAlliance(string allianceId, Action<Alliance> onSuccess, AllianceCommandError onError)
@@ -344,7 +342,7 @@ namespace com.torvinex.pangolin.model
 
 		void HandleAllianceJoined(AllianceJoined join)
 		{
-			MyAlliance = join.alliance;
+			MyAlliance = (Alliance)join.alliance;
 		}
 		#endregion
 

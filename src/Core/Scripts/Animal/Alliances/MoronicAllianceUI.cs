@@ -81,7 +81,7 @@ namespace com.torvinex.animal.alliances
 				bunchOfAlliances = alliances;
 
 				UpdateUI ();
-			});
+			}, null);
 
 			UpdateUI ();
 			gameInfo.RunCommand (cmd, UpdateUI);
@@ -98,7 +98,7 @@ namespace com.torvinex.animal.alliances
 		private void HandleGetAllianceFromMembership () {
 			currentAlliance = new Alliance ();
 
-			var cmd = new GetAllianceCommand (currentAllianceMember.AllianceId, currentAlliance);
+			var cmd = new GetAllianceCommand (currentAllianceMember.AllianceId, currentAlliance, null, null);
 
 			UpdateUI ();
 			gameInfo.RunCommand (cmd, UpdateUI);
@@ -130,7 +130,7 @@ namespace com.torvinex.animal.alliances
 
 		private void HandleGetMembers () {
 			if (currentAlliance != null) {
-				var command = new GetAllianceMembersCommand (currentAlliance);
+				var command = new GetAllianceMembersCommand (currentAlliance, null, null);
 
 				gameInfo.RunCommand (command, UpdateUI);
 			}
@@ -221,7 +221,7 @@ namespace com.torvinex.animal.alliances
 				currentAllianceMember.Clide = gameInfo.GetMyPlayerClide ();
 				currentAllianceMember.Name = gameInfo.GetMyPlayerName ();
 
-				var command = new JoinAllianceRequestCommand (alliance, currentAllianceMember);
+				var command = new JoinAllianceRequestCommand (alliance, currentAllianceMember, null, null);
 				gameInfo.RunCommand (command, UpdateUI);
 			}
 		}
@@ -233,7 +233,7 @@ namespace com.torvinex.animal.alliances
 
 		private void HandleLeaveAlliance () {
 			if (currentAllianceMember != null) {
-				var command = new LeaveAllianceCommand (currentAlliance, currentAllianceMember);
+				var command = new LeaveAllianceCommand (currentAlliance, currentAllianceMember, null, null);
 				gameInfo.RunCommand (command, () => {
 					currentAlliance = null;
 					currentAllianceMember = null;

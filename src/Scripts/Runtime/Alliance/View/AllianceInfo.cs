@@ -49,7 +49,7 @@ namespace com.torvinex.pangolin.ui.alliance
             }
         }
 
-        public void SetupAlliance(alliances.Alliance myAlliance)
+        public void SetupAlliance(com.torvinex.alliances.Alliance myAlliance)
         {
             Setup(myAlliance.Info);
         }

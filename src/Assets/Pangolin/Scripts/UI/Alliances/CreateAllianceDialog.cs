@@ -1,6 +1,5 @@
  using System.Globalization;
 using com.torvinex.alliances;
-using com.torvinex.analytics.events;
 using com.torvinex.pangolin.alliances.events;
 using com.torvinex.pangolin.config;
 using com.torvinex.pangolin.model;

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using JsonFx.Json;
-using StickyCells;
 using UnityEngine;
 using com.torvinex.pangolin.config;
 using com.torvinex.pangolin.model;
