@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using com.torvinex.pangolin.config;
 using com.torvinex.pangolin.model;
-using CommandProcessing;
 using CrashLogging;
 using OnePF;
 using UnityEngine;
