@@ -267,7 +267,7 @@ public class ResourceSymbol : MonoBehaviour, IPoolableGameObject, UISymbolic, UI
         }
         else
         {
-            AmountLabel.text = string.Format(format, amount.GetCommaShortenedScore());
+            AmountLabel.text = string.Format(format, ScoreTracker.GetCommaShortenedScore(amount));
             if (resourceProgress)
             {
                 resourceProgress.fillAmount = (cap != -1 ? (float)amount / (float)cap : 0);

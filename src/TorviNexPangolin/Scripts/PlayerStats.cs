@@ -310,7 +310,7 @@ public class PlayerStats : IDisposable, IProfileComponent
     }
 
 	// Add to the value of the stat
-    public void Add(StatType stat, long amount, Predicate<long> predicate = null)
+    public void Add(StatType stat, long amount = 1, Predicate<long> predicate = null)
     {
         Set(stat, amount, predicate, true);
     }

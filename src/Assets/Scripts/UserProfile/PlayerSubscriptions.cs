@@ -128,7 +128,7 @@ namespace com.torvinex.pangolin.model
 				{
 					foreach (var buff in blendingBuffs.ToArray())
 					{
-						var infiniteTimeBuff = (buff.BuffType == BuffTo.TimeMode.Infinite) && buff.EndTime < newBuffEndTime;
+						var infiniteTimeBuff = (!buff.HasEndTime) && buff.EndTime < newBuffEndTime;
 						if (infiniteTimeBuff)
 						{
 							profile.Buffs.RemoveBuff(buff);

@@ -65,7 +65,7 @@ public class MissionDisplayWidget : MonoBehaviour
 		Rebuild();
 	}
     
-    private void onMissionResolved(com.torvinex.pangolin.PlayerMissions.MissionEntry entry)
+    private void onMissionResolved(PlayerMissions.MissionEntry entry)
     {
         var element = Elements.Find(s => s.Mission == entry);
 

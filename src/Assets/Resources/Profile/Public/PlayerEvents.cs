@@ -9,7 +9,6 @@ using com.torvinex.pangolin;
 using com.torvinex.pangolin.config;
 using com.torvinex.pangolin.events;
 using com.torvinex.pangolin.model;
-using com.torvinex.pangolin.rpc;
 using com.torvinex.pangolin.commands;
 using com.torvinex.pangolin.util;
 

@@ -67,7 +67,7 @@ public class ScoreTracker : ITickable
 		"T"
 	};
 
-	public static string GetCommaShortenedScore(long score, bool addCommas)
+	public static string GetCommaShortenedScore(long score, bool addCommas = true)
 	{
 		for (int i = ordersOfMagnitudeTran.Length - 1; i >= 0; i--)
 		{

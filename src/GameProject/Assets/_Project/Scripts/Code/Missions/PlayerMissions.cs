@@ -8,8 +8,6 @@ using System.Collections;
 using com.torvinex.pangolin.services;
 using UnityEngine;
 
-namespace com.torvinex.pangolin.player
-{
     public class PlayerMissions : IDisposable, IProfileComponent
     {
         public const string LogCH = "Missions";
@@ -101,7 +99,7 @@ namespace com.torvinex.pangolin.player
         public void ResolveMissions(
             ref List<PlayerMissions.MissionEntry> resolvedMissions,
             MissionCategoryType resolveCategory, 
-            bool refillResolved,
+            bool refillResolved = false,
             OpTypes op = OpTypes.Real)
         {
             int num = 0;
@@ -615,4 +613,3 @@ namespace com.torvinex.pangolin.player
             }
         }
     }
-}

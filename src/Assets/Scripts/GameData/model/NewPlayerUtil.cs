@@ -1,0 +1,53 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using com.torvinex.pangolin.config;
+using com.torvinex.pangolin.model;
+using UnityEngine;
+
+/// <summary>
+/// Starts a player from scratch: the profile a new player begins with, and wiping the saved one.
+/// </summary>
+public static class NewPlayerUtil
+{
+    /// <summary>
+    /// A new player's profile: a new local id, at level 1 of the first league tier, holding the first level's rewards.
+    /// The starting vehicle is unlocked by the profile's post-load checks.
+    /// </summary>
+    public static UserProfileTO CreateFreshProfileTo(GameConfigHandler config)
+    {
+        var resources = new List<Resource> { new Resource { type = ResourceType.Level, amount = 1 } };
+        PlayerLevelTemplate firstLevel = config.GetPlayerLevel(1);
+        if (firstLevel != null)
+        {
+            foreach (Resource reward in firstLevel.Rewards)
+            {
+                resources.Add(new Resource { type = reward.type, amount = reward.amount });
+            }
+        }
+
+        return new UserProfileTO
+        {
+            LocalClide = Guid.NewGuid().ToString(),
+            Version = config.Data.GlobalConfig.SaveVersion,
+            LeagueTier = 1,
+            Resources = resources.ToArray()
+        };
+    }
+
+    /// <summary>
+    /// Deletes every saved copy of the profile; with restart, the app then starts again and begins a new game.
+    /// </summary>
+    public static void DeleteProfile(bool restart)
+    {
+        foreach (string path in new[] { PlayerProfileUtil.UserProfilePath, PlayerProfileUtil.UserProfileTempPath, PlayerProfileUtil.UserProfileBackupPath, PlayerProfileUtil.UserProfileBackup2Path })
+        {
+            File.Delete(Application.persistentDataPath + path);
+        }
+
+        if (restart)
+        {
+            App.Instance.Restart();
+        }
+    }
+}
