@@ -1,4 +1,5 @@
-// Stands in for the Fyber SDK's FyberCallback: the events that answer ad requests.
+// Stands in for the Fyber SDK's FyberCallback: the events that answer ad requests, and the one that says how a
+// shown ad ended (never fired here, as no ad is ever available to show).
 using System;
 
 namespace FyberPlugin
@@ -7,6 +8,7 @@ namespace FyberPlugin
     {
         public static event Action<Ad> AdAvailable;
         public static event Action<AdFormat> AdNotAvailable;
+        public static event Action<AdResult> AdFinished;
 
         internal static void OnAdNotAvailable(AdFormat format)
         {

@@ -12,7 +12,7 @@ public enum AdsType
 /// </summary>
 public enum AdsResult
 {
-	Success, // The user was shown the whole ad
+	Complete, // The user was shown the whole ad
 	Skipped, // The user skipped, or didn't see the whole ad
 	Failed // Some technical error happened
 }

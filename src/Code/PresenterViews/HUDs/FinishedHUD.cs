@@ -70,7 +70,7 @@ public class FinishedHUD : BaseHUD
     {
         Blocker.SetActive(true);
         VideoResult = GameSession.Player.Videos.TriggerVideoEvent(VideoEventType.OnRaceResults);
-        if (VideoResult != PlayerAds.TriggerVideoEventResult.Triggered)
+        if (VideoResult != PlayerAds.TriggerVideoEventResult.Success)
         {
             InterstitialResult = GameSession.Player.Videos.TriggerVideoEvent(VideoEventType.Interstitial);
         }

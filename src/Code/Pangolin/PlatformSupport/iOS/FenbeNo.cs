@@ -85,9 +85,9 @@ namespace RenviDex
         private delegate void FenbeNoPlaybackStateCallback(int playbackState);
         private delegate void FenbeNoPlaybackInfoCallback(string trackName, string artistName);
 
-        private static eAppleMusicInitialisationStatus initialisationStatus = eAppleMusicInitialisationStatus.UNINITIALISED;
+        private static eAppleMusicInitialisationStatus initialisationStatus = eAppleMusicInitialisationStatus.NOT_INITIALISED;
 
-        private static eIOSMusicLibraryStatus iosMusicStatus = eIOSMusicLibraryStatus.IOS_MUSIC_LIBRARY_AUTHORISATION_NOT_DETERMINED;
+        private static eIOSMusicLibraryStatus iosMusicStatus = eIOSMusicLibraryStatus.IOS_MUSIC_LIBRARY_AUTHORISATION_NOT_YET_DETERMINED;
         private static eAppleMusicStatus appleMusicStatus = eAppleMusicStatus.APPLE_MUSIC_SUBSCRIPTION_INACTIVE;
         private static eStoreCountryCodeState storeCountryCodeStatus = eStoreCountryCodeState.STORE_COUNTRY_ERROR_UNKNOWN;
         private static string musicStoreCountry = string.Empty;

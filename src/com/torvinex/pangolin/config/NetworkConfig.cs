@@ -9,10 +9,10 @@ namespace com.torvinex.pangolin.config
     {
 
 
-        [DefaultValue(0f)]
-        public float StartPurchaseTimeout;
-        [DefaultValue(0f)]
-        public float ConsumePurchaseTimeout;
+        [DefaultValue(0)]
+        public int StartPurchaseTimeout;
+        [DefaultValue(0)]
+        public int ConsumePurchaseTimeout;
         [DefaultValue(0f)]
         public float ProfileSendNominalInterval;
         public NetworkConfig()
@@ -25,10 +25,10 @@ namespace com.torvinex.pangolin.config
             {
 
                 case 1:
-                    StartPurchaseTimeout = _input.ReadFloat();
+                    StartPurchaseTimeout = _input.ReadIntZ();
                     break;
                 case 2:
-                    ConsumePurchaseTimeout = _input.ReadFloat();
+                    ConsumePurchaseTimeout = _input.ReadIntZ();
                     break;
                 case 3:
                     ProfileSendNominalInterval = _input.ReadFloat();
@@ -43,14 +43,14 @@ namespace com.torvinex.pangolin.config
 
         public override void Write(ProtoOutput _output)
         {
-            if (StartPurchaseTimeout != 0f)
+            if (StartPurchaseTimeout != 0)
             {
-                _output.Write(1, StartPurchaseTimeout);
+                _output.WriteZ(1, StartPurchaseTimeout);
             }
 
-            if (ConsumePurchaseTimeout != 0f)
+            if (ConsumePurchaseTimeout != 0)
             {
-                _output.Write(2, ConsumePurchaseTimeout);
+                _output.WriteZ(2, ConsumePurchaseTimeout);
             }
 
             if (ProfileSendNominalInterval != 0f)

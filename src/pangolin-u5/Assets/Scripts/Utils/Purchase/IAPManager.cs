@@ -852,6 +852,6 @@ public interface IIapPlatform
 {
     string GetPlatformSku(InAppPurchaseSkuTemplate sku);
     string GetStoreId();
-    string GetStoreType();
+    com.torvinex.pangolin.model.StoreType GetStoreType();
     string GetStorePublicKey();
 }
