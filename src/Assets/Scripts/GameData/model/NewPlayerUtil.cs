@@ -11,19 +11,16 @@ using UnityEngine;
 public static class NewPlayerUtil
 {
     /// <summary>
-    /// A new player's profile: a new local id, at level 1 of the first league tier, holding the first level's rewards.
-    /// The starting vehicle is unlocked by the profile's post-load checks.
+    /// A new player's profile: a new local id, at level 1 of the first league tier and the first mission rank, holding
+    /// the first level's rewards. The starting vehicle is unlocked by the profile's post-load checks, and the jobs come
+    /// as the job charger fills them.
     /// </summary>
     public static UserProfileTO CreateFreshProfileTo(GameConfigHandler config)
     {
         var resources = new List<Resource> { new Resource { type = ResourceType.Level, amount = 1 } };
-        PlayerLevelTemplate firstLevel = config.GetPlayerLevel(1);
-        if (firstLevel != null)
+        foreach (Resource reward in config.GetPlayerLevel(1).Rewards)
         {
-            foreach (Resource reward in firstLevel.Rewards)
-            {
-                resources.Add(new Resource { type = reward.type, amount = reward.amount });
-            }
+            resources.Add(new Resource { type = reward.type, amount = reward.amount });
         }
 
         return new UserProfileTO
@@ -31,6 +28,7 @@ public static class NewPlayerUtil
             LocalClide = Guid.NewGuid().ToString(),
             Version = config.Data.GlobalConfig.SaveVersion,
             LeagueTier = 1,
+            MissionRank = config.Data.MissionRankDatabase[0].id,
             Resources = resources.ToArray()
         };
     }
