@@ -6,7 +6,7 @@ using System;
 /// </summary>
 public static class ArrayUtils
 {
-    public static T Find<T>(T[] array, Predicate<T> match)
+    public static T Find<T>(this T[] array, Predicate<T> match)
     {
         return array == null ? default(T) : Array.Find(array, match);
     }

@@ -1006,7 +1006,7 @@ public class GameSessionModel : ITickable
 
             Player.UpdateScoreStats(TotalScore);
 
-            Player.MarkDirty(isDirty:true,updateCachedProfile:false);
+            Player.MarkDirty();
 
             //Promote to next league tier
             App.Instance.Network.RequestLeaguePromotion(Player.LeagueTier+1);
