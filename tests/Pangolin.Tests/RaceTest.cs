@@ -234,7 +234,7 @@ namespace Pangolin.Tests
         public void ARaceLimitedBuffAddsItsEndOfRaceBonusForEachOfItsRacesThenGoes()
         {
             BootApp();
-            var buffs = App.Instance.Profile.Buffs;
+            var buffs = new PlayerBuffs(App.Instance.Profile);
             var xpRaces = GameConfigHandler.Instance.Data.GetPlayerBuffTemplateById("pbuff_xp_races");
             var won = new ResourcesCollection(null);
             won.Add(ResourceType.Xp, 100);
