@@ -1,0 +1,55 @@
+using System;
+using System.Collections;
+using System.Diagnostics;
+using System.Linq;
+using System.Threading;
+using StandIn;
+using UnityEngine;
+using Xunit;
+
+namespace Pangolin.Tests
+{
+    // The game's local notifications, from the config, as the booted game schedules them with the device.
+    public class PangolinNotificationsTest : EngineTest
+    {
+        public PangolinNotificationsTest()
+        {
+            AndroidLocalNotifications.scheduled.Clear();
+        }
+
+        private static void RunUntil(Func<bool> done)
+        {
+            var clock = Stopwatch.StartNew();
+            while (!done() && clock.Elapsed < TimeSpan.FromSeconds(20))
+            {
+                EngineLoop.Step();
+                Thread.Sleep(1);
+            }
+            Assert.True(done());
+        }
+
+        private static void Reschedule()
+        {
+            IEnumerator reschedule = PangolinNotifications.RescheduleAll();
+            while (reschedule.MoveNext())
+            {
+            }
+        }
+
+        [Fact]
+        public void RescheduleAllLeavesTheDueNotificationsScheduledOnce()
+        {
+            App app = new GameObject("Startup").AddComponent<App>();
+            RunUntil(() => app.RootUI != null && app.RootUI.Dialogs.CurrentDialog is MainMenu);
+            RunUntil(() => !app.Profile.Missions.AreThereJobsToRecharge());
+            Assert.True(app.Profile.Resources.SpendKey());
+
+            Reschedule();
+            Reschedule();
+
+            var scheduled = AndroidLocalNotifications.scheduled.Values.OrderBy(n => n.Due).ToList();
+            Assert.Equal(new[] { "Tank full", "The road is waiting" }, scheduled.Select(n => n.Title).ToArray());
+            Assert.InRange(scheduled[1].Due, DateTime.UtcNow.AddHours(23), DateTime.UtcNow.AddHours(25));
+        }
+    }
+}

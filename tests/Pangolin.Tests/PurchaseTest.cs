@@ -1,0 +1,73 @@
+using System;
+using System.Diagnostics;
+using System.Linq;
+using System.Threading;
+using com.torvinex.pangolin.config;
+using com.torvinex.pangolin.events;
+using StandIn;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+namespace Pangolin.Tests
+{
+    // In-app purchases as the game makes them, online with the server stand-in, on the billing stand-in that answers unpaid.
+    public class PurchaseTest : EngineTest
+    {
+        private sealed class LocalEnvironment : IDisposable
+        {
+            private readonly LoginConfig login = AppConfig.envConfigs["local"].Login;
+            private readonly int port;
+
+            public LocalEnvironment(int port)
+            {
+                this.port = login.port;
+                login.port = port;
+                EnvironmentPrefs.environment = "local";
+            }
+
+            public void Dispose()
+            {
+                login.port = port;
+            }
+        }
+
+        private static void RunUntil(Func<bool> done)
+        {
+            var clock = Stopwatch.StartNew();
+            while (!done() && clock.Elapsed < TimeSpan.FromSeconds(20))
+            {
+                EngineLoop.Step();
+                Thread.Sleep(1);
+            }
+            Assert.True(done());
+        }
+
+        private static bool Shows(BaseDialog dialog, string text)
+        {
+            return dialog != null && dialog.GetComponentsInChildren<Text>(true).Any(t => t.text != null && t.text.Contains(text));
+        }
+
+        [Fact]
+        public void AnUnpaidPurchaseEndsInTheFailedDialogAndGrantsNothing()
+        {
+            using (var server = new GameServer.Server(0))
+            using (new LocalEnvironment(server.Port))
+            {
+                App app = new GameObject("Startup").AddComponent<App>();
+                RunUntil(() => app.RootUI != null && app.RootUI.Dialogs.CurrentDialog is MainMenu && app.Network.HaveDoneInitialSync);
+                PlayerProfile profile = app.Profile;
+                int diamonds = profile.Resources.Get(ResourceType.PremiumCurrency);
+                bool consumed = false;
+                profile.EventBus.AddListener<PurchaseConsumedEvent>(e => consumed = true);
+
+                PangolinIAP.StartPurchase(GameConfigHandler.Instance.Data.GetInAppPurchaseChestDatabaseById("iap_diamonds_small"), "test");
+                RunUntil(() => Shows(app.RootUI.Dialogs.CurrentDialog as BaseDialog, "you have not been charged"));
+
+                Assert.False(consumed);
+                Assert.Equal(diamonds, profile.Resources.Get(ResourceType.PremiumCurrency));
+                Assert.Equal(0, profile.Stats.Get(StatType.IAPCount));
+            }
+        }
+    }
+}
