@@ -7,9 +7,11 @@ namespace CrashLogging
     /// </summary>
     public static class PreciseLocale
     {
+        // Empty when the device's culture names no language.
         public static string GetLanguageID()
         {
-            return CultureInfo.CurrentCulture.TwoLetterISOLanguageName;
+            CultureInfo culture = CultureInfo.CurrentCulture;
+            return culture.Name.Length == 0 ? string.Empty : culture.TwoLetterISOLanguageName;
         }
 
         // Throws when the device's culture names no region.
