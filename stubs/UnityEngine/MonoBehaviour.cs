@@ -9,6 +9,7 @@ namespace UnityEngine
     {
         internal bool wired;
         internal bool awoken;
+        internal bool awaking;
         internal bool started;
         internal bool enableSent;
 

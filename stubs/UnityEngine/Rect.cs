@@ -37,6 +37,7 @@ namespace UnityEngine
         public Vector2 center
         {
             get { return new Vector2(x + width / 2f, y + height / 2f); }
+            set { x = value.x - width / 2f; y = value.y - height / 2f; }
         }
 
         public override string ToString()

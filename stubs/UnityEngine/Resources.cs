@@ -5,8 +5,11 @@
 // - A prefab: the file "<path>.prefab.txt" names the component types on its root object, one a line (blank lines
 //   and lines starting with # are skipped); each is looked up by its full or plain name in the loaded assemblies.
 //   A line "Type.member = value" sets a field or property of that component as the prefab would: the value is true,
-//   false, a number, null (a reference the prefab leaves empty), or the name of another component type on the root,
-//   which it then points at.
+//   false, a number, an enum member's name, null (a reference the prefab leaves empty), the name of another
+//   component type on the root, which it then points at, or, for serialized data (an array or a serializable
+//   class), its JSON.
+//   The game's script assemblies beside the build output are loaded when a type is looked up, as the engine loads
+//   them all before any scene.
 //   Loaded by type with no such file, a prefab is a blank object carrying the component asked for.
 //   A prefab's sprite renderers show its art: a blank sprite.
 // Prefabs are wired as their scripts' serialized fields would be, and stay out of the scene until instantiated.
@@ -135,6 +138,8 @@ namespace UnityEngine
             if (text == "null") value = null;
             else if (type == typeof(bool)) value = bool.Parse(text);
             else if (type.IsPrimitive) value = Convert.ChangeType(double.Parse(text, System.Globalization.CultureInfo.InvariantCulture), type);
+            else if (type.IsEnum) value = Enum.Parse(type, text);
+            else if (text.StartsWith("[") || text.StartsWith("{")) value = System.Text.Json.JsonSerializer.Deserialize(text, type, new System.Text.Json.JsonSerializerOptions { IncludeFields = true });
             else value = prefab.GetComponent(FindType(text, file));
             if (field != null) field.SetValue(component, value);
             else property.SetValue(component, value);
@@ -146,19 +151,35 @@ namespace UnityEngine
             return Path.Combine(Folder, path + ".prefab.txt");
         }
 
+        private static bool scriptsLoaded;
+
         private static Type FindType(string name, string file)
         {
-            Type[] matches = AppDomain.CurrentDomain.GetAssemblies()
-                .SelectMany(a => { try { return a.GetTypes(); } catch (System.Reflection.ReflectionTypeLoadException e) { return e.Types.Where(t => t != null).ToArray(); } })
-                .Where(t => typeof(Component).IsAssignableFrom(t) && (t.FullName == name || t.Name == name))
-                .ToArray();
+            Type[] matches = ComponentTypes(name);
+            if (matches.Length == 0 && !scriptsLoaded)
+            {
+                scriptsLoaded = true;
+                foreach (string dll in Directory.GetFiles(AppContext.BaseDirectory, "*.dll"))
+                {
+                    try { Assembly.Load(AssemblyName.GetAssemblyName(dll)); } catch (Exception) { }
+                }
+                matches = ComponentTypes(name);
+            }
             Type exact = matches.FirstOrDefault(t => t.FullName == name);
             if (exact != null) return exact;
             if (matches.Length != 1) throw new InvalidDataException(file + ": " + (matches.Length == 0 ? "no component type " : "more than one component type ") + name);
             return matches[0];
         }
 
-        private static TextAsset LoadText(string path)
+        private static Type[] ComponentTypes(string name)
+        {
+            return AppDomain.CurrentDomain.GetAssemblies()
+                .SelectMany(a => { try { return a.GetTypes(); } catch (System.Reflection.ReflectionTypeLoadException e) { return e.Types.Where(t => t != null).ToArray(); } })
+                .Where(t => typeof(Component).IsAssignableFrom(t) && (t.FullName == name || t.Name == name))
+                .ToArray();
+        }
+
+                private static TextAsset LoadText(string path)
         {
             string key = "text:" + path;
             if (loaded.TryGetValue(key, out Object cached)) return (TextAsset)cached;

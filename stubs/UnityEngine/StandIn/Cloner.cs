@@ -20,7 +20,8 @@ namespace StandIn
 
             var map = new Dictionary<object, object>(ReferenceEqualityComparer.Instance);
             var pairs = new List<KeyValuePair<Component, Component>>();
-            GameObject copy = CopyTree(source, map, pairs);
+            // A copy made under a UI object is a UI object, with a RectTransform, as UI prefabs are.
+            GameObject copy = CopyTree(source, map, pairs, parent is RectTransform);
             copy.name = source.name + "(Clone)";
             foreach (var pair in pairs) CopyFields(pair.Key, pair.Value, map);
 
@@ -32,9 +33,9 @@ namespace StandIn
             return (Object)map[original];
         }
 
-        private static GameObject CopyTree(GameObject source, Dictionary<object, object> map, List<KeyValuePair<Component, Component>> pairs)
+        private static GameObject CopyTree(GameObject source, Dictionary<object, object> map, List<KeyValuePair<Component, Component>> pairs, bool rect = false)
         {
-            var copy = new GameObject(source.name, false, source.transform is RectTransform);
+            var copy = new GameObject(source.name, false, rect || source.transform is RectTransform);
             copy.activeSelfFlag = source.activeSelfFlag;
             copy.tag = source.tag;
             copy.layer = source.layer;

@@ -91,9 +91,12 @@ namespace StandIn
                     if (!mb.awoken)
                     {
                         mb.awoken = true;
+                        mb.awaking = true;
                         Messages.Send(mb, "Awake");
+                        mb.awaking = false;
                     }
-                    if (mb.enabledFlag && !mb.enableSent && !mb.destroyed && go.activeInHierarchy)
+                    // A script that adds a component in its Awake is enabled once its Awake is over.
+                    if (mb.enabledFlag && !mb.enableSent && !mb.awaking && !mb.destroyed && go.activeInHierarchy)
                     {
                         mb.enableSent = true;
                         Messages.Send(mb, "OnEnable");

@@ -1,7 +1,8 @@
 // Stands in for the Unity engine: hands a script the wiring its prefab would have given it. Each serialized
 // reference to a component or game object that nothing set gets a blank child object carrying it (a sprite
-// renderer with a blank sprite); null arrays and lists become empty; serializable plain objects (UnityEvent, ...)
-// are created.
+// renderer with a blank sprite), or, when the field's name ends in "Prefab", a blank prefab that stays out of the
+// scene until instantiated; null arrays and lists become empty; serializable plain objects (UnityEvent, ...)
+// are created, and those already there are wired the same way.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -13,7 +14,7 @@ namespace StandIn
 {
     internal static class Wiring
     {
-        private const int MaxPlaceholderDepth = 5;
+        private const int MaxPlaceholderDepth = 6;
         private const int MaxNesting = 7;
 
         // References a prefab leaves empty on purpose.
@@ -60,7 +61,7 @@ namespace StandIn
                 }
                 else if (value != null)
                 {
-                    continue;
+                    if (IsSerializableClass(ft) && nesting < MaxNesting) Fill(value, ft, owner, nesting + 1);
                 }
                 else if (ft.IsArray)
                 {
@@ -95,6 +96,15 @@ namespace StandIn
             }
             if (depth >= MaxPlaceholderDepth) return null;
             bool rect = owner.transform is RectTransform || type == typeof(RectTransform);
+            if (name.EndsWith("Prefab", StringComparison.OrdinalIgnoreCase))
+            {
+                // A prefab to instantiate: a blank one, kept out of the scene like a loaded prefab.
+                var prefab = new GameObject(name, false, rect);
+                if (isObject) return prefab;
+                Component inPrefab = prefab.AddComponentQuietly(type);
+                if (inPrefab is SpriteRenderer prefabRenderer) prefabRenderer.sprite = new Sprite(name);
+                return inPrefab;
+            }
             var child = new GameObject(name, owner.live, rect);
             child.placeholder = true;
             if (owner.live) Scene.Register(child);
