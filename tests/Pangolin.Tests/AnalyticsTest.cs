@@ -25,22 +25,10 @@ namespace Pangolin.Tests
             }
         }
 
-        private static void RunUntil(Func<bool> done)
-        {
-            var clock = Stopwatch.StartNew();
-            while (!done() && clock.Elapsed < TimeSpan.FromSeconds(20))
-            {
-                EngineLoop.Step();
-                Thread.Sleep(1);
-            }
-            Assert.True(done());
-        }
-
         [Fact]
         public void ANameChangeReachesARegisteredLoggerAsAUserPropertiesRecord()
         {
-            App app = new GameObject("Startup").AddComponent<App>();
-            RunUntil(() => app.RootUI != null && app.RootUI.Dialogs.CurrentDialog is MainMenu);
+            App app = AppBoot.BootToMainMenu();
             var records = new Records();
             Analytics.AddLogger<RecordingLogger, Records>(records, new PangolinObjectSchemaMapper());
 

@@ -40,31 +40,15 @@ namespace Pangolin.Tests
             return port;
         }
 
-        private static App Boot()
-        {
-            return new GameObject("Startup").AddComponent<App>();
-        }
-
-        private static void RunUntil(Func<bool> done)
-        {
-            var clock = Stopwatch.StartNew();
-            while (!done() && clock.Elapsed < TimeSpan.FromSeconds(20))
-            {
-                EngineLoop.Step();
-                Thread.Sleep(1);
-            }
-            Assert.True(done());
-        }
-
         [Fact]
         public void TheGameLogsInToTheServerAndTheSyncReachesItsNetworkManager()
         {
             using (var server = new GameServer.Server(0))
             using (new LocalEnvironment(server.Port))
             {
-                var app = Boot();
+                var app = AppBoot.Boot();
 
-                RunUntil(() => app.Network != null && app.Network.HaveDoneInitialSync);
+                AppBoot.RunUntil(() => app.Network != null && app.Network.HaveDoneInitialSync);
 
                 var connection = app.Network.ConnectionProvider;
                 Assert.True(connection.IsAuthenticated);
@@ -79,13 +63,13 @@ namespace Pangolin.Tests
         {
             using (new LocalEnvironment(FreePort()))
             {
-                var app = Boot();
-                RunUntil(() => app.Network != null && app.Network.ConnectionProvider != null &&
+                var app = AppBoot.Boot();
+                AppBoot.RunUntil(() => app.Network != null && app.Network.ConnectionProvider != null &&
                     app.Network.ConnectionProvider.LoginManager != null && app.Network.State == NetworkManager.NetworkState.Disconnected);
 
                 LoginResult result = null;
                 app.Network.ConnectionProvider.Connect(AppConfig.Selected().Login, r => result = r);
-                RunUntil(() => result != null);
+                AppBoot.RunUntil(() => result != null);
 
                 Assert.Equal(LoginResult.Code.OfflineMode, result.code);
                 Assert.False(app.Network.HaveDoneInitialSync);

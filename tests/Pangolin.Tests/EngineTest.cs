@@ -31,6 +31,7 @@ namespace Pangolin.Tests
 
         public virtual void Dispose()
         {
+            AppBoot.Shutdown();
             EngineLoop.Reset();
             Directory.Delete(root, true);
         }

@@ -17,17 +17,6 @@ namespace Pangolin.Tests
             AndroidLocalNotifications.scheduled.Clear();
         }
 
-        private static void RunUntil(Func<bool> done)
-        {
-            var clock = Stopwatch.StartNew();
-            while (!done() && clock.Elapsed < TimeSpan.FromSeconds(20))
-            {
-                EngineLoop.Step();
-                Thread.Sleep(1);
-            }
-            Assert.True(done());
-        }
-
         private static void Reschedule()
         {
             IEnumerator reschedule = PangolinNotifications.RescheduleAll();
@@ -39,9 +28,8 @@ namespace Pangolin.Tests
         [Fact]
         public void RescheduleAllLeavesTheDueNotificationsScheduledOnce()
         {
-            App app = new GameObject("Startup").AddComponent<App>();
-            RunUntil(() => app.RootUI != null && app.RootUI.Dialogs.CurrentDialog is MainMenu);
-            RunUntil(() => !app.Profile.Missions.AreThereJobsToRecharge());
+            App app = AppBoot.BootToMainMenu();
+            AppBoot.RunUntil(() => !app.Profile.Missions.AreThereJobsToRecharge());
             Assert.True(app.Profile.Resources.SpendKey());
 
             Reschedule();

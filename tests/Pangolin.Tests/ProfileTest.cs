@@ -13,28 +13,10 @@ namespace Pangolin.Tests
     // The player's profile as the booted game holds it: rewards, missions, saving and spending.
     public class ProfileTest : EngineTest
     {
-        private static App BootToMainMenu()
-        {
-            App app = new GameObject("Startup").AddComponent<App>();
-            RunUntil(() => app.RootUI != null && app.RootUI.Dialogs.CurrentDialog is MainMenu);
-            return app;
-        }
-
-        private static void RunUntil(Func<bool> done)
-        {
-            var clock = Stopwatch.StartNew();
-            while (!done() && clock.Elapsed < TimeSpan.FromSeconds(20))
-            {
-                EngineLoop.Step();
-                Thread.Sleep(1);
-            }
-            Assert.True(done());
-        }
-
         [Fact]
         public void AChestsCurrencyRewardAddsToTheResources()
         {
-            PlayerProfile profile = BootToMainMenu().Profile;
+            PlayerProfile profile = AppBoot.BootToMainMenu().Profile;
             int cash = profile.Resources.Get(ResourceType.SoftCurrency1);
 
             var result = profile.AwardChest(GameConfigHandler.Instance.Data.GetChestDatabaseById("chest_cash_small"), "Test");
@@ -46,8 +28,8 @@ namespace Pangolin.Tests
         [Fact]
         public void AMissionCompletesWhenItsStatReachesItsAmount()
         {
-            PlayerProfile profile = BootToMainMenu().Profile;
-            RunUntil(() => profile.Missions.ActiveMissionCount == GameConfigHandler.Instance.GlobalConfig.ActiveMissionCount);
+            PlayerProfile profile = AppBoot.BootToMainMenu().Profile;
+            AppBoot.RunUntil(() => profile.Missions.ActiveMissionCount == GameConfigHandler.Instance.GlobalConfig.ActiveMissionCount);
             PlayerMissions.MissionEntry mission = profile.Missions.ActiveMissions.First(m => m.Entry.Active && m.Template.Scope == StatScopeType.Global);
             PlayerMissions.MissionEntry completed = null;
             profile.Missions.OnMissionComplete.AddListener(m => completed = m);
@@ -63,7 +45,7 @@ namespace Pangolin.Tests
         [Fact]
         public void ASavedProfileLoadsBackWithItsResources()
         {
-            App app = BootToMainMenu();
+            App app = AppBoot.BootToMainMenu();
             app.Profile.Resources.Add(ResourceType.SoftCurrency1, 1234, false, false);
             app.ProfileUtil.SaveAndSend();
 
@@ -80,7 +62,7 @@ namespace Pangolin.Tests
         [Fact]
         public void ABrokenSaveGivesWayToTheOneBeforeIt()
         {
-            App app = BootToMainMenu();
+            App app = AppBoot.BootToMainMenu();
             app.ProfileUtil.SaveAndSend();
             int cash = app.Profile.Resources.Get(ResourceType.SoftCurrency1);
             app.Profile.Resources.Add(ResourceType.SoftCurrency1, 1000, false, false);
@@ -98,7 +80,7 @@ namespace Pangolin.Tests
         [Fact]
         public void AnUpgradeCostingMoreThanThePlayerHasIsRefused()
         {
-            PlayerProfile profile = BootToMainMenu().Profile;
+            PlayerProfile profile = AppBoot.BootToMainMenu().Profile;
             VehicleTemplate vehicle = GameConfigHandler.Instance.Data.GetPlayerVehicleDatabaseById(profile.Garage.CurrentVehicle.Template);
             int cash = profile.Resources.Get(ResourceType.SoftCurrency1);
             profile.Resources.Spend(ResourceType.SoftCurrency1, cash - 1);

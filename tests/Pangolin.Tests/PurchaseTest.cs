@@ -32,17 +32,6 @@ namespace Pangolin.Tests
             }
         }
 
-        private static void RunUntil(Func<bool> done)
-        {
-            var clock = Stopwatch.StartNew();
-            while (!done() && clock.Elapsed < TimeSpan.FromSeconds(20))
-            {
-                EngineLoop.Step();
-                Thread.Sleep(1);
-            }
-            Assert.True(done());
-        }
-
         private static bool Shows(BaseDialog dialog, string text)
         {
             return dialog != null && dialog.GetComponentsInChildren<Text>(true).Any(t => t.text != null && t.text.Contains(text));
@@ -54,15 +43,15 @@ namespace Pangolin.Tests
             using (var server = new GameServer.Server(0))
             using (new LocalEnvironment(server.Port))
             {
-                App app = new GameObject("Startup").AddComponent<App>();
-                RunUntil(() => app.RootUI != null && app.RootUI.Dialogs.CurrentDialog is MainMenu && app.Network.HaveDoneInitialSync);
+                App app = AppBoot.BootToMainMenu();
+                AppBoot.RunUntil(() => app.Network.HaveDoneInitialSync);
                 PlayerProfile profile = app.Profile;
                 int diamonds = profile.Resources.Get(ResourceType.PremiumCurrency);
                 bool consumed = false;
                 profile.EventBus.AddListener<PurchaseConsumedEvent>(e => consumed = true);
 
                 PangolinIAP.StartPurchase(GameConfigHandler.Instance.Data.GetInAppPurchaseChestDatabaseById("iap_diamonds_small"), "test");
-                RunUntil(() => Shows(app.RootUI.Dialogs.CurrentDialog as BaseDialog, "you have not been charged"));
+                AppBoot.RunUntil(() => Shows(app.RootUI.Dialogs.CurrentDialog as BaseDialog, "you have not been charged"));
 
                 Assert.False(consumed);
                 Assert.Equal(diamonds, profile.Resources.Get(ResourceType.PremiumCurrency));

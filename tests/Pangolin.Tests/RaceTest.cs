@@ -18,21 +18,10 @@ namespace Pangolin.Tests
             get { return Runner.GameSession; }
         }
 
-        public override void Dispose()
-        {
-            GameConfigHandler.Instance = null;
-            base.Dispose();
-        }
-
-        // Boots the game as the host does, until its profile is loaded.
+        // Boots the game as the host does, to the main menu, from which races start.
         private static void BootApp()
         {
-            GameConfigHandler.Instance = null;
-            new GameObject("App", typeof(App));
-            for (int i = 0; i < 3600 && (App.Instance == null || App.Instance.Profile == null); i++)
-            {
-                EngineLoop.Step();
-            }
+            AppBoot.BootToMainMenu();
         }
 
         // What App.StartNewGameTask does once the screen is covered: a GameRunner creates the session, then runs it.

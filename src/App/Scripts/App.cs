@@ -9,9 +9,7 @@ using JetBrains.Annotations;
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.SceneManagement;
-using com.torvinex.pangolin.administration;
 using com.torvinex.pangolin.config;
-using com.torvinex.pangolin.desert;
 using com.torvinex.pangolin.events;
 using com.torvinex.pangolin.network;
 using com.torvinex.pangolin.services;
@@ -19,7 +17,6 @@ using com.torvinex.pangolin.time;
 using com.torvinex.pangolin.ui;
 using com.torvinex.servertime;
 using com.torvinex.unityui;
-using com.torvinex.util;
 using MelvaRa;
 
 public class App : MonoBehaviour
@@ -146,6 +143,7 @@ public class App : MonoBehaviour
     DontDestroyOnLoad(gameObject);
 
     GameObject CoroutineRunner = new GameObject("CoroutineRunner", typeof(PangolinCoroutineRunner));
+    DontDestroyOnLoad(CoroutineRunner);
     this.CoroutineRunner = CoroutineRunner.GetComponent<PangolinCoroutineRunner>();
     GlobalLeaderboard = new global::com.torvinex.pangolin.model.GlobalLeaderboardModel(this.CoroutineRunner);
     SequenceRunner.Activate(this.CoroutineRunner);
@@ -205,6 +203,11 @@ public class App : MonoBehaviour
     if (DeviceSettings.RegistrationTimestamp <= 0)
     {
       DeviceSettings.RegistrationTimestamp = DateUtils.DateTimeToUnixMs(DateTime.UtcNow);
+    }
+
+    if (DeviceSettings.DebugAllowed)
+    {
+      new DebugConsoleMenu().Initialize();
     }
 
     Ads = new AdImplementation_Fyber();
@@ -327,7 +330,7 @@ public class App : MonoBehaviour
     {
       foreach (var loadingScreen in GameConfigHandler.Instance.GlobalConfig.LoadingScreenConfig.LoadingScreens)
       {
-        GameObject transitionGO = Resources.Load<GameObject>(loadingScreen.prefab);
+        GameObject transitionGO = Resources.Load<GameObject>(loadingScreen);
         RootUI.RegisterRandomTransition(transitionGO.GetComponent<SAUITransition>());
       }
     }
@@ -452,7 +455,7 @@ public class App : MonoBehaviour
 
   private void PrecacheCommonResources()
   {
-    if (PlayerPrefKeys.PrecachingValueCached == PrecachingValue.Disabled)
+    if (PlayerPrefKeys.PrecachingValueCached == PlayerPrefKeys.PrecachingTypes.Off)
     {
       return;
     }
@@ -1094,13 +1097,13 @@ public class App : MonoBehaviour
     IsGameActive = false;
 
     ResourcesCollection bonusResources = Profile.Buffs.GetBonusResources(@event.gameSessionModel.SessionResources);
-    Profile.ApplyResources(bonusResources, true, false, doPublicity: true);
+    Profile.ApplyResources(bonusResources, true, false, applyPermanentBuffModifiers: true);
 
     Profile.Buffs.PruneRaceRewardsBuffs();
     Profile.Buffs.PruneRaceAmountLimitedBuffs();
     Profile.Stats.RemoveScope(StatScopeType.Race);
 
-    Profile.Resources.Add(@event.gameSessionModel.SessionResources, allowNegative: true);
+    Profile.Resources.Add(@event.gameSessionModel.SessionResources, false, applyPermanentBuffModifiers: true);
 
     ProfileUtil.SaveAndSend();
 

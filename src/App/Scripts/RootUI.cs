@@ -71,7 +71,7 @@ public class RootUI : MonoBehaviour
 
     public T AddDialogPrefab<T>(T prefab) where T : SABaseDialog
     {
-        return Dialogs.AddDialogPrefab(prefab);
+        return InitDialogs(Dialogs.AddDialogPrefab(prefab));
     }
 
     public T AddPrefabToHud<T>(T prefab) where T : Object
@@ -86,7 +86,23 @@ public class RootUI : MonoBehaviour
 
     public T AddPrefabToLayer<T>(T prefab, Transform layer) where T : Object
     {
-        return Instantiate(prefab, layer, false);
+        return InitDialogs(Instantiate(prefab, layer, false));
+    }
+
+    /// <summary>
+    /// Hands the dialogs and HUDs of what was spawned the root they live under.
+    /// </summary>
+    private T InitDialogs<T>(T spawned) where T : Object
+    {
+        GameObject spawnedObject = spawned as GameObject ?? (spawned as Component)?.gameObject;
+        if (spawnedObject != null)
+        {
+            foreach (BaseDialog dialog in spawnedObject.GetComponentsInChildren<BaseDialog>(true))
+            {
+                dialog.Init(this);
+            }
+        }
+        return spawned;
     }
 
     public void RegisterRandomTransition(SAUITransition transition)

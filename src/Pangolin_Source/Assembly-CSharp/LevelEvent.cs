@@ -89,7 +89,7 @@ public class LevelUpDialog : BaseDialog
 				{
 					number.text = $"{level:00}";
 				}
-				instance.SetState((level <= levelEvent.FromLevel) ? LevelUpReward.RewardStates.Completed : ((level != levelEvent.ToLevel) ? LevelUpReward.RewardStates.Locked : LevelUpReward.RewardStates.Current));
+				instance.SetState((level <= levelEvent.FromLevel) ? LevelUpReward.RewardStates.Complete : ((level != levelEvent.ToLevel) ? LevelUpReward.RewardStates.Locked : LevelUpReward.RewardStates.Ready));
 				instance.Init(this);
 				Elements.Add(instance);
 			}

@@ -1,6 +1,7 @@
 using com.torvinex.pangolin.config;
 using com.torvinex.pangolin.events;
 using com.torvinex.pangolin.ui;
+using com.torvinex.pangolin.util;
 using com.torvinex.unityui;
 using com.torvinex.utils;
 using DG.Tweening;

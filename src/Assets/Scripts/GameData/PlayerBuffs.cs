@@ -2,17 +2,21 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using com.torvinex.pangolin.config;
+using com.torvinex.pangolin.events;
 using com.torvinex.pangolin.model;
 
 /// <summary>
-/// The player's buffs outside the race: timed or race limited boosts to cash, key and job recharge and end of race rewards
+/// The player's buffs outside the race: timed or race limited boosts to cash, key and job recharge and end of race rewards.
+/// The profile's event bus hears of each buff added or removed (BuffsChangedEvent).
 /// </summary>
 public class PlayerBuffs : IProfileComponent
 {
     private readonly List<PlayerBuff> buffs = new List<PlayerBuff>();
+    private readonly PlayerProfile profile;
 
     public PlayerBuffs(PlayerProfile profile)
     {
+        this.profile = profile;
     }
 
     public void Dispose()
@@ -58,17 +62,22 @@ public class PlayerBuffs : IProfileComponent
         if (running != null)
         {
             running.Add(buffTemplate, durationSecondsOverride);
-            return;
         }
-
-        var buff = new PlayerBuff();
-        buff.Setup(buffTemplate, durationSecondsOverride);
-        buffs.Add(buff);
+        else
+        {
+            var buff = new PlayerBuff();
+            buff.Setup(buffTemplate, durationSecondsOverride);
+            buffs.Add(buff);
+        }
+        Changed();
     }
 
     public void RemoveBuff(PlayerBuff buff)
     {
-        buffs.Remove(buff);
+        if (buffs.Remove(buff))
+        {
+            Changed();
+        }
     }
 
     public List<PlayerBuff> FindAll(Predicate<PlayerBuff> match)
@@ -205,17 +214,30 @@ public class PlayerBuffs : IProfileComponent
     public void PruneRaceRewardsBuffs()
     {
         var now = ServerTime.Instance.GetCurrentTime();
-        buffs.RemoveAll(b => b.IsEndOfRaceBuff() && !b.IsValidAtTime(now));
+        Prune(b => b.IsEndOfRaceBuff() && !b.IsValidAtTime(now));
     }
 
     public void PruneRaceAmountLimitedBuffs()
     {
-        buffs.RemoveAll(b => b.BuffType == PlayerBuff.PlayerBuffType.RaceLimited && b.RacesRemaining <= 0);
+        Prune(b => b.BuffType == PlayerBuff.PlayerBuffType.RaceLimited && b.RacesRemaining <= 0);
     }
 
     public void PruneBuffsByTime()
     {
         var now = ServerTime.Instance.GetCurrentTime();
-        buffs.RemoveAll(b => b.BuffType == PlayerBuff.PlayerBuffType.Timed && !b.IsValidAtTime(now));
+        Prune(b => b.BuffType == PlayerBuff.PlayerBuffType.Timed && !b.IsValidAtTime(now));
+    }
+
+    private void Prune(Predicate<PlayerBuff> match)
+    {
+        if (buffs.RemoveAll(match) > 0)
+        {
+            Changed();
+        }
+    }
+
+    private void Changed()
+    {
+        profile.EventBus.Fire(new BuffsChangedEvent());
     }
 }

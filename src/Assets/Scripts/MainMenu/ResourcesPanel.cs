@@ -1,7 +1,6 @@
 using com.torvinex.pangolin;
 using com.torvinex.pangolin.config;
 using com.torvinex.pangolin.events;
-using TorviNex.Entity;
 using UnityEngine;
 using UnityEngine.UI;
 

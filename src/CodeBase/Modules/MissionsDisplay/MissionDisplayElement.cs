@@ -7,7 +7,6 @@ using com.torvinex.pangolin.config;
 using com.torvinex.unityui;
 using pangolin;
 using pangolin.Utility;
-using TorviNex.Common;
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.UI;

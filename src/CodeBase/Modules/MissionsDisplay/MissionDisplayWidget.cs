@@ -1,6 +1,5 @@
 using com.torvinex.pangolin;
 using com.torvinex.pangolin.config;
-using TorviNex.Common;
 using UnityEngine.Events;
 
 using UnityEngine;

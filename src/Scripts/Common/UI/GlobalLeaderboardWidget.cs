@@ -171,7 +171,7 @@ namespace com.torvinex.pangolin.ui
 
         private void RefreshLeaderUI(LeagueRoomEntryTO leader)
         {
-            LeaderboardBossElement.SetForTopPlayer(leader.Score, LeaderboardUtil.GetName(leader), profileImage: leader.PlayerInfo.ProfileImage);
+            LeaderboardBossElement.SetForTopPlayer(leader.Score, LeaderboardUtil.GetName(leader), portrait: leader.PlayerInfo.ProfileImage);
         }
 
         private IEnumerator FillBelow()

@@ -40,6 +40,7 @@ namespace com.torvinex.unityui
                 return;
             }
             IsClosed = true;
+            Logger.LogCh("Dialog", "Closed", name);
             TransitionDialogOut();
             if (Stack != null)
             {

@@ -47,6 +47,7 @@ namespace com.torvinex.unityui
                 previous.MovedToDialogQueue();
             }
             dialog.MovedDialogToTop();
+            Logger.LogCh("Dialog", "Opened", dialog.name);
             return dialog;
         }
 

@@ -4,27 +4,15 @@ using System.Collections.Generic;
 using System.Linq;
 using System;
 using System.IO;
-using RakshaBCL;
-using SpaceApe.Common;
 using Fabric;
 using com.torvinex.network.proto;
 using com.torvinex.pangolin;
 using com.torvinex.pangolin.config;
 using com.torvinex.pangolin.events;
-using com.torvinex.pangolin.facebook;
 using com.torvinex.pangolin.model;
-using com.torvinex.pangolin.xplat;
 using com.torvinex.rpc;
-using com.torvinex.pangolin.sharedlang;
-using com.torvinex.pangolin.Utility;
-using SpaceApe.Analytics;
-using com.torvinex.rakshaunity.Reporting;
 using Logger = SpaceApe.Logger.Logger;
 using Random = System.Random;
-using SpaceApe.Alliance;
-using GameManager = com.torvinex.alliance.GameManager;
-using com.torvinex.pangolin.enums;
-using RakshaConnect = RakshaUnity.RakshaConnect;
 using System.Diagnostics;
 
 public class DebugConsoleMenu

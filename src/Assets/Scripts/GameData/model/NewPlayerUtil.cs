@@ -23,7 +23,7 @@ public static class NewPlayerUtil
             resources.Add(new Resource { type = reward.type, amount = reward.amount });
         }
 
-        return new UserProfileTO
+        var profile = new UserProfileTO
         {
             LocalClide = Guid.NewGuid().ToString(),
             Version = config.Data.GlobalConfig.SaveVersion,
@@ -31,6 +31,8 @@ public static class NewPlayerUtil
             MissionRank = config.Data.MissionRankDatabase[0].id,
             Resources = resources.ToArray()
         };
+        Logger.InfoCh("save", "New player profile", profile.LocalClide);
+        return profile;
     }
 
     /// <summary>

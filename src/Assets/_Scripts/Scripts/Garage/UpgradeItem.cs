@@ -208,9 +208,9 @@ public class UpgradeItem : MonoBehaviour
 		int maxLevel = App.Instance.Profile.Garage.GetUpgradeMaxLevel(VehicleTemplate, UpgradeOption.upgradeType);
 
 		PlayerGarage.UnlockVehicleUpgradeResult unlockResult =
-			App.Instance.Profile.Garage.UnlockVehicleUpgrade(VehicleTemplate, UpgradeOption.upgradeType, Raksha.Model.OpTypes.Fake);
+			App.Instance.Profile.Garage.UnlockVehicleUpgrade(VehicleTemplate, UpgradeOption.upgradeType, OpTypes.Fake);
 		PlayerGarage.UpgradeVehicleResult upgradeResult =
-			App.Instance.Profile.Garage.UpgradeVehicle(VehicleTemplate, UpgradeOption.upgradeType, Raksha.Model.OpTypes.Fake);
+			App.Instance.Profile.Garage.UpgradeVehicle(VehicleTemplate, UpgradeOption.upgradeType, OpTypes.Fake);
 
 		Resource upgradeCostResource = null;
 
@@ -295,9 +295,9 @@ public class UpgradeItem : MonoBehaviour
 		int maxLevel = App.Instance.Profile.GetUpgradeMaxLevel(playerUpgradeConfig, UpgradeOption.upgradeType);
 
 		PlayerProfile.UnlockUpgradeResult unlockResult =
-			App.Instance.Profile.UnlockUpgrade(playerUpgradeConfig, UpgradeOption.upgradeType, Raksha.Model.OpTypes.Fake);
+			App.Instance.Profile.UnlockUpgrade(playerUpgradeConfig, UpgradeOption.upgradeType, OpTypes.Fake);
 		PlayerProfile.UpgradeResult upgradeResult =
-			App.Instance.Profile.Upgrade(playerUpgradeConfig, UpgradeOption.upgradeType, Raksha.Model.OpTypes.Fake);
+			App.Instance.Profile.Upgrade(playerUpgradeConfig, UpgradeOption.upgradeType, OpTypes.Fake);
 
 		Resource upgradeCostResource = null;
 
@@ -383,9 +383,9 @@ public class UpgradeItem : MonoBehaviour
 		if (MaxEntriesPerStage > 0)
 			FillerIndex = currentLevel / MaxEntriesPerStage;
 
-		PlayerGarage.UnlockDroneResult dronenUnlockResult = garage.UnlockDrone(drone, Raksha.Model.OpTypes.Fake);
-		PlayerGarage.UnlockDroneUpgradeResult unlockResult = garage.UnlockDroneUpgrade(drone, UpgradeOption.upgradeType, Raksha.Model.OpTypes.Fake);
-		PlayerGarage.UpgradeDroneResult upgradeResult = garage.UpgradeDrone(drone, UpgradeOption.upgradeType, Raksha.Model.OpTypes.Fake);
+		PlayerGarage.UnlockDroneResult dronenUnlockResult = garage.UnlockDrone(drone, OpTypes.Fake);
+		PlayerGarage.UnlockDroneUpgradeResult unlockResult = garage.UnlockDroneUpgrade(drone, UpgradeOption.upgradeType, OpTypes.Fake);
+		PlayerGarage.UpgradeDroneResult upgradeResult = garage.UpgradeDrone(drone, UpgradeOption.upgradeType, OpTypes.Fake);
 
 		Resource upgradeCostResource = null;
 
@@ -515,11 +515,11 @@ public class UpgradeItem : MonoBehaviour
 		int maxLevel = App.Instance.Profile.Garage.GetUpgradeMaxLevel(vehicle, UpgradeOption.upgradeType);
 
 		PlayerGarage.UnlockVehicleResult vehicleUnlockResult =
-			App.Instance.Profile.Garage.UnlockVehicle(vehicle, Raksha.Model.OpTypes.Fake);
+			App.Instance.Profile.Garage.UnlockVehicle(vehicle, OpTypes.Fake);
 		PlayerGarage.UnlockVehicleUpgradeResult unlockResult =
-			App.Instance.Profile.Garage.UnlockVehicleUpgrade(vehicle, UpgradeOption.upgradeType, Raksha.Model.OpTypes.Fake);
+			App.Instance.Profile.Garage.UnlockVehicleUpgrade(vehicle, UpgradeOption.upgradeType, OpTypes.Fake);
 		PlayerGarage.UpgradeVehicleResult upgradeResult =
-			App.Instance.Profile.Garage.UpgradeVehicle(vehicle, UpgradeOption.upgradeType, Raksha.Model.OpTypes.Fake);
+			App.Instance.Profile.Garage.UpgradeVehicle(vehicle, UpgradeOption.upgradeType, OpTypes.Fake);
 
 		Resource upgradeCostResource = null;
 
@@ -623,7 +623,7 @@ public class UpgradeItem : MonoBehaviour
 			{
 				PlayerGarage.UnlockVehicleUpgradeResult unlockResult =
 							App.Instance.Profile.Garage.UnlockVehicleUpgrade(
-							VehicleTemplate, UpgradeOption.upgradeType, Raksha.Model.OpTypes.Real);
+							VehicleTemplate, UpgradeOption.upgradeType, OpTypes.Real);
 
 				if (unlockResult == PlayerGarage.UnlockVehicleUpgradeResult.Error_CantAffordUnlock)
 				{
@@ -635,7 +635,7 @@ public class UpgradeItem : MonoBehaviour
 			case ButtonTypes.Upgrade:
 			{
 				PlayerGarage.UpgradeVehicleResult upgradeResult =
-					App.Instance.Profile.Garage.UpgradeVehicle(VehicleTemplate, UpgradeOption.upgradeType, Raksha.Model.OpTypes.Real);
+					App.Instance.Profile.Garage.UpgradeVehicle(VehicleTemplate, UpgradeOption.upgradeType, OpTypes.Real);
 
 				if (upgradeResult == PlayerGarage.UpgradeVehicleResult.Error_CantAffordUpgrade)
 				{
@@ -659,7 +659,7 @@ public class UpgradeItem : MonoBehaviour
 			case ButtonTypes.Unlock:
 				{
 					PlayerGarage.UnlockDroneUpgradeResult unlockResult =
-						App.Instance.Profile.Garage.UnlockDroneUpgrade(DroneTemplate, UpgradeOption.upgradeType, Raksha.Model.OpTypes.Real);
+						App.Instance.Profile.Garage.UnlockDroneUpgrade(DroneTemplate, UpgradeOption.upgradeType, OpTypes.Real);
 
 					if (unlockResult == PlayerGarage.UnlockDroneUpgradeResult.Error_CantAffordUnlock)
 					{
@@ -671,7 +671,7 @@ public class UpgradeItem : MonoBehaviour
 			case ButtonTypes.Upgrade:
 				{
 					PlayerGarage.UpgradeDroneResult upgradeResult =
-						App.Instance.Profile.Garage.UpgradeDrone(DroneTemplate, UpgradeOption.upgradeType, Raksha.Model.OpTypes.Real);
+						App.Instance.Profile.Garage.UpgradeDrone(DroneTemplate, UpgradeOption.upgradeType, OpTypes.Real);
 
 					if (upgradeResult == PlayerGarage.UpgradeDroneResult.Error_CantAffordUpgrade)
 					{
@@ -704,7 +704,7 @@ public class UpgradeItem : MonoBehaviour
 			case ButtonTypes.Unlock:
 			{
 				PlayerProfile.UnlockUpgradeResult unlockResult =
-							App.Instance.Profile.UnlockUpgrade(playerUpgradeConfig, UpgradeOption.upgradeType, Raksha.Model.OpTypes.Real);
+							App.Instance.Profile.UnlockUpgrade(playerUpgradeConfig, UpgradeOption.upgradeType, OpTypes.Real);
 
 				if (unlockResult == PlayerProfile.UnlockUpgradeResult.Error_CantAffordUnlock)
 				{
@@ -717,7 +717,7 @@ public class UpgradeItem : MonoBehaviour
 			case ButtonTypes.Upgrade:
 			{
 				PlayerProfile.UpgradeResult unlockResult =
-							App.Instance.Profile.Upgrade(playerUpgradeConfig, UpgradeOption.upgradeType, Raksha.Model.OpTypes.Real);
+							App.Instance.Profile.Upgrade(playerUpgradeConfig, UpgradeOption.upgradeType, OpTypes.Real);
 
 				if (unlockResult == PlayerProfile.UpgradeResult.Error_CantAffordUpgrade)
 				{

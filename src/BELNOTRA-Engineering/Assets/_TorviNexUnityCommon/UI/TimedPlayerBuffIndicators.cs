@@ -1,4 +1,3 @@
-using com.torvinex.pangolin.collections;
 using UnityEngine;
 using UnityEngine.UI;
 

@@ -1,6 +1,5 @@
 using com.torvinex.pangolin.events;
 using com.torvinex.pangolin.model;
-using com.torvinex.profile;
 using UnityEngine;
 
 namespace com.torvinex.pangolin.ui

@@ -3,7 +3,6 @@ using com.torvinex.pangolin.config;
 
 using UnityEngine;
 using UnityEngine.UI;
-using TorviNex.ErrorReportingClient;
 using UI;
 using com.torvinex.pangolin.util;
 

@@ -54,7 +54,7 @@ public class SequenceRunner
 
     public bool HasAnythingToDo()
     {
-        return current != null || queue.Count > 0;
+        return (current != null && !current.Done) || queue.Count > 0;
     }
 
     public void QueueAppend(Func<IEnumerator> sequence)
@@ -104,6 +104,37 @@ public class SequenceRunner
     public void InsertAppend<T1, T2, T3, T4>(Func<T1, T2, T3, T4, IEnumerator> sequence, T1 arg1, T2 arg2, T3 arg3, T4 arg4)
     {
         InsertAppend(() => sequence(arg1, arg2, arg3, arg4));
+    }
+
+    /// <summary>
+    /// Queues playing the object's animation sequences of the tag, then waiting the time given, and until they
+    /// have played if asked.
+    /// </summary>
+    public void QueueAnimSequence(GameObject target, string tag, float wait, bool waitForComplete)
+    {
+        QueueAppend(() => PlayAnimSequence(target, tag, wait, waitForComplete));
+    }
+
+    public void QueueAnimSequence(GameObject target, string tag, bool waitForComplete)
+    {
+        QueueAnimSequence(target, tag, 0f, waitForComplete);
+    }
+
+    private static IEnumerator PlayAnimSequence(GameObject target, string tag, float wait, bool waitForComplete)
+    {
+        if (target == null)
+        {
+            yield break;
+        }
+        List<UIAnimSequence> playing = UIAnimSequence.PlaySequence(target, tag);
+        if (wait > 0f)
+        {
+            yield return new WaitForSeconds(wait);
+        }
+        while (waitForComplete && playing.Exists(s => s != null && s.IsPlaying()))
+        {
+            yield return null;
+        }
     }
 
     private IEnumerator Run(Loop loop)

@@ -26,6 +26,8 @@ namespace com.torvinex.pangolin.config
         [DefaultValue("")]
         public string BossPortrait = "";
         [DefaultValue("")]
+        public string BossPortrait_Half = "";
+        [DefaultValue("")]
         public string BossVehicle_id = "";
         [DefaultValue(0L)]
         public long BossScoreToBeat;
@@ -117,6 +119,9 @@ namespace com.torvinex.pangolin.config
                         Entries = (LeagueRoomEntryTemplate[])_input.ReadObjects(typeof(LeagueRoomEntryTemplate));
                         break;
                     }
+                case 19:
+                    BossPortrait_Half = _input.ReadString();
+                    break;
                 default:
                     _input.Skip();
                     break;
@@ -215,6 +220,11 @@ namespace com.torvinex.pangolin.config
             if (Entries != null)
             {
                 _output.Write(18, Entries);
+            }
+
+            if (!string.IsNullOrEmpty(BossPortrait_Half))
+            {
+                _output.Write(19, BossPortrait_Half);
             }
 
         }

@@ -1,0 +1,76 @@
+using System.IO;
+using StandIn;
+using Xunit;
+
+namespace Pangolin.Tests
+{
+    // The start: App boots from the startup scene's object to the main menu, as the host runs it.
+    public class AppTest : EngineTest
+    {
+        [Fact]
+        public void TheGameBootsToItsMainMenuWithANewSavedProfile()
+        {
+            App app = AppBoot.BootToMainMenu();
+
+            Assert.IsType<MainMenu>(app.RootUI.Dialogs.CurrentDialog);
+            Assert.Null(app.SplashScreen);
+            Assert.True(File.Exists(Path.Combine(DataPath, "UserProfile.sav")));
+            Assert.NotNull(app.RadioView);
+            Assert.Empty(EngineLoop.Exceptions);
+        }
+
+        [Fact]
+        public void ANewPlayerIsAskedForANameBeforeTheSplashGoes()
+        {
+            App app = AppBoot.Boot();
+
+            AppBoot.RunUntil(() => app.RootUI.Dialogs.CurrentDialog is NameChangeDialog);
+            EngineLoop.Run(60);
+
+            Assert.IsType<NameChangeDialog>(app.RootUI.Dialogs.CurrentDialog);
+            Assert.NotNull(app.SplashScreen);
+        }
+
+        [Fact]
+        public void ANewPlayerIsWelcomedByTheOnboardingTutorialOverTheMenu()
+        {
+            App app = AppBoot.Boot();
+            AppBoot.GiveName(app);
+
+            AppBoot.RunUntil(() => app.RootUI.Dialogs.CurrentDialog is TutorialPhaseDialog);
+
+            var tutorial = (TutorialPhaseDialog)app.RootUI.Dialogs.CurrentDialog;
+            Assert.Equal("phase_welcome", tutorial.Phase.id);
+            Assert.Null(app.SplashScreen);
+        }
+
+        [Fact]
+        public void ARestartedGameComesBackToTheMenuWithTheSavedProfile()
+        {
+            App first = AppBoot.BootToMainMenu();
+            string clide = first.Profile.LocalClide;
+
+            first.Restart();
+            EngineLoop.Step();
+            App second = AppBoot.LoadStartupScene();
+            AppBoot.RunUntil(() => second.RootUI.Dialogs.CurrentDialog is MainMenu && second.SplashScreen == null);
+
+            Assert.NotSame(first, second);
+            Assert.Equal(clide, second.Profile.LocalClide);
+            Assert.Equal("Tester", second.Profile.Name);
+            Assert.Empty(EngineLoop.Exceptions);
+        }
+
+        [Fact]
+        public void TheBootRegistersTheDevConsolesMenus()
+        {
+            const string appsFlyerOff = "switch/pangolin.AppsFlyerEnabled/off";
+            JBConsole.AddMenu(appsFlyerOff, () => { });
+
+            AppBoot.BootToMainMenu();
+
+            Assert.True(JBConsole.RunMenu(appsFlyerOff));
+            Assert.False(DeviceSettings.AppsFlyerEnabled);
+        }
+    }
+}
