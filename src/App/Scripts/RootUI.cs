@@ -86,7 +86,9 @@ public class RootUI : MonoBehaviour
 
     public T AddPrefabToLayer<T>(T prefab, Transform layer) where T : Object
     {
-        return InitDialogs(Instantiate(prefab, layer, false));
+        T spawned = Instantiate(prefab, layer, false);
+        Logger.LogCh("UI", "Added", spawned.name, "to", layer.name);
+        return InitDialogs(spawned);
     }
 
     /// <summary>
