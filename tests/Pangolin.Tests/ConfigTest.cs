@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.IO;
 using com.torvinex.pangolin.config;
+using com.torvinex.sharedlang;
 using raksha;
 using Xunit;
 
@@ -49,6 +50,19 @@ namespace Pangolin.Tests
             GameConfigHandler.Instance = null;
 
             Assert.Equal(baked.version, GameConfigHandler.Instance.Data.version);
+        }
+
+        // The app (1.20.1.4082) takes a config from its minimum version up to, not including, its maximum; versions
+        // compare part by part, as numbers.
+        [Fact]
+        public void AConfigFitsTheAppFromItsMinimumVersionUpToButNotIncludingItsMaximum()
+        {
+            Assert.True(new GameConfig { minimumClientVersion = "1.20.1.4082", maximumClientVersion = "1.21" }.IsConfigCompatibleWithApp());
+            Assert.True(new GameConfig { minimumClientVersion = "1.9", maximumClientVersion = "1.20.1.4083" }.IsConfigCompatibleWithApp());
+            Assert.False(new GameConfig { minimumClientVersion = "1.0", maximumClientVersion = "1.20.1.4082" }.IsConfigCompatibleWithApp());
+            Assert.False(new GameConfig { minimumClientVersion = "1.20.2", maximumClientVersion = "2.0" }.IsConfigCompatibleWithApp());
+            Assert.True(new LangConfig { minimumClientVersion = "1.20", maximumClientVersion = "1.20.1.4082.1" }.IsConfigCompatibleWithApp());
+            Assert.False(new LangConfig { minimumClientVersion = "1.0", maximumClientVersion = "1.20.1" }.IsConfigCompatibleWithApp());
         }
 
         [Fact]

@@ -1,27 +1,37 @@
 using System;
-using com.torvinex.servertime;
+using System.Diagnostics;
+using com.torvinex.network.proto;
+using StandIn;
 using Xunit;
 
 namespace Pangolin.Tests
 {
-    [Collection("Engine")]
-    public class ServerTimeTest
+    // The game's clock: App sets ServerTime up at start (the monotonic clock, which the baked config switches on), and
+    // ConnectionProvider hands it the timestamp of each gateway header.
+    public class ServerTimeTest : EngineTest
     {
         [Fact]
-        public void AfterAServerTimestampTheGameRunsOnServerTime()
+        public void TheGameRunsOnTheServersTimeAndKeepsItOverARestartWithNoServer()
         {
-            // As App sets it up without the monotonic clock, and ConnectionProvider feeds it each server header.
-            ServerTime.Instance = new BasicServerTime();
+            App first = AppBoot.Boot();
+            AppBoot.RunUntil(() => first.Network != null && first.Network.ConnectionProvider != null);
             long serverNow = DateUtils.DateTimeToUnixMs(DateTime.UtcNow.AddHours(1));
+            var clock = Stopwatch.StartNew();
 
-            ServerTime.Instance.SetCurrentTime(serverNow);
+            first.Network.ConnectionProvider.ReceiveServerClientHeader(new ServerClientMessageHeader { status = GatewayStatus.OK, timestamp = serverNow });
 
-            Assert.InRange(ServerTime.NowMs - serverNow, 0L, 1000L);
-            Assert.InRange((ServerTime.Instance.GetCurrentTime() - DateTime.UtcNow).TotalMinutes, 59.9, 60.1);
+            Assert.InRange(ServerTime.NowMs - serverNow, 0L, 100L);
+            DateTime serverClock = ServerTime.Instance.GetCurrentTime();
+            Assert.InRange((serverClock - DateTime.UtcNow).TotalMinutes, 59.9, 60.1);
+            // a time on the server's clock shows on the device's clock an hour earlier (PangolinNotifications)
+            Assert.InRange((ServerTime.Instance.ServerToLocalTime(serverClock.AddMinutes(30)) - DateTime.UtcNow).TotalMinutes, 29.9, 30.1);
 
-            // A time on the server's clock shows on the device's clock an hour earlier (PangolinNotifications).
-            DateTime keysRecharged = ServerTime.Instance.GetCurrentTime().AddMinutes(30);
-            Assert.InRange((ServerTime.Instance.ServerToLocalTime(keysRecharged) - DateTime.UtcNow).TotalMinutes, 29.9, 30.1);
+            first.Restart();
+            EngineLoop.Step();
+            App second = AppBoot.LoadStartupScene();
+            AppBoot.RunUntil(() => second.Network != null);
+
+            Assert.InRange(ServerTime.NowMs - serverNow - clock.ElapsedMilliseconds, -100L, 100L);
         }
     }
 }
