@@ -330,7 +330,7 @@ public class App : MonoBehaviour
     {
       foreach (var loadingScreen in GameConfigHandler.Instance.GlobalConfig.LoadingScreenConfig.LoadingScreens)
       {
-        GameObject transitionGO = Resources.Load<GameObject>(loadingScreen);
+        GameObject transitionGO = Resources.Load<GameObject>(loadingScreen.prefab);
         RootUI.RegisterRandomTransition(transitionGO.GetComponent<SAUITransition>());
       }
     }

@@ -9,7 +9,7 @@ namespace com.torvinex.pangolin.config
     {
 
 
-        public string[] LoadingScreens = new string[] {};
+        public LoadingScreen[] LoadingScreens = new LoadingScreen[] {};
         public LoadingScreenConfig()
         {
         }
@@ -20,7 +20,7 @@ namespace com.torvinex.pangolin.config
             {
 
                 case 1:
-                    LoadingScreens = _input.ReadStrings();
+                    LoadingScreens = (LoadingScreen[])_input.ReadObjects(typeof(LoadingScreen));
                     break;
                 default:
                     _input.Skip();
@@ -35,6 +35,41 @@ namespace com.torvinex.pangolin.config
             if (LoadingScreens != null)
             {
                 _output.Write(1, LoadingScreens);
+            }
+
+        }
+    }
+
+    public class LoadingScreen : RakshaItem
+    {
+
+        [DefaultValue("")]
+        public string prefab = "";
+        public LoadingScreen()
+        {
+        }
+
+        protected override void ReadKey(int _key, ProtoInput _input)
+        {
+            switch (_key)
+            {
+
+                case 1:
+                    prefab = _input.ReadString();
+                    break;
+                default:
+                    _input.Skip();
+                    break;
+            }
+        }
+
+        
+
+        public override void Write(ProtoOutput _output)
+        {
+            if (!string.IsNullOrEmpty(prefab))
+            {
+                _output.Write(1, prefab);
             }
 
         }
