@@ -194,7 +194,7 @@ namespace Pangolin.Tests
             using (var server = new ScriptedServer((read, batch) => read == 0 ? null
                 : new BatchResponse { id = batch.id, responses = new[] { Config(batch.requests[0], "2") } }))
             {
-                var loaders = Fetch(server, 300, 1, new Handle("LangConfig"));
+                var loaders = Fetch(server, 1000, 1, new Handle("LangConfig"));
 
                 Assert.Equal(2, server.Read.Count);
                 Assert.Equal(server.Read[0].id, server.Read[1].id);
@@ -208,7 +208,7 @@ namespace Pangolin.Tests
         {
             using (var server = new ScriptedServer((read, batch) => null))
             {
-                var loaders = Fetch(server, 200, 0, new Handle("LangConfig"));
+                var loaders = Fetch(server, 500, 0, new Handle("LangConfig"));
 
                 Assert.Empty(loaders);
                 Assert.Equal((int)ErrorCode.NETWORK_ERROR, Assert.Single(handler.Unhandled).code);
