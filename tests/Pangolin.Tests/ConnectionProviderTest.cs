@@ -13,24 +13,6 @@ namespace Pangolin.Tests
     // EnvironmentPrefs chooses; here the "local" one, moved to a free port.
     public class ConnectionProviderTest : EngineTest
     {
-        private sealed class LocalEnvironment : IDisposable
-        {
-            private readonly LoginConfig login = AppConfig.envConfigs["local"].Login;
-            private readonly int port;
-
-            public LocalEnvironment(int port)
-            {
-                this.port = login.port;
-                login.port = port;
-                EnvironmentPrefs.environment = "local";
-            }
-
-            public void Dispose()
-            {
-                login.port = port;
-            }
-        }
-
         private static int FreePort()
         {
             var listener = new TcpListener(IPAddress.Loopback, 0);

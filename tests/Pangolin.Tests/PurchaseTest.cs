@@ -14,24 +14,6 @@ namespace Pangolin.Tests
     // In-app purchases as the game makes them, online with the server stand-in, on the billing stand-in that answers unpaid.
     public class PurchaseTest : EngineTest
     {
-        private sealed class LocalEnvironment : IDisposable
-        {
-            private readonly LoginConfig login = AppConfig.envConfigs["local"].Login;
-            private readonly int port;
-
-            public LocalEnvironment(int port)
-            {
-                this.port = login.port;
-                login.port = port;
-                EnvironmentPrefs.environment = "local";
-            }
-
-            public void Dispose()
-            {
-                login.port = port;
-            }
-        }
-
         private static bool Shows(BaseDialog dialog, string text)
         {
             return dialog != null && dialog.GetComponentsInChildren<Text>(true).Any(t => t.text != null && t.text.Contains(text));
