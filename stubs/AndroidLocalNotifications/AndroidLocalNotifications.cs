@@ -1,5 +1,5 @@
 // Stands in for the Android local notifications plugin: schedules notifications with the device by id, and
-// cancels them. There is no device here: it keeps what is scheduled and what was cancelled, and shows nothing.
+// cancels them. There is no device here: it keeps what is scheduled until it is cancelled, and shows nothing.
 using System;
 using System.Collections.Generic;
 using UnityEngine;

@@ -9,6 +9,7 @@ using JetBrains.Annotations;
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.SceneManagement;
+using com.torvinex.logger;
 using com.torvinex.pangolin.config;
 using com.torvinex.pangolin.events;
 using com.torvinex.pangolin.network;

@@ -18,6 +18,5 @@ public static class LogSetup
     public static void EnablePasswordProtectedAccess()
     {
         PasswordProtectedAccess = true;
-        Logger.InfoCh("log", "Password protected log access enabled");
     }
 }

@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
-using System.Text.Json;
+using JsonFx.Json;
 using UnityEngine;
 
 /// <summary>
@@ -44,7 +44,7 @@ public class LogstashLogger
             { "environment", EnvironmentPrefs.environment },
             { "log", lines.ToArray() }
         };
-        pending.Add(JsonSerializer.Serialize(fields));
+        pending.Add(JsonWriter.Serialize(fields));
     }
 
     public void Service()

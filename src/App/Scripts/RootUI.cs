@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using com.torvinex.logger;
 using com.torvinex.pangolin.config;
 using com.torvinex.unityui;
 using com.torvinex.utils;
@@ -96,7 +97,8 @@ public class RootUI : MonoBehaviour
     /// </summary>
     private T InitDialogs<T>(T spawned) where T : Object
     {
-        GameObject spawnedObject = spawned as GameObject ?? (spawned as Component)?.gameObject;
+        Component spawnedComponent = spawned as Component;
+        GameObject spawnedObject = spawnedComponent != null ? spawnedComponent.gameObject : spawned as GameObject;
         if (spawnedObject != null)
         {
             foreach (BaseDialog dialog in spawnedObject.GetComponentsInChildren<BaseDialog>(true))

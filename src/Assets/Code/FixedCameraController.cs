@@ -6,9 +6,6 @@ using UnityEngine;
 /// </summary>
 class FixedCameraController : ICameraController, ILateTickable
 {
-    private const float RoadWidth = 935f;
-    private const float ViewDistance = 1600f;
-
     Camera Camera;
 
     public FixedCameraController(GameSessionModel gameSession, Camera main)
@@ -20,9 +17,9 @@ class FixedCameraController : ICameraController, ILateTickable
 
     public void LateTick(float deltaTime)
     {
-        Camera.orthographicSize = RoadWidth * 0.5f * Screen.height / Screen.width;
+        Camera.orthographicSize = GameConstants.RoadWidth * 0.5f * Screen.height / Screen.width;
         Camera.transform.rotation = Quaternion.identity;
-        Camera.transform.position = new Vector3(0f, ViewDistance * 0.5f, -60f);
+        Camera.transform.position = new Vector3(0f, GameConstants.VirtualScreenHeight * 0.5f, -60f);
     }
     #endregion
 }

@@ -3,6 +3,7 @@ using System.Collections;
 using System.Collections.Generic;
 using RenviDex;
 using UnityEngine;
+using com.torvinex.logger;
 
 namespace MelvaRa
 {

@@ -1,5 +1,6 @@
 using System;
 using System.Collections;
+using com.torvinex.logger;
 using com.torvinex.rpc.userservice;
 using UnityEngine;
 

@@ -3,6 +3,7 @@ using System.Collections;
 using JsonFx.Json;
 using System;
 using System.Collections.Generic;
+using com.torvinex.logger;
 using com.torvinex.rpc.userservice;
 
 

@@ -5,6 +5,7 @@ using System.Linq;
 using System.Text;
 using UnityEngine;
 using com.torvinex.cms;
+using com.torvinex.logger;
 using com.torvinex.network;
 using com.torvinex.pangolin.commands;
 using com.torvinex.pangolin.config;

@@ -1,5 +1,6 @@
 using System;
 using System.Linq;
+using com.torvinex.logger;
 using com.torvinex.pangolin.config;
 using com.torvinex.pangolin.events;
 using com.torvinex.pangolin.model;

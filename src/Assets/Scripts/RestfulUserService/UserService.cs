@@ -1,4 +1,5 @@
 using System.Diagnostics.CodeAnalysis;
+using com.torvinex.logger;
 using com.torvinex.network;
 using com.torvinex.network.proto;
 using com.torvinex.rpc;

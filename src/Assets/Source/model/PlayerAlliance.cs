@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using System.Linq;
 using com.torvinex.alliances;
 using com.torvinex.alliances.model;
+using com.torvinex.logger;
 using com.torvinex.pangolin.alliances;
 using com.torvinex.pangolin.alliances.events;
 using com.torvinex.pangolin.config;

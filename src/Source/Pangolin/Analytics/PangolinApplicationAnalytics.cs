@@ -1,5 +1,6 @@
 using System;
 using CrashLogging;
+using com.torvinex.logger;
 
 public class PangolinApplicationAnalytics : BaseApplicationAnalytics
 {

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using UnityEngine;
+using com.torvinex.logger;
 
 // Logging and restoring network transactions to disk
 public class NetworkTransactionLog

@@ -1,5 +1,3 @@
-global using com.torvinex.logger;
-
 using System;
 using System.Collections;
 using System.Text;

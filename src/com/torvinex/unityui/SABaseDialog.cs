@@ -1,4 +1,5 @@
 using UnityEngine;
+using com.torvinex.logger;
 
 namespace com.torvinex.unityui
 {

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using UnityEngine;
+using com.torvinex.logger;
 using Object = UnityEngine.Object;
 
 namespace com.torvinex.unityui

@@ -1,5 +1,6 @@
 using System;
 using System.Linq;
+using com.torvinex.logger;
 using com.torvinex.pangolin.ui;
 using UnityEngine;
 

@@ -5,6 +5,7 @@ using System.Linq;
 using UnityEngine;
 using pangolin;
 using pangolin.Utility;
+using com.torvinex.logger;
 using com.torvinex.pangolin;
 using com.torvinex.pangolin.config;
 using com.torvinex.pangolin.events;

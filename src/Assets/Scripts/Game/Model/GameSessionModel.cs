@@ -81,8 +81,8 @@ public class GameSessionModel : ITickable
     private ZoneTemplate activeZoneTemplate;
 
    
-    public const int LaneCount = 5;
-    public const float LaneWidth = 187f;
+    public const int LaneCount = GameConstants.NumLanes;
+    public const float LaneWidth = GameConstants.LaneWidth;
     public bool[] LaneVehicleDisable = new bool[5];
 
     public string LastObstacleSpawned = "none";

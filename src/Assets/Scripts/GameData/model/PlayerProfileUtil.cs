@@ -4,6 +4,7 @@ using System.Text;
 using System.Linq;
 using raksha;
 using System;
+using com.torvinex.logger;
 using com.torvinex.pangolin.events;
 using com.torvinex.pangolin.network;
 using com.torvinex.pangolin.model;

@@ -2,6 +2,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 
+using com.torvinex.logger;
 using com.torvinex.pangolin.config;
 using UnityEngine;
 

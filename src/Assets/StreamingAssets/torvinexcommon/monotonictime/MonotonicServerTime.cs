@@ -1,5 +1,6 @@
 using System;
 using System.Globalization;
+using com.torvinex.logger;
 using com.torvinex.servertime;
 using JsonFx.Json;
 using UnityEngine;

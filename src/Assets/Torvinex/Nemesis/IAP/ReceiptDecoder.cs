@@ -5,6 +5,7 @@ using System.IO;
 using System.Text;
 using System.Threading;
 using UnityEngine;
+using com.torvinex.logger;
 
 namespace com.torvinex.pangolin.iap
 {

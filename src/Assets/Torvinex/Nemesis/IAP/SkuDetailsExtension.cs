@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Globalization;
 using OnePF;
 using JsonFx.Json;
+using com.torvinex.logger;
 
 /// <summary>
 /// Exposes IInAppBilling functionality in a friendlier way.

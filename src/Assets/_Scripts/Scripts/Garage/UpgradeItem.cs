@@ -6,7 +6,8 @@ using com.torvinex.pangolin.model;
 using UI;
 using com.torvinex.unityui;
 using UpgradeOption = com.torvinex.pangolin.config.UpgradeItem;
-namespace UI;
+namespace UI
+{
 #pragma warning disable 0108
 
 public class UpgradeItem : MonoBehaviour
@@ -734,4 +735,5 @@ public class UpgradeItem : MonoBehaviour
 		}
 	}
 
+}
 }

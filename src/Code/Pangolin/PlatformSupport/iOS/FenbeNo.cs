@@ -1,6 +1,7 @@
 using System.Runtime.InteropServices;
 using AOT;
 using UnityEngine;
+using com.torvinex.logger;
 
 namespace RenviDex
 {

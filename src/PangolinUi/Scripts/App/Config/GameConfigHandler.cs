@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using UnityEngine;
 using Pangolin.Utility;
+using com.torvinex.logger;
 using com.torvinex.pangolin.config;
 using com.torvinex.pangolin.model;
 using raksha;

@@ -4,6 +4,7 @@ using System.Linq;
 using UnityEngine;
 using Pangolin.Utility;
 using raksha;
+using com.torvinex.logger;
 using com.torvinex.sharedlang;
 
 public class LangConfigHandler : ConfigHandle<com.torvinex.sharedlang.LangConfig>, ITranslator

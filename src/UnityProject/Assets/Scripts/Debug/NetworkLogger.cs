@@ -1,6 +1,7 @@
 using System;
 using System.Text;
 
+using com.torvinex.logger;
 using com.torvinex.rpc;
 using com.torvinex.pangolin.commands;
 

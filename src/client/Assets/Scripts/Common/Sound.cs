@@ -1,5 +1,6 @@
 using UnityEngine;
 using Fabric;
+using com.torvinex.logger;
 
 public class Sound : MonoBehaviour
 {

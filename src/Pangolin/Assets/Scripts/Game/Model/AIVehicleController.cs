@@ -40,7 +40,7 @@ public class AIVehicleController : BaseVehicleController
                 break;
         }
 
-        if (Model.Template.weaponSystem != null && Model.Runner.Distance <= 1600f && GameSession.State == GameSessionModel.GameState.Playing)
+        if (Model.Template.weaponSystem != null && Model.Runner.Distance <= GameConstants.VirtualScreenHeight && GameSession.State == GameSessionModel.GameState.Playing)
         {
             for (int i = 0; i < Model.Template.weaponSystem.weaponHardpoints.Length; i++)
             {

@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using com.torvinex.logger;
 using com.torvinex.pangolin.config;
 using com.torvinex.pangolin.model;
 using UnityEngine;

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Castle.Core.Internal;
+using com.torvinex.logger;
 using com.torvinex.pangolin;
 using com.torvinex.pangolin.config;
 using com.torvinex.pangolin.events;

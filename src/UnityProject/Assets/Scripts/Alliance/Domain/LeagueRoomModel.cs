@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using JsonFx.Json;
 using UnityEngine;
+using com.torvinex.logger;
 using com.torvinex.pangolin.config;
 using com.torvinex.pangolin.model;
 using com.torvinex.rpc;

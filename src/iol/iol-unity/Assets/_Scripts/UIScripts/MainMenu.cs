@@ -1,3 +1,4 @@
+using com.torvinex.logger;
 using com.torvinex.pangolin.config;
 using com.torvinex.pangolin.model;
 using System.Collections;

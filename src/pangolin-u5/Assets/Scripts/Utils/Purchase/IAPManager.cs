@@ -5,6 +5,7 @@ using System.Collections.Generic;
 using System.Collections;
 using System.Linq;
 using System.Text;
+using com.torvinex.logger;
 using com.torvinex.pangolin.commands;
 using com.torvinex.rpc;
 using com.torvinex.network;

@@ -1,6 +1,7 @@
 using System;
 using System.Linq;
 using com.torvinex.eventbus;
+using com.torvinex.logger;
 using com.torvinex.network;
 using com.torvinex.pangolin.commands;
 using com.torvinex.pangolin.config;

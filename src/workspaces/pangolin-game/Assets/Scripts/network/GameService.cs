@@ -1,4 +1,5 @@
 using System;
+using com.torvinex.logger;
 using com.torvinex.rpc;
 using com.torvinex.pangolin.commands;
 using com.torvinex.pangolin.network;
