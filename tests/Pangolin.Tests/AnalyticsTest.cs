@@ -1,11 +1,6 @@
-using System;
 using System.Collections.Generic;
-using System.Diagnostics;
 using System.Linq;
-using System.Threading;
 using CrashLogging;
-using StandIn;
-using UnityEngine;
 using Xunit;
 
 namespace Pangolin.Tests

@@ -1,4 +1,5 @@
 using System.IO;
+using com.torvinex.pangolin.config;
 using StandIn;
 using Xunit;
 
@@ -49,6 +50,9 @@ namespace Pangolin.Tests
         {
             App first = AppBoot.BootToMainMenu();
             string clide = first.Profile.LocalClide;
+            first.Profile.Resources.Add(ResourceType.SoftCurrency1, 1234, false, false);
+            first.ProfileUtil.SaveAndSend();
+            int cash = first.Profile.Resources.Get(ResourceType.SoftCurrency1);
 
             first.Restart();
             EngineLoop.Step();
@@ -58,18 +62,16 @@ namespace Pangolin.Tests
             Assert.NotSame(first, second);
             Assert.Equal(clide, second.Profile.LocalClide);
             Assert.Equal("Tester", second.Profile.Name);
+            Assert.Equal(cash, second.Profile.Resources.Get(ResourceType.SoftCurrency1));
             Assert.Empty(EngineLoop.Exceptions);
         }
 
         [Fact]
         public void TheBootRegistersTheDevConsolesMenus()
         {
-            const string appsFlyerOff = "switch/pangolin.AppsFlyerEnabled/off";
-            JBConsole.AddMenu(appsFlyerOff, () => { });
-
             AppBoot.BootToMainMenu();
 
-            Assert.True(JBConsole.RunMenu(appsFlyerOff));
+            Assert.True(JBConsole.RunMenu("switch/pangolin.AppsFlyerEnabled/off"));
             Assert.False(DeviceSettings.AppsFlyerEnabled);
         }
     }

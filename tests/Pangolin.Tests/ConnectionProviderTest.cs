@@ -1,10 +1,5 @@
-using System;
-using System.Diagnostics;
 using System.Net;
 using System.Net.Sockets;
-using System.Threading;
-using StandIn;
-using UnityEngine;
 using Xunit;
 
 namespace Pangolin.Tests

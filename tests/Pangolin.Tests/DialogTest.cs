@@ -1,9 +1,5 @@
 using System;
-using System.Diagnostics;
-using System.Threading;
 using com.torvinex.pangolin.config;
-using StandIn;
-using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
@@ -13,33 +9,23 @@ namespace Pangolin.Tests
     public class DialogTest : EngineTest
     {
         [Fact]
-        public void AConfirmDialogOpensOnTheMenuAndIsGoneOnceClosed()
+        public void AConfirmDialogOpensOnTheMenuShowingItsPriceAndIsGoneOnceClosed()
         {
             App app = AppBoot.BootToMainMenu();
             var menu = (MainMenu)app.RootUI.Dialogs.CurrentDialog;
 
-            ConfirmDialog.AppendSequence(new ConfirmDialog.Parameters("Sure?", "OK", null, null));
+            var price = new Resource { type = ResourceType.SoftCurrency1, amount = 250 };
+            ConfirmDialog.AppendSequence(new ConfirmDialog.Parameters("Buy?", price, null, null));
             AppBoot.RunUntil(() => app.RootUI.Dialogs.CurrentDialog is ConfirmDialog);
             var dialog = (ConfirmDialog)app.RootUI.Dialogs.CurrentDialog;
+            var symbol = dialog.GetComponentInChildren<ResourceSymbol>(true);
+            AppBoot.RunUntil(() => Array.Exists(symbol.GetComponentsInChildren<Text>(true), text => text.text == "250"));
 
             dialog.Close();
             Assert.True(dialog.IsClosed);
             Assert.Same(menu, app.RootUI.Dialogs.CurrentDialog);
             AppBoot.RunUntil(() => dialog == null);
             Assert.False(app.SequenceRunner.HasAnythingToDo());
-        }
-
-        [Fact]
-        public void AConfirmDialogsResourceSymbolShowsThePrice()
-        {
-            App app = AppBoot.BootToMainMenu();
-
-            var price = new Resource { type = ResourceType.SoftCurrency1, amount = 250 };
-            ConfirmDialog.AppendSequence(new ConfirmDialog.Parameters("Buy?", price, null, null));
-            AppBoot.RunUntil(() => app.RootUI.Dialogs.CurrentDialog is ConfirmDialog);
-            var symbol = app.RootUI.Dialogs.CurrentDialog.GetComponentInChildren<ResourceSymbol>(true);
-
-            AppBoot.RunUntil(() => Array.Exists(symbol.GetComponentsInChildren<Text>(true), text => text.text == "250"));
         }
     }
 }

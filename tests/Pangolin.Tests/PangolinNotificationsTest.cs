@@ -1,10 +1,6 @@
 using System;
 using System.Collections;
-using System.Diagnostics;
 using System.Linq;
-using System.Threading;
-using StandIn;
-using UnityEngine;
 using Xunit;
 
 namespace Pangolin.Tests

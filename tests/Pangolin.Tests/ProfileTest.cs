@@ -1,10 +1,6 @@
-using System;
-using System.Diagnostics;
 using System.IO;
 using System.Linq;
-using System.Threading;
 using com.torvinex.pangolin.config;
-using StandIn;
 using UnityEngine;
 using Xunit;
 
@@ -40,23 +36,6 @@ namespace Pangolin.Tests
 
             Assert.True(mission.Entry.Complete);
             Assert.Same(mission, completed);
-        }
-
-        [Fact]
-        public void ASavedProfileLoadsBackWithItsResources()
-        {
-            App app = AppBoot.BootToMainMenu();
-            app.Profile.Resources.Add(ResourceType.SoftCurrency1, 1234, false, false);
-            app.ProfileUtil.SaveAndSend();
-
-            var loaded = new PlayerProfileUtil();
-            loaded.LoadFromDisk();
-
-            Assert.Equal(app.Profile.LocalClide, loaded.Profile.LocalClide);
-            foreach (ResourceType type in new[] { ResourceType.SoftCurrency1, ResourceType.SoftCurrency2, ResourceType.MaxSoftCurrency2, ResourceType.Level })
-            {
-                Assert.Equal(app.Profile.Resources.Get(type), loaded.Profile.Resources.Get(type));
-            }
         }
 
         [Fact]

@@ -1,11 +1,6 @@
-using System;
-using System.Diagnostics;
 using System.Linq;
-using System.Threading;
 using com.torvinex.pangolin.config;
 using com.torvinex.pangolin.events;
-using StandIn;
-using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 

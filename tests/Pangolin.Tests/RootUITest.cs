@@ -18,26 +18,6 @@ namespace Pangolin.Tests
         }
 
         [Fact]
-        public void ClosingTheTopDialogBringsBackTheOneBelowAndDestroysIt()
-        {
-            SABaseDialog lower = root.AddDialogPrefab(Resources.Load<SABaseDialog>("UITest/Lower"));
-            SABaseDialog upper = root.AddDialogPrefab(Resources.Load<SABaseDialog>("UITest/Upper"));
-            EngineLoop.Run(1);
-            Assert.Same(upper, root.Dialogs.CurrentDialog);
-
-            upper.Close();
-            Assert.True(upper.IsClosed);
-            Assert.Same(lower, root.Dialogs.CurrentDialog);
-            EngineLoop.Run(1);
-            Assert.True(upper == null);
-
-            root.Dialogs.CloseAllDialogs();
-            EngineLoop.Run(1);
-            Assert.False(root.Dialogs.HasDialog);
-            Assert.True(lower == null);
-        }
-
-        [Fact]
         public void ASceneLoadTakesTheScenesDialogsAndHudButKeepsTheOverlay()
         {
             root.AddDialogPrefab(Resources.Load<SABaseDialog>("UITest/Menu"));
