@@ -103,6 +103,15 @@ namespace DG.Tweening
             return GotoCycle(toCycle, to - toCycle * duration, withCallbacks);
         }
 
+        // Back to the start as before it was played, not complete: a zero-length tween (whose start is its end) too,
+        // so that playing it on reaches its end and its complete callback again
+        internal void Rewind()
+        {
+            GotoFull(0f, false);
+            cycle = 0;
+            isComplete = false;
+        }
+
         private bool GotoCycle(int toCycle, float toPosition, bool withCallbacks)
         {
             if (!startupDone)

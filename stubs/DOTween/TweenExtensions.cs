@@ -62,7 +62,7 @@ namespace DG.Tweening
                 return;
             }
             t.elapsedDelay = includeDelay ? 0f : t.delay;
-            t.GotoFull(0f, false);
+            t.Rewind();
             t.isPlaying = true;
         }
 
