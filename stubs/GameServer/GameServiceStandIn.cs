@@ -1,7 +1,8 @@
 // Stands in for the game server's game service. It keeps what the game sends (profiles, the league room each player
 // asked for, alliances and their members) and answers from that: a sync gets the profile last sent, a league room or
-// the leaderboard lists the players by the high score in their profiles. It knows no game rules: rewards are granted
-// as asked, events may always start, and purchases may start but are never paid.
+// the leaderboard lists the players by the high score in their profiles, each with its profile's level (the
+// leaderboard ranks from 1). It knows no game rules: rewards are granted as asked, events may always start, and
+// purchases may start but are never paid.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -144,7 +145,8 @@ namespace GameServer
                 {
                     Name = account.Profile.Name,
                     SanitisedName = account.Profile.SanitisedName,
-                    ProfileImage = account.Profile.ProfileImage
+                    ProfileImage = account.Profile.ProfileImage,
+                    Level = account.Profile.Resources.Where(r => r.type == ResourceType.Level).Select(r => r.amount).FirstOrDefault()
                 }
             };
         }
@@ -165,7 +167,7 @@ namespace GameServer
             return new GetLeaderboardResp
             {
                 Players = ranked.Skip(request.offset).Take(request.count).Select(Entry).ToArray(),
-                MyPosition = request.includeMyPosition ? ranked.IndexOf(account) : -1
+                MyPosition = request.includeMyPosition ? ranked.IndexOf(account) + 1 : -1
             };
         }
 
