@@ -6,8 +6,9 @@
 //   and lines starting with # are skipped); each is looked up by its full or plain name in the loaded assemblies.
 //   A line "Type.member = value" sets a field or property of that component as the prefab would: the value is true,
 //   false, a number, an enum member's name, null (a reference the prefab leaves empty), the name of another
-//   component type on the root, which it then points at, or, for serialized data (an array or a serializable
-//   class), its JSON.
+//   component type on the root, which it then points at, the path of another prefab (holding a /), whose root or
+//   component of the member's type it then points at, or, for serialized data (an array or a serializable class),
+//   its JSON.
 //   The game's script assemblies beside the build output are loaded when a type is looked up, as the engine loads
 //   them all before any scene.
 //   Loaded by type with no such file, a prefab is a blank object carrying the component asked for.
@@ -140,6 +141,7 @@ namespace UnityEngine
             else if (type.IsPrimitive) value = Convert.ChangeType(double.Parse(text, System.Globalization.CultureInfo.InvariantCulture), type);
             else if (type.IsEnum) value = Enum.Parse(type, text);
             else if (text.StartsWith("[") || text.StartsWith("{")) value = System.Text.Json.JsonSerializer.Deserialize(text, type, new System.Text.Json.JsonSerializerOptions { IncludeFields = true });
+            else if (text.Contains('/')) value = type == typeof(GameObject) ? LoadPrefab(text, type) : LoadPrefab(text, type).GetComponent(type);
             else value = prefab.GetComponent(FindType(text, file));
             if (field != null) field.SetValue(component, value);
             else property.SetValue(component, value);

@@ -2,7 +2,7 @@
 // reference to a component or game object that nothing set gets a blank child object carrying it (a sprite
 // renderer with a blank sprite), or, when the field's name ends in "Prefab", a blank prefab that stays out of the
 // scene until instantiated; null arrays and lists become empty; serializable plain objects (UnityEvent, ...)
-// are created, and those already there are wired the same way.
+// are created, and those already there, alone or in arrays and lists, are wired the same way.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -61,7 +61,14 @@ namespace StandIn
                 }
                 else if (value != null)
                 {
-                    if (IsSerializableClass(ft) && nesting < MaxNesting) Fill(value, ft, owner, nesting + 1);
+                    if (value is IList items && nesting < MaxNesting)
+                    {
+                        foreach (object item in items)
+                        {
+                            if (item != null && IsSerializableClass(item.GetType())) Fill(item, item.GetType(), owner, nesting + 1);
+                        }
+                    }
+                    else if (IsSerializableClass(ft) && nesting < MaxNesting) Fill(value, ft, owner, nesting + 1);
                 }
                 else if (ft.IsArray)
                 {

@@ -332,6 +332,11 @@ public class MainMenu : BaseDialog
         App.Instance.RootUI.AddDialogPrefab<BaseDialog>(ResourceCache.Load<BaseDialog>("UIPrefabs/LeagueViewMenu"));
     }
 
+    public void OnAllianceButtonPressed()
+    {
+        App.Instance.RootUI.AddDialogPrefab<BaseDialog>(ResourceCache.Load<BaseDialog>(App.Instance.Profile.Alliance.MyAlliance != null ? "UIPrefabs/Alliance/InAllianceDialog" : "UIPrefabs/Alliance/NotInAllianceDialog"));
+    }
+
     public void OnShopButtonPressed()
     {
         App.Instance.OpenShopMenu("shop_button");

@@ -1,0 +1,76 @@
+using System.Linq;
+using com.torvinex.pangolin.config;
+using com.torvinex.pangolin.model;
+using com.torvinex.pangolin.ui.alliance;
+using com.torvinex.pangolin.ui.alliances;
+using StandIn;
+using UnityEngine.UI;
+using Xunit;
+
+namespace Pangolin.Tests
+{
+    // Crews, from the main menu, online with the server stand-in.
+    public class AllianceTest : EngineTest
+    {
+        private readonly GameServer.Server server = new GameServer.Server(0);
+        private readonly LocalEnvironment local;
+
+        public AllianceTest()
+        {
+            local = new LocalEnvironment(server.Port);
+        }
+
+        public override void Dispose()
+        {
+            base.Dispose();
+            local.Dispose();
+            server.Dispose();
+        }
+
+        // Boots online, with what a crew costs to create.
+        private static App BootWithCrewMoney()
+        {
+            App app = AppBoot.BootToMainMenu();
+            AppBoot.RunUntil(() => app.Network.HaveDoneInitialSync);
+            app.Profile.Resources.Add(GameConfigHandler.Instance.Data.AllianceConfig.createAllianceCost, false, true, false);
+            return app;
+        }
+
+        [Fact]
+        public void APlayerInNoCrewCreatesOneAndSeesItsScreen()
+        {
+            App app = BootWithCrewMoney();
+
+            MenuScreensTest.Open<NotInAllianceDialog>(app, menu => menu.OnAllianceButtonPressed()).ClickCreateAlliance();
+            MenuScreensTest.Current<CreateAllianceDialog>(app).ClickCreateAlliance();
+
+            AppBoot.RunUntil(() => app.RootUI.Dialogs.ContainsDialog(d => d is InAllianceDialog));
+            Assert.NotNull(app.Profile.Alliance.MyAlliance);
+            Assert.Empty(EngineLoop.Exceptions);
+        }
+
+        [Fact]
+        public void APlayerWhoLeftTheirCrewFindsItAndJoinsAgain()
+        {
+            App app = BootWithCrewMoney();
+            PlayerAlliance alliance = app.Profile.Alliance;
+            alliance.StartCreateAlliance(new PangolinAllianceInfoTO { name = "Road Rats" }, null, null);
+            AppBoot.RunUntil(() => alliance.MyAlliance != null);
+            alliance.StartLeaveAlliance(null, null);
+            AppBoot.RunUntil(() => alliance.MyAlliance == null);
+
+            MenuScreensTest.Open<NotInAllianceDialog>(app, menu => menu.OnAllianceButtonPressed()).ClickFindAlliance();
+            var find = MenuScreensTest.Current<FindAllianceDialog>(app);
+            var search = find.GetComponentInChildren<InputField>();
+            search.text = "Road";
+            search.onEndEdit.Invoke(search.text);
+            AppBoot.RunUntil(() => find.GetComponentInChildren<AllianceJoinButton>() != null);
+            find.GetComponentInChildren<AllianceJoinButton>().GetComponentInChildren<ButtonSymbol>().OnClick.Invoke();
+            MenuScreensTest.Current<BasicDialog>(app).GetComponentsInChildren<ButtonSymbol>().First().OnClick.Invoke();
+
+            MenuScreensTest.Current<InAllianceDialog>(app);
+            Assert.Equal("Road Rats", alliance.MyAlliance.Info.name);
+            Assert.Empty(EngineLoop.Exceptions);
+        }
+    }
+}
