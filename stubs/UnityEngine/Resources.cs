@@ -4,10 +4,11 @@
 // - Art (Sprite, Texture2D, Material, ...): a blank placeholder named after the path.
 // - A prefab: the file "<path>.prefab.txt" names the component types on its root object, one a line (blank lines
 //   and lines starting with # are skipped); each is looked up by its full or plain name in the loaded assemblies.
+//   "Child/Type" (or "Child/Grandchild/Type") puts the component on that child of the root, made when first named.
 //   A line "Type.member = value" sets a field or property of that component as the prefab would: the value is true,
-//   false, a number, an enum member's name, null (a reference the prefab leaves empty), the name of another
-//   component type on the root, which it then points at, or, for serialized data (an array or a serializable
-//   class), its JSON.
+//   false, a number, an enum member's name, null (a reference the prefab leaves empty), another component of the
+//   prefab ("Type" or "Child/Type"), which it then points at, another prefab ("<path>.prefab"), or, for
+//   serialized data (an array or a serializable class), its JSON.
 //   The game's script assemblies beside the build output are loaded when a type is looked up, as the engine loads
 //   them all before any scene.
 //   Loaded by type with no such file, a prefab is a blank object carrying the component asked for.
@@ -93,7 +94,7 @@ namespace UnityEngine
                     string name = line.Trim();
                     if (name.Length == 0 || name.StartsWith("#")) continue;
                     if (name.Contains('=')) settings.Add(name);
-                    else prefab.AddComponentQuietly(FindType(name, file));
+                    else Holder(prefab, ref name).AddComponentQuietly(FindType(name, file));
                 }
                 foreach (string setting in settings) Set(prefab, setting, file);
             }
@@ -121,7 +122,7 @@ namespace UnityEngine
             string target = setting.Substring(0, setting.IndexOf('=')).Trim();
             string text = setting.Substring(setting.IndexOf('=') + 1).Trim();
             int dot = target.LastIndexOf('.');
-            Component component = dot > 0 ? prefab.GetComponent(FindType(target.Substring(0, dot), file)) : null;
+            Component component = dot > 0 ? Find(prefab, target.Substring(0, dot), file) : null;
             if (component == null) throw new InvalidDataException(file + ": nothing on the prefab to set in " + setting);
             const BindingFlags any = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
             string member = target.Substring(dot + 1);
@@ -140,10 +141,37 @@ namespace UnityEngine
             else if (type.IsPrimitive) value = Convert.ChangeType(double.Parse(text, System.Globalization.CultureInfo.InvariantCulture), type);
             else if (type.IsEnum) value = Enum.Parse(type, text);
             else if (text.StartsWith("[") || text.StartsWith("{")) value = System.Text.Json.JsonSerializer.Deserialize(text, type, new System.Text.Json.JsonSerializerOptions { IncludeFields = true });
-            else value = prefab.GetComponent(FindType(text, file));
+            else if (text.EndsWith(".prefab")) value = Load(text.Substring(0, text.Length - ".prefab".Length), type);
+            else value = Find(prefab, text, file);
             if (field != null) field.SetValue(component, value);
             else property.SetValue(component, value);
             if (value == null) Wiring.LeaveEmpty(component, member);
+        }
+
+        // "Type" or "Child/Type": the component of that type on the root or on that child.
+        private static Component Find(GameObject prefab, string name, string file)
+        {
+            return Holder(prefab, ref name).GetComponent(FindType(name, file));
+        }
+
+        // The object that "Child/Type" names (the root for a plain "Type"), made when first named; name is left as the type.
+        private static GameObject Holder(GameObject prefab, ref string name)
+        {
+            int slash = name.LastIndexOf('/');
+            GameObject holder = prefab;
+            if (slash < 0) return holder;
+            foreach (string part in name.Substring(0, slash).Split('/'))
+            {
+                Transform child = holder.transform.children.Find(t => t.gameObject.name == part);
+                if (child == null)
+                {
+                    child = new GameObject(part, false, false).transform;
+                    child.Reparent(holder.transform, false);
+                }
+                holder = child.gameObject;
+            }
+            name = name.Substring(slash + 1);
+            return holder;
         }
 
         private static string PrefabFile(string path)

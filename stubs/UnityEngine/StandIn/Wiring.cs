@@ -1,8 +1,9 @@
 // Stands in for the Unity engine: hands a script the wiring its prefab would have given it. Each serialized
 // reference to a component or game object that nothing set gets a blank child object carrying it (a sprite
 // renderer with a blank sprite), or, when the field's name ends in "Prefab", a blank prefab that stays out of the
-// scene until instantiated; null arrays and lists become empty; serializable plain objects (UnityEvent, ...)
-// are created, and those already there are wired the same way.
+// scene until instantiated; a material, which is art, is a blank one; null arrays and lists become empty;
+// serializable plain objects (UnityEvent, ...) are created, and those already there, alone or in an array or list,
+// are wired the same way.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -62,6 +63,13 @@ namespace StandIn
                 else if (value != null)
                 {
                     if (IsSerializableClass(ft) && nesting < MaxNesting) Fill(value, ft, owner, nesting + 1);
+                    else if (value is IList items && nesting < MaxNesting)
+                    {
+                        foreach (object item in items)
+                        {
+                            if (item != null && IsSerializableClass(item.GetType())) Fill(item, item.GetType(), owner, nesting + 1);
+                        }
+                    }
                 }
                 else if (ft.IsArray)
                 {
@@ -82,6 +90,7 @@ namespace StandIn
 
         private static Object Placeholder(Type type, string name, GameObject owner)
         {
+            if (type == typeof(Material)) return new Material(name);
             bool isObject = type == typeof(GameObject);
             if (!isObject && (!typeof(Component).IsAssignableFrom(type) || type.IsAbstract || type.IsInterface
                 || type == typeof(Component) || type == typeof(Behaviour) || type == typeof(MonoBehaviour)))
