@@ -1,0 +1,40 @@
+using System.Linq;
+using com.torvinex.pangolin.config;
+using StandIn;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+namespace Pangolin.Tests
+{
+    // The shop as the main menu opens it: it lists every active item, and a buy confirmed inside it is granted.
+    public class ShopTest : EngineTest
+    {
+        private static Text Label(Component dialog, string text)
+        {
+            return dialog.GetComponentsInChildren<Text>(true).FirstOrDefault(t => t.text == text);
+        }
+
+        [Fact]
+        public void TheShopListsEveryActiveItemAndGrantsABuyConfirmedInIt()
+        {
+            App app = AppBoot.BootToMainMenu();
+            app.Profile.Resources.Add(ResourceType.PremiumCurrency, 20, false, false);
+            int diamonds = app.Profile.Resources.Get(ResourceType.PremiumCurrency);
+            int cash = app.Profile.Resources.Get(ResourceType.SoftCurrency1);
+            ((MainMenu)app.RootUI.Dialogs.CurrentDialog).OnShopButtonPressed();
+            var shop = (ShopMenu)app.RootUI.Dialogs.CurrentDialog;
+            ShopItemTemplate[] items = app.Profile.Shop.GetActiveShopItems().Where(i => !i.IsDroneMenuItem).ToArray();
+            AppBoot.RunUntil(() => items.All(i => Label(shop, Lang.Tran(i.Name)) != null));
+
+            Label(shop, Lang.Tran("shop-cash-small")).transform.parent.GetComponentInChildren<ButtonSymbol>().OnClick.Invoke();
+            AppBoot.RunUntil(() => app.RootUI.Dialogs.CurrentDialog is ConfirmDialog);
+            app.RootUI.Dialogs.CurrentDialog.GetComponentInChildren<ButtonSymbol>().OnClick.Invoke();
+
+            Assert.Equal(diamonds - 20, app.Profile.Resources.Get(ResourceType.PremiumCurrency));
+            Assert.Equal(cash + 2000, app.Profile.Resources.Get(ResourceType.SoftCurrency1));
+            EngineLoop.Step();
+            Assert.Empty(EngineLoop.Exceptions);
+        }
+    }
+}
