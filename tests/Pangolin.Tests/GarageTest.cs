@@ -8,7 +8,8 @@ using UpgradeItem = UI.UpgradeItem;
 namespace Pangolin.Tests
 {
     // The garage, the drones and the pickups as the main menu opens them: each lists its upgrade items, whose buttons
-    // unlock and upgrade what they show; the garage's purchase panel unlocks the vehicle in view.
+    // unlock and upgrade what they show; the garage's purchase panel unlocks the vehicle in view, and the drones' list
+    // scrolls to a drone the player gets while it is open.
     public class GarageTest : EngineTest
     {
         private static GarageMenu Open(App app, Action<MainMenu> button, int items)
@@ -63,9 +64,13 @@ namespace Pangolin.Tests
             App app = AppBoot.BootToMainMenu();
             app.Profile.Resources.Add(ResourceType.SoftCurrency1, 700, false, false);
             DroneTemplate drone = GameConfigHandler.Instance.GetDroneById("drone_gunner");
-            app.Profile.Garage.UnlockDrone(drone);
+            GarageMenu menu = Open(app, m => m.OnDronesButtonPressed(), 2);
 
-            Press(Open(app, m => m.OnDronesButtonPressed(), 2), UpgradeType.MainWeapon1);
+            app.Profile.Garage.UnlockDrone(drone);
+            AppBoot.RunUntil(() => app.RootUI.Dialogs.CurrentDialog is DroneUnlockedDialog);
+            app.RootUI.Dialogs.CurrentDialog.Close();
+            AppBoot.RunUntil(() => !app.SequenceRunner.HasAnythingToDo());
+            Press(menu, UpgradeType.MainWeapon1);
 
             Assert.Equal(1, app.Profile.Garage.GetUpgradeLevel(GameConfigHandler.Instance.GetDroneIfOwned(app.Profile.Garage, drone), UpgradeType.MainWeapon1));
             Assert.Empty(EngineLoop.Exceptions);
