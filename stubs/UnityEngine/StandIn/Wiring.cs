@@ -62,14 +62,14 @@ namespace StandIn
                 }
                 else if (value != null)
                 {
-                    if (IsSerializableClass(ft) && nesting < MaxNesting) Fill(value, ft, owner, nesting + 1);
-                    else if (value is IList items && nesting < MaxNesting)
+                    if (value is IList items && nesting < MaxNesting)
                     {
                         foreach (object item in items)
                         {
                             if (item != null && IsSerializableClass(item.GetType())) Fill(item, item.GetType(), owner, nesting + 1);
                         }
                     }
+                    else if (IsSerializableClass(ft) && nesting < MaxNesting) Fill(value, ft, owner, nesting + 1);
                 }
                 else if (ft.IsArray)
                 {
