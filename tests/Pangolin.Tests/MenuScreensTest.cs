@@ -95,7 +95,7 @@ namespace Pangolin.Tests
         }
 
         [Fact]
-        public void TheNewsIsSeenOnceItsDialogIsIn()
+        public void TheNewsIsSeenOnceItsDialogIsInAndNotShownAgain()
         {
             App app = AppBoot.BootToMainMenu();
             GameConfigHandler.Instance.Data.NewsConfig = new NewsConfig { id = "news_update" };
@@ -104,6 +104,9 @@ namespace Pangolin.Tests
 
             AppBoot.RunUntil(() => PlayerPrefs.GetString("NewsLastSeen", null) == "news_update");
             Assert.IsType<NewsDialog>(app.RootUI.Dialogs.CurrentDialog);
+            app.RootUI.Dialogs.CurrentDialog.Close();
+            NewsDialog.Check();
+            Assert.False(app.SequenceRunner.HasAnythingToDo());
             Assert.Empty(EngineLoop.Exceptions);
         }
 
