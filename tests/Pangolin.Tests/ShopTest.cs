@@ -7,7 +7,7 @@ using Xunit;
 
 namespace Pangolin.Tests
 {
-    // The shop as the main menu opens it: it lists every active item, and a buy confirmed inside it is granted.
+    // The shop as the main menu opens it, once: it lists every active item, and a buy confirmed inside it is granted.
     public class ShopTest : EngineTest
     {
         private static Text Label(Component dialog, string text)
@@ -26,6 +26,8 @@ namespace Pangolin.Tests
             var shop = (ShopMenu)app.RootUI.Dialogs.CurrentDialog;
             ShopItemTemplate[] items = app.Profile.Shop.GetActiveShopItems().Where(i => !i.IsDroneMenuItem).ToArray();
             AppBoot.RunUntil(() => items.All(i => Label(shop, Lang.Tran(i.Name)) != null));
+            app.OpenShopMenu("again");
+            Assert.Same(shop, app.RootUI.Dialogs.CurrentDialog);
 
             Label(shop, Lang.Tran("shop-cash-small")).transform.parent.GetComponentInChildren<ButtonSymbol>().OnClick.Invoke();
             AppBoot.RunUntil(() => app.RootUI.Dialogs.CurrentDialog is ConfirmDialog);
