@@ -41,8 +41,8 @@ namespace Pangolin.Tests
         {
             App app = BootWithCrewMoney();
 
-            MenuScreensTest.Open<NotInAllianceDialog>(app, menu => menu.OnAllianceButtonPressed()).ClickCreateAlliance();
-            MenuScreensTest.Current<CreateAllianceDialog>(app).ClickCreateAlliance();
+            AppBoot.Open<NotInAllianceDialog>(app, menu => menu.OnAllianceButtonPressed()).ClickCreateAlliance();
+            AppBoot.Current<CreateAllianceDialog>(app).ClickCreateAlliance();
 
             AppBoot.RunUntil(() => app.RootUI.Dialogs.ContainsDialog(d => d is InAllianceDialog));
             Assert.NotNull(app.Profile.Alliance.MyAlliance);
@@ -59,16 +59,16 @@ namespace Pangolin.Tests
             alliance.StartLeaveAlliance(null, null);
             AppBoot.RunUntil(() => alliance.MyAlliance == null);
 
-            MenuScreensTest.Open<NotInAllianceDialog>(app, menu => menu.OnAllianceButtonPressed()).ClickFindAlliance();
-            var find = MenuScreensTest.Current<FindAllianceDialog>(app);
+            AppBoot.Open<NotInAllianceDialog>(app, menu => menu.OnAllianceButtonPressed()).ClickFindAlliance();
+            var find = AppBoot.Current<FindAllianceDialog>(app);
             var search = find.GetComponentInChildren<InputField>();
             search.text = "Road";
             search.onEndEdit.Invoke(search.text);
             AppBoot.RunUntil(() => find.GetComponentInChildren<AllianceJoinButton>() != null);
             find.GetComponentInChildren<AllianceJoinButton>().GetComponentInChildren<ButtonSymbol>().OnClick.Invoke();
-            MenuScreensTest.Current<BasicDialog>(app).GetComponentsInChildren<ButtonSymbol>().First().OnClick.Invoke();
+            AppBoot.Current<BasicDialog>(app).GetComponentsInChildren<ButtonSymbol>().First().OnClick.Invoke();
 
-            MenuScreensTest.Current<InAllianceDialog>(app);
+            AppBoot.Current<InAllianceDialog>(app);
             Assert.Equal("Road Rats", alliance.MyAlliance.Info.name);
             Assert.Empty(EngineLoop.Exceptions);
         }

@@ -1,6 +1,7 @@
 using System;
 using System.Diagnostics;
 using System.Threading;
+using com.torvinex.unityui;
 using StandIn;
 using UnityEngine;
 using UnityEngine.UI;
@@ -54,6 +55,20 @@ namespace Pangolin.Tests
                 nameChange.GetComponentInChildren<InputField>(true).text = "Tester";
                 nameChange.Ready();
             }
+        }
+
+        // Presses a button of the main menu and waits for the dialog it opens.
+        public static T Open<T>(App app, Action<MainMenu> press) where T : BaseDialog
+        {
+            press((MainMenu)app.RootUI.Dialogs.CurrentDialog);
+            return Current<T>(app);
+        }
+
+        // Waits for a dialog of the given type to be the current one.
+        public static T Current<T>(App app) where T : SABaseDialog
+        {
+            RunUntil(() => app.RootUI.Dialogs.CurrentDialog is T);
+            return (T)app.RootUI.Dialogs.CurrentDialog;
         }
 
         // Steps the engine until done, for at most 20 seconds of this machine's time.

@@ -38,9 +38,7 @@ namespace Pangolin.Tests
             App app = AppBoot.Boot();
             AppBoot.GiveName(app);
 
-            AppBoot.RunUntil(() => app.RootUI.Dialogs.CurrentDialog is TutorialPhaseDialog);
-
-            var tutorial = (TutorialPhaseDialog)app.RootUI.Dialogs.CurrentDialog;
+            var tutorial = AppBoot.Current<TutorialPhaseDialog>(app);
             Assert.Equal("phase_welcome", tutorial.Phase.id);
             Assert.Null(app.SplashScreen);
         }

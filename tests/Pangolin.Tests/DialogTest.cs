@@ -16,8 +16,7 @@ namespace Pangolin.Tests
 
             var price = new Resource { type = ResourceType.SoftCurrency1, amount = 250 };
             ConfirmDialog.AppendSequence(new ConfirmDialog.Parameters("Buy?", price, null, null));
-            AppBoot.RunUntil(() => app.RootUI.Dialogs.CurrentDialog is ConfirmDialog);
-            var dialog = (ConfirmDialog)app.RootUI.Dialogs.CurrentDialog;
+            var dialog = AppBoot.Current<ConfirmDialog>(app);
             var symbol = dialog.GetComponentInChildren<ResourceSymbol>(true);
             AppBoot.RunUntil(() => Array.Exists(symbol.GetComponentsInChildren<Text>(true), text => text.text == "250"));
 

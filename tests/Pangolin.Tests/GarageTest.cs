@@ -14,8 +14,7 @@ namespace Pangolin.Tests
     {
         private static GarageMenu Open(App app, Action<MainMenu> button, int items)
         {
-            button((MainMenu)app.RootUI.Dialogs.CurrentDialog);
-            var menu = (GarageMenu)app.RootUI.Dialogs.CurrentDialog;
+            GarageMenu menu = AppBoot.Open<GarageMenu>(app, button);
             AppBoot.RunUntil(() => menu.GetComponentsInChildren<UpgradeItem>().Length == items);
             return menu;
         }

@@ -14,8 +14,7 @@ namespace Pangolin.Tests
             App app = AppBoot.BootToMainMenu();
 
             app.Profile.Resources.Add(ResourceType.Xp, 100, true, false);
-            AppBoot.RunUntil(() => app.RootUI.Dialogs.CurrentDialog is LevelUpDialog);
-            var dialog = (LevelUpDialog)app.RootUI.Dialogs.CurrentDialog;
+            var dialog = AppBoot.Current<LevelUpDialog>(app);
             AppBoot.RunUntil(() => dialog.CanClose);
 
             LevelUpReward[] rows = dialog.RewardContent.GetComponentsInChildren<LevelUpReward>();

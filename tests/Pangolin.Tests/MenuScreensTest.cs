@@ -1,8 +1,6 @@
-using System;
 using System.Linq;
 using com.torvinex.pangolin.config;
 using com.torvinex.pangolin.ui;
-using com.torvinex.unityui;
 using StandIn;
 using UnityEngine;
 using UnityEngine.UI;
@@ -13,24 +11,11 @@ namespace Pangolin.Tests
     // The screens that the main menu opens, each made from its prefab, and what the player does on them.
     public class MenuScreensTest : EngineTest
     {
-        // Presses a button of the main menu and waits for the dialog it opens.
-        internal static T Open<T>(App app, Action<MainMenu> press) where T : BaseDialog
-        {
-            press((MainMenu)app.RootUI.Dialogs.CurrentDialog);
-            return Current<T>(app);
-        }
-
-        internal static T Current<T>(App app) where T : SABaseDialog
-        {
-            AppBoot.RunUntil(() => app.RootUI.Dialogs.CurrentDialog is T);
-            return (T)app.RootUI.Dialogs.CurrentDialog;
-        }
-
         [Fact]
         public void TheOptionsOpenOnTheirFirstTabAndSaveTheToggles()
         {
             App app = AppBoot.BootToMainMenu();
-            var options = Open<OptionsDialog>(app, menu => menu.OnOptionsButtonPressed());
+            var options = AppBoot.Open<OptionsDialog>(app, menu => menu.OnOptionsButtonPressed());
             AppBoot.RunUntil(() => options.ActiveToggle != null);
 
             options.MusicToggleChanged(false);
@@ -46,7 +31,7 @@ namespace Pangolin.Tests
         {
             App app = AppBoot.BootToMainMenu();
             PlayerProfile profile = app.Profile;
-            var widget = Open<MissionsDialog>(app, menu => menu.OnMissionsButtonPressed()).GetComponent<MissionDisplayWidget>();
+            var widget = AppBoot.Open<MissionsDialog>(app, menu => menu.OnMissionsButtonPressed()).GetComponent<MissionDisplayWidget>();
             AppBoot.RunUntil(() => profile.Missions.ActiveMissions.All(m => widget.GetElement(m) != null));
             PlayerMissions.MissionEntry mission = profile.Missions.ActiveMissions.First(m => m.Template.Scope == StatScopeType.Global);
             int cash = profile.Resources.Get(ResourceType.SoftCurrency1);
@@ -69,7 +54,7 @@ namespace Pangolin.Tests
                 AppBoot.RunUntil(() => app.Network.HaveDoneInitialSync);
                 app.ProfileUtil.SaveAndSend();
 
-                var view = Open<LeagueViewDialog>(app, menu => menu.OnLeagueRoomInfoButtonPressed());
+                var view = AppBoot.Open<LeagueViewDialog>(app, menu => menu.OnLeagueRoomInfoButtonPressed());
                 AppBoot.RunUntil(() => view.GetComponentsInChildren<LeaderboardElement>().Any(e => e.Clide == app.Profile.ServerClide));
 
                 Assert.Equal(GameConfigHandler.Instance.Data.LeagueRoomDatabase.Length, view.GetComponentsInChildren<LeagueElement>().Length);
@@ -84,7 +69,7 @@ namespace Pangolin.Tests
             var menu = (MainMenu)app.RootUI.Dialogs.CurrentDialog;
 
             menu.GetComponent<ProfileWidget>().ChangeName();
-            var nameChange = Current<NameChangeDialog>(app);
+            var nameChange = AppBoot.Current<NameChangeDialog>(app);
             EngineLoop.Step();
             nameChange.GetComponentInChildren<InputField>(true).text = "Racer";
             nameChange.Ready();
@@ -119,7 +104,7 @@ namespace Pangolin.Tests
             EngineLoop.Step();
             App app = AppBoot.LoadStartupScene();
 
-            Current<DevLoginDialog>(app);
+            AppBoot.Current<DevLoginDialog>(app);
             Assert.Empty(EngineLoop.Exceptions);
         }
     }
