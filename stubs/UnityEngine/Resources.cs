@@ -7,8 +7,9 @@
 //   "Child/Type" (or "Child/Grandchild/Type") puts the component on that child of the root, made when first named.
 //   A line "Type.member = value" sets a field or property of that component as the prefab would: the value is true,
 //   false, a number, an enum member's name, null (a reference the prefab leaves empty), another component of the
-//   prefab ("Type" or "Child/Type"), which it then points at, another prefab ("<path>.prefab"), or, for
-//   serialized data (an array or a serializable class), its JSON.
+//   prefab ("Type" or "Child/Type"), which it then points at (at its object for a game object member), another
+//   prefab ("<path>.prefab"), or, for serialized data (an array or a serializable class), its JSON.
+//   "Type.items[i].member = value" sets a member of that item of the component's array or list.
 //   The game's script assemblies beside the build output are loaded when a type is looked up, as the engine loads
 //   them all before any scene.
 //   Loaded by type with no such file, a prefab is a blank object carrying the component asked for.
@@ -121,18 +122,21 @@ namespace UnityEngine
         {
             string target = setting.Substring(0, setting.IndexOf('=')).Trim();
             string text = setting.Substring(setting.IndexOf('=') + 1).Trim();
-            int dot = target.LastIndexOf('.');
-            Component component = dot > 0 ? Find(prefab, target.Substring(0, dot), file) : null;
+            int bracket = target.IndexOf('[');
+            string path = bracket > 0 ? target.Substring(0, bracket) : target;
+            int dot = path.LastIndexOf('.');
+            object component = dot > 0 ? Find(prefab, path.Substring(0, dot), file) : null;
             if (component == null) throw new InvalidDataException(file + ": nothing on the prefab to set in " + setting);
-            const BindingFlags any = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
-            string member = target.Substring(dot + 1);
-            FieldInfo field = null;
-            PropertyInfo property = null;
-            for (Type t = component.GetType(); t != null && field == null && property == null; t = t.BaseType)
+            string member = path.Substring(dot + 1);
+            if (bracket > 0)
             {
-                field = t.GetField(member, any | BindingFlags.DeclaredOnly);
-                property = field == null ? t.GetProperty(member, any | BindingFlags.DeclaredOnly) : null;
+                // "Type.items[i].member": a member of that item of the component's array or list.
+                int close = target.IndexOf(']');
+                Member(component, member, out FieldInfo items, out _);
+                component = ((System.Collections.IList)items.GetValue(component))[int.Parse(target.Substring(bracket + 1, close - bracket - 1))];
+                member = target.Substring(close + 2);
             }
+            Member(component, member, out FieldInfo field, out PropertyInfo property);
             Type type = field != null ? field.FieldType : property != null ? property.PropertyType : null;
             if (type == null) throw new InvalidDataException(file + ": no member " + member + " in " + setting);
             object value;
@@ -143,9 +147,22 @@ namespace UnityEngine
             else if (text.StartsWith("[") || text.StartsWith("{")) value = System.Text.Json.JsonSerializer.Deserialize(text, type, new System.Text.Json.JsonSerializerOptions { IncludeFields = true });
             else if (text.EndsWith(".prefab")) value = Load(text.Substring(0, text.Length - ".prefab".Length), type);
             else value = Find(prefab, text, file);
+            if (type == typeof(GameObject) && value is Component holder) value = holder.gameObject;
             if (field != null) field.SetValue(component, value);
             else property.SetValue(component, value);
             if (value == null) Wiring.LeaveEmpty(component, member);
+        }
+
+        private static void Member(object target, string member, out FieldInfo field, out PropertyInfo property)
+        {
+            const BindingFlags any = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
+            field = null;
+            property = null;
+            for (Type t = target.GetType(); t != null && field == null && property == null; t = t.BaseType)
+            {
+                field = t.GetField(member, any);
+                property = field == null ? t.GetProperty(member, any) : null;
+            }
         }
 
         // "Type" or "Child/Type": the component of that type on the root or on that child.

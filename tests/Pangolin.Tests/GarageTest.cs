@@ -8,8 +8,8 @@ using UpgradeItem = UI.UpgradeItem;
 namespace Pangolin.Tests
 {
     // The garage, the drones and the pickups as the main menu opens them: each lists its upgrade items, whose buttons
-    // unlock and upgrade what they show; the garage's purchase panel unlocks the vehicle in view, and the drones' list
-    // scrolls to a drone the player gets while it is open.
+    // unlock and upgrade what they show; the garage's purchase panel unlocks the vehicle in view, its paint job tab shows
+    // the paints, and the drones' list scrolls to a drone the player gets while it is open.
     public class GarageTest : EngineTest
     {
         private static GarageMenu Open(App app, Action<MainMenu> button, int items)
@@ -54,6 +54,25 @@ namespace Pangolin.Tests
             menu.GetComponentInChildren<PurchasePanel>().ButtonSymbol.OnClick.Invoke();
 
             Assert.NotNull(GameConfigHandler.Instance.GetVehicleIfOwned(app.Profile.Garage, GameConfigHandler.Instance.GetVehicleById("vehicle_muscle")));
+            Assert.Empty(EngineLoop.Exceptions);
+        }
+
+        [Fact]
+        public void TheGaragesPaintJobTabPaintsTheCarAndLeavesNoPaintNew()
+        {
+            App app = AppBoot.BootToMainMenu();
+            SkinConfig chrome = GameConfigHandler.Instance.Data.GetSkinConfigById("skin_chrome");
+            app.Profile.Skins.UnlockSkin(chrome, true);
+
+            GarageMenu menu = Open(app, m => m.OnGarageButtonPressed(), 2);
+            menu.GetComponentsInChildren<UnityEngine.UI.Button>().Single(b => b.gameObject.name == "PaintJobTab").onClick.Invoke();
+            AppBoot.RunUntil(() => menu.GetComponentsInChildren<SprayCanItem>().Any(s => s.Skin == chrome));
+            menu.GetComponentsInChildren<SprayCanItem>().Single(s => s.Skin == chrome).Button.OnClick.Invoke();
+            menu.Close();
+            AppBoot.RunUntil(() => menu == null);
+
+            Assert.Same(chrome, app.Profile.Garage.GetActiveSkin());
+            Assert.Empty(app.Profile.Skins.UnseenSkins);
             Assert.Empty(EngineLoop.Exceptions);
         }
 

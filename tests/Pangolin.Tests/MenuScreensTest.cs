@@ -45,6 +45,27 @@ namespace Pangolin.Tests
         }
 
         [Fact]
+        public void TheLiveEventsJobIsListedAndClaimedOnTheMissionsScreen()
+        {
+            App app = AppBoot.BootToMainMenu();
+            PlayerProfile profile = app.Profile;
+            profile.Resources.Set(ResourceType.Level, 2);
+            profile.Events.CheckEvents();
+            AppBoot.RunUntil(() => profile.Events.ActiveMission != null);
+            PlayerMissions.MissionEntry job = profile.Events.ActiveMission;
+            var widget = AppBoot.Open<MissionsDialog>(app, menu => menu.OnMissionsButtonPressed()).GetComponent<MissionDisplayWidget>();
+            AppBoot.RunUntil(() => widget.GetElement(job) != null);
+
+            profile.Stats.Add(job.Template.Stat, job.Template.Amount);
+            widget.GetElement(job).Button.onClick.Invoke();
+            AppBoot.RunUntil(() => profile.Events.ActiveMission == null);
+
+            Assert.Equal(100, profile.Resources.Get(ResourceType.EventCurrency1));
+            Assert.Contains(job.Template.id, profile.Events.ActiveEvent.CompletedMissions);
+            Assert.Empty(EngineLoop.Exceptions);
+        }
+
+        [Fact]
         public void TheLeagueViewListsTheLeaguesAndTheGlobalLeaderboard()
         {
             using (var server = new GameServer.Server(0))

@@ -7,7 +7,8 @@ using Xunit;
 
 namespace Pangolin.Tests
 {
-    // The shop as the main menu opens it, once: it lists every active item, and a buy confirmed inside it is granted.
+    // The shop as the main menu or a currency counter opens it, once: it lists every active item, and a buy confirmed
+    // inside it is granted.
     public class ShopTest : EngineTest
     {
         private static Text Label(Component dialog, string text)
@@ -36,6 +37,19 @@ namespace Pangolin.Tests
             Assert.Equal(diamonds - 20, app.Profile.Resources.Get(ResourceType.PremiumCurrency));
             Assert.Equal(cash + 2000, app.Profile.Resources.Get(ResourceType.SoftCurrency1));
             EngineLoop.Step();
+            Assert.Empty(EngineLoop.Exceptions);
+        }
+
+        [Fact]
+        public void TheDiamondsCounterOpensTheShop()
+        {
+            App app = AppBoot.BootToMainMenu();
+            // The counters come back with the frame after the name prompt closes.
+            EngineLoop.Step();
+
+            app.ResourcesView.GetComponentsInChildren<ButtonSymbol>().Single(b => b.gameObject.name == "Premium").OnClick.Invoke();
+
+            AppBoot.Current<ShopMenu>(app);
             Assert.Empty(EngineLoop.Exceptions);
         }
     }

@@ -12,8 +12,8 @@ using UnityEngine;
 public static class NewPlayerUtil
 {
     /// <summary>
-    /// A new player's profile: a new local id, at level 1 of the first league tier and the first mission rank, holding
-    /// the first level's rewards. The starting vehicle is unlocked by the profile's post-load checks, and the jobs come
+    /// A new player's profile: a new local id, at level 1 (the resource and the global stat) of the first league tier
+    /// and the first mission rank, holding the first level's rewards. The starting vehicle is unlocked by the profile's post-load checks, and the jobs come
     /// as the job charger fills them.
     /// </summary>
     public static UserProfileTO CreateFreshProfileTo(GameConfigHandler config)
@@ -30,7 +30,8 @@ public static class NewPlayerUtil
             Version = config.Data.GlobalConfig.SaveVersion,
             LeagueTier = 1,
             MissionRank = config.Data.MissionRankDatabase[0].id,
-            Resources = resources.ToArray()
+            Resources = resources.ToArray(),
+            Stats = new[] { new StatEntryTO { Stat = StatType.Level, Amount = 1 } }
         };
         Logger.InfoCh("save", "New player profile", profile.LocalClide);
         return profile;
