@@ -13,8 +13,8 @@ public static class NewPlayerUtil
 {
     /// <summary>
     /// A new player's profile: a new local id, at level 1 (the resource and the global stat) of the first league tier
-    /// and the first mission rank, holding the first level's rewards. The starting vehicle is unlocked by the profile's post-load checks, and the jobs come
-    /// as the job charger fills them.
+    /// and the first mission rank, holding the first level's rewards. The starting vehicle is unlocked by the profile's
+    /// post-load checks, and the jobs come as the job charger fills them.
     /// </summary>
     public static UserProfileTO CreateFreshProfileTo(GameConfigHandler config)
     {
