@@ -340,7 +340,8 @@ public class GameRunner : MonoBehaviour
                 yield return null;
             }
 
-            GameSession.Player.Stats.Add(StatType.TimesDied, 1);
+            if (!GameSession.PlayerVehicle.Health.IsAlive)
+                GameSession.Player.Stats.Add(StatType.TimesDied, 1);
 
             // reset the timescale
             Time.timeScale = 1f;
