@@ -426,7 +426,10 @@ public class ViewManager : MonoBehaviour, ITickable
 	private void OnVehicleCreated(VehicleModel vehicle)
 	{
 		var view = VehicleView.MakeView(vehicle, VehicleParent, Pool);
-		Vehicles.Add(view);
+		if(view != null)
+		{
+			Vehicles.Add(view);
+		}
 	}
 	
 	private void OnVehicleDestroyed(VehicleModel vehicle)

@@ -71,6 +71,7 @@ public class VehicleView : MonoBehaviour, ITickable, IPoolableGameObject
         if (prefab == null)
         {
             Debug.LogError("FAILED to load " + model.Template.prefab);
+            return null;
         }
         var instance = pool.TryGet(prefab.gameObject, null);
 		instance.transform.SetParent(parent.transform, false);
@@ -79,7 +80,7 @@ public class VehicleView : MonoBehaviour, ITickable, IPoolableGameObject
 		view.Init(model, pool);
         view.ColliderScale = prefab.DamageCollider.size;
 
-		if (view.WeaponMountSprite != null)
+		if (view.WeaponMountSprite != null && model.Template.weaponSystem != null)
 		{
 			// Set Spawn Position
 			view.WeaponMountSprite.localPosition = new Vector3( model.Template.weaponSystem.MountPosition, model.Template.weaponSystem.MountDistance) / 100f;
@@ -442,6 +443,12 @@ public class VehicleView : MonoBehaviour, ITickable, IPoolableGameObject
 		Model.Health.OnShieldDepleted.RemoveListener(OnShieldDepleted);
         Model.GameSession.OnStateChanged.RemoveListener(OnStateChanged);
         Model.OnActiveChanged.RemoveListener(OnActiveChanged);
+
+        if (ShieldInstance != null)
+        {
+            ShieldInstance.Release();
+            ShieldInstance = null;
+        }
 
         Model = null;
     }
