@@ -204,7 +204,7 @@ public class PlayerEvents : IDisposable, IProfileComponent
     if (entry != null && entry.Template != null && entry.Template.MissionCategory == MissionCategoryType.Event)
     {
       var activeE = this.ActiveEvent;
-      if (activeE != null && activeE.ActiveMission.Mission == entry.Template.id)
+      if (activeE != null && activeE.ActiveMission != null && activeE.ActiveMission.Mission == entry.Template.id)
       {
         //mission event finished
         App.Instance.Network.NotifyEventMissionCompleted(activeE.ActiveEvent, entry.Template.id);
@@ -501,7 +501,10 @@ public class PlayerEvents : IDisposable, IProfileComponent
           missionTO.IsNew = true;
           existingEventTO.ActiveMission = missionTO;
           this.Profile.MarkDirty();
-          App.Instance.Network.NotifyEventMissionStart(template.id, mTemplate.id);
+          if (App.Instance.Network != null)
+          {
+            App.Instance.Network.NotifyEventMissionStart(template.id, mTemplate.id);
+          }
           var eventId = template.id;	
           PangolinAnalytics.TrackMissionStart(mTemplate.id, eventId);
           this.ShowMissionIntro(mTemplate);
