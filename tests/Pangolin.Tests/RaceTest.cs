@@ -220,6 +220,22 @@ namespace Pangolin.Tests
         }
 
         [Fact]
+        public void AHealingBuffHealsEveryHalfSecondNotEveryFrame()
+        {
+            StartRace();
+            var player = Session.PlayerVehicle;
+            player.Health.CurrentHealth = 1;
+            player.Buffs.AddBuff(new BuffTemplate { id = "heal", lifeTimeType = BuffLifetimeType.TimeBased, duration = 10, heal = 1 });
+
+            for (int frame = 0; frame < 60; frame++)
+            {
+                player.Buffs.Tick(1f / 60);
+            }
+
+            Assert.InRange(player.Health.CurrentHealth, 3, 4);
+        }
+
+        [Fact]
         public void ARaceLimitedBuffAddsItsEndOfRaceBonusForEachOfItsRacesThenGoes()
         {
             BootApp();

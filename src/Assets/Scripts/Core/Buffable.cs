@@ -484,7 +484,7 @@ public class Buffable : ITickable, IModelComponent
 
             }
 
-            NextTick = Mathf.Min(NextTick + .5f, stepTime);
+            NextTick += .5f;
         }
 
         RemoveExpiredBuffs(stepTime);
