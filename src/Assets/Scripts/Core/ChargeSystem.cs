@@ -55,7 +55,7 @@ public class ChargeSystem : ITickable, IModelComponent
                 {
                     OwnerModel.Buffs.AddBuff(ChargeTemplate.chargeBuff);
                 }
-                if (ChargeTemplate.chargePickup != null)
+                if (ChargeTemplate.chargePickup != null && OwnerController != null)
                 {
                     OwnerController.CollectPickup(ChargeTemplate.chargePickup);
                 }
