@@ -134,7 +134,7 @@ public class Health : ITickable, IModelComponent
                 d.ticksToDamage--;
                 if (d.ticksToDamage <= 0)
                 {
-                    ApplyDamage(d.damage, d.damageSource);
+                    if (IsAlive) ApplyDamage(d.damage, d.damageSource);
                     queuedDamage.RemoveAt(i);
                 }
                 else
@@ -157,7 +157,7 @@ public class Health : ITickable, IModelComponent
 
     public void Kill(string damageSource = null, bool piercing = false)
     {
-        TakeDamage(CurrentHealth, damageSource, piercing);
+        TakeDamage(CurrentHealth + CurrentShields, damageSource, piercing);
     }
 
     internal void AddShields(int shields)
