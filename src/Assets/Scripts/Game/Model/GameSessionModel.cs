@@ -546,7 +546,13 @@ public class GameSessionModel : ITickable
             return;
         }
 
-        DodgeTracking[other].HasCollided = true;
+        var tracker = DodgeTracking[other];
+        if (tracker.HasCollided || tracker.HasClaimed)
+        {
+            return;
+        }
+
+        tracker.HasCollided = true;
         PendingDodges--;
     }
 
