@@ -284,7 +284,7 @@ public class PlayerResources : ResourcesCollection, IDisposable, IProfileCompone
     internal TimeSpan GetTimeUntilNextKey()
     {
         float baseTime = GameConfigHandler.Instance.Data.GlobalConfig.KeyRechargeSeconds;
-        float secondsUntilKey = (1.0f - GetCurrentKeyChargeProgress()) * baseTime;
+        float secondsUntilKey = (1.0f - GetCurrentKeyChargeProgress()) * baseTime / Profile.Buffs.GetKeyRechargeRateMultiplier(ServerTime.Instance.GetCurrentTime());
         return TimeSpan.FromSeconds(secondsUntilKey);
     }
 
@@ -299,7 +299,7 @@ public class PlayerResources : ResourcesCollection, IDisposable, IProfileCompone
         while (keysToRecharge > 0 && guard-- > 0)
         {
             var nextBuffEventTime = Profile.Buffs.GetNextBuffEvent(simulatedTime);
-            float keyRechargeRateModifier = Profile.Buffs.GetKeyRechargeRateMultiplier(nextBuffEventTime);
+            float keyRechargeRateModifier = Profile.Buffs.GetKeyRechargeRateMultiplier(simulatedTime);
             var timeToReachCurrentRates = simulatedTime.AddSeconds(
               (1 - simulatedCharger.KeyChargeProgress) * baseTimeToRechargeSec / keyRechargeRateModifier);
 
