@@ -268,7 +268,10 @@ public class VehicleModel : BaseModel<VehicleProfileTO, IVehicleController>, ICo
         if (Template.levelSystem != null && Template.levelSystem.buffLevels != null && Template.levelSystem.buffLevels.Length > 0)
         {
             var level = Mathf.Min(GetUpgradeLevel(Template.levelSystem.buffUpgrade), Template.levelSystem.buffLevels.Length-1);
-            Buffs.AddBuff( Template.levelSystem.buffLevels[level] );
+            if (level >= 0)
+            {
+                Buffs.AddBuff( Template.levelSystem.buffLevels[level] );
+            }
         }
     }
 
