@@ -32,8 +32,10 @@ public class AllInOneLoginCommand : AbstractUserServiceCommand
             request.loginBy = LoginBy.CINTA;
             request.cinta = Cinta;
         }
-
-        request.loginBy = LoginBy;
+        else
+        {
+            request.loginBy = LoginBy;
+        }
         
 		Debug.LogFormat("Login cinta={0} username={1}",request.cinta,request.username);
         request.migrateLogins = MigrationType;
