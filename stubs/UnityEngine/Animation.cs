@@ -8,6 +8,8 @@ namespace UnityEngine
 
     public class AnimationClip : Object
     {
+        public float length { get; set; }
+
         public void SampleAnimation(GameObject go, float time)
         {
         }

@@ -496,7 +496,7 @@ public class UIAnimSequenceStep
 		}
 
 		float time = 0f;
-		AddTween(sequence, DOTween.To(() => time, (v) => { time = v; clip.SampleAnimation(animation.gameObject, time); }, 1f, Duration));
+		AddTween(sequence, DOTween.To(() => time, (v) => { time = v; clip.SampleAnimation(animation.gameObject, time * clip.length); }, 1f, Duration));
 	}
 	private void DoDisappear(Sequence sequence, float currentPosition)
 	{
