@@ -112,7 +112,7 @@ public class DevLoginDialog : SABaseDialog
       || useSSL.isOn != defaultConfig.useSsl )
     {
       login.customLogin = new LoginConfig();
-      login.customLogin.port = int.Parse(port.text);
+      login.customLogin.port = String.IsNullOrEmpty(port.text) ? defaultConfig.port : int.Parse(port.text);
       login.customLogin.host = hostname.text;
       login.customLogin.useSsl = this.useSSL.isOn;
     }
