@@ -169,7 +169,7 @@ public class TutorialPhaseDialog : BaseDialog
 
     public void OnClickBlocker()
     {
-        if (!TransitionIn.IsPlaying())
+        if (TransitionIn == null || !TransitionIn.IsPlaying())
             Close();
     }
 
