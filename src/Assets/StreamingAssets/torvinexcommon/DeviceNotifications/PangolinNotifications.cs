@@ -76,7 +76,7 @@ public class PangolinNotifications
                     if (App.HasProfile)
                     {
                         DateTime nextOfferTime = App.Instance.Profile.Shop.GetNextExpiryTime();
-                        DateTime candidateNotificationTime = nextOfferTime.AddSeconds(config.offset);
+                        DateTime candidateNotificationTime = nextOfferTime < DateTime.MaxValue ? nextOfferTime.AddSeconds(config.offset) : nextOfferTime;
                         
                         if (candidateNotificationTime > DateTime.UtcNow && nextOfferTime < DateTime.MaxValue)
                         {
