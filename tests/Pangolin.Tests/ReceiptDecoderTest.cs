@@ -33,6 +33,7 @@ namespace Pangolin.Tests
         {
             var fields = new List<byte[]>
             {
+                Attribute(1701, Int(1)),
                 Attribute(1702, Der(0x0C, Encoding.UTF8.GetBytes(product))),
                 Attribute(1703, Der(0x0C, Encoding.UTF8.GetBytes(transaction)))
             };
@@ -66,6 +67,7 @@ namespace Pangolin.Tests
             Assert.Equal(new[] { "GPA.1111", "GPA.2222" }, receipts.Select(r => r.transactionId));
             ReceiptDecoder.IapReceipt cancelled = receipts.Find(r => r.transactionId == "GPA.2222");
             Assert.Equal("vip_monthly", cancelled.productId);
+            Assert.Equal(1, cancelled.quantity);
             Assert.Equal(new DateTime(2017, 3, 4, 5, 6, 7, DateTimeKind.Utc), cancelled.cancellationDate.Value.ToUniversalTime());
             Assert.Null(receipts[0].cancellationDate);
         }

@@ -417,9 +417,9 @@ namespace com.torvinex.pangolin.iap
             public int AsInteger()
             {
                 IConvertible returnVal = value.value as IConvertible;
-                if (returnVal != null)
+                if (returnVal == null)
                 {
-                    returnVal = ReadInteger((byte[])value.value, true);
+                    returnVal = ReadElement((byte[])value.value).value as IConvertible;
                 }
 
                 return Convert.ToInt32(returnVal);
