@@ -41,6 +41,7 @@ public class PlayerSkins : System.IDisposable, IProfileComponent
     {
         var userProfileTO = new UserProfileTO();
         PopulateToTO(userProfileTO);
+        userProfileTO.Vehicles = profile.AvailableVehicles.Select(id => new VehicleProfileTO { Template = id }).ToArray();
         PopulateFromTO(userProfileTO);
     }
 
