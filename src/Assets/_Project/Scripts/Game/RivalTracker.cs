@@ -61,8 +61,8 @@ public class RivalTracker : ITickable
 		PlayerLeagueEntry.PlayerInfo.Name = App.Instance.Profile.Name;
 		PlayerLeagueEntry.PlayerInfo.ProfileImage = App.Instance.Profile.ProfileImage;
 
-		int rivalsBelow = Mathf.Min(RivalTracker.RivalsAbove, App.Instance.Profile.Resources.Level);
-		int rivalsAbove = Mathf.Min(RivalTracker.RivalsBelow, App.Instance.Profile.Resources.Level);
+		int rivalsBelow = Mathf.Min(RivalTracker.RivalsBelow, App.Instance.Profile.Resources.Level);
+		int rivalsAbove = Mathf.Min(RivalTracker.RivalsAbove, App.Instance.Profile.Resources.Level);
 
 		var nearbyRivals = new List<LeagueRoomEntryModel>();
 		int lastIndex = LeagueRoom.Entries.Count - 1;
