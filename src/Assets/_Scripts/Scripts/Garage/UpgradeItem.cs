@@ -160,7 +160,7 @@ public class UpgradeItem : MonoBehaviour
 			ActiveFiller.LockedRoot.SetActive(false);
 		}
 
-		for (int i = FillerIndex + 1; i < starRating; i++)
+		for (int i = FillerIndex + 1; i <= Mathf.Min(starRating, Fillers.Length - 1); i++)
 		{
 			Fillers[i].Filler.fillAmount = 0f;
 
