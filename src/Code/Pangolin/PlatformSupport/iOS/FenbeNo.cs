@@ -179,7 +179,7 @@ namespace RenviDex
             nowPlayingArtist = _artistName;
 
             if (OnAppleMusicPlaybackInfoChanged != null)
-                OnAppleMusicPlaybackInfoChanged(nowPlayingArtist, nowPlayingTrackName);
+                OnAppleMusicPlaybackInfoChanged(nowPlayingTrackName, nowPlayingArtist);
         }
 
         static void SetInitialisationStatus(eAppleMusicInitialisationStatus _initialisationStatus)
