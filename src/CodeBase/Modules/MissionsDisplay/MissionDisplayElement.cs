@@ -99,6 +99,11 @@ public class MissionDisplayElement : MonoBehaviour
 
             if (Mission != null && Mission.Template != null && Mission.Template.Rewards != null)
             {
+                if (CurrencyHolder != null)
+                {
+                    CurrencyHolder.gameObject.DestroyChildren();
+                }
+
                 foreach (com.torvinex.pangolin.config.Resource r in Mission.Template.Rewards)
                 {
                     ResourceSymbol currency = Instantiate(CurrencySymbol, CurrencyHolder, false) as ResourceSymbol;
