@@ -36,7 +36,8 @@ public class Authenticator
   {
     Cancel();
 
-    loginCommand = new AllInOneLoginCommand();
+    AllInOneLoginCommand loginCommand = new AllInOneLoginCommand();
+    this.loginCommand = loginCommand;
     loginCommand.LoginBy = loginBy;
 
     yield return PopulateProviderTokens(loginCommand);
