@@ -477,7 +477,10 @@ public class ViewManager : MonoBehaviour, ITickable
 	private void OnPickupCreated(PickupModel pickup)
 	{
 		var view = PickupView.MakeView(pickup, VehicleParent, Pool);
-		Pickups.Add(view);
+		if(view != null)
+		{
+			Pickups.Add(view);
+		}
 	}
 	
 	private void OnPickupDestroyed(PickupModel pickup)
