@@ -130,9 +130,9 @@ public class ViewManager : MonoBehaviour, ITickable
 
 		foreach(var v in GameConfigHandler.Instance.Data.NpcVehicleDatabase)
 		{
-			if(
+			if(vehicleTemplate != null && (
 				(v.level > 1.5f && v.level < vehicleTemplate.level - 0.5f) ||
-				v.level > vehicleTemplate.level + 3.5f)
+				v.level > vehicleTemplate.level + 3.5f))
 			{
 				continue;
 			}
