@@ -764,7 +764,7 @@ public class AIVehicleSpawnStrategy : IAIVehicleSpawnStrategy, ITickable
 
 		case ObstacleSpawnType.PlayerPosition:
 			float laneDelta = flipSequence ? -obstacle.spawnLane : obstacle.spawnLane;
-			lane = Mathf.RoundToInt((GameSession.ActiveVehicle.Runner.Position / GameSessionModel.LaneWidth) - laneDelta);
+			lane = Mathf.RoundToInt((GameSession.ActiveVehicle.Runner.Position / GameSessionModel.LaneWidth) + laneDelta);
 			break;
 
 		case ObstacleSpawnType.RandomPosition:
