@@ -52,5 +52,23 @@ namespace Pangolin.Tests
                 Assert.False(app.Network.HaveDoneInitialSync);
             }
         }
+
+        [Fact]
+        public void WithNoServerEachAccountRecoveryTriedEndsInItsFailure()
+        {
+            using (new LocalEnvironment(FreePort()))
+            {
+                var app = AppBoot.Boot();
+                AppBoot.RunUntil(() => app.Network != null && app.Network.State == NetworkManager.NetworkState.Disconnected);
+                int failures = 0;
+                app.Network.OnRecoverLogin += cinta => failures += cinta == null ? 1 : 0;
+
+                for (int attempt = 1; attempt <= 2; attempt++)
+                {
+                    app.StartCoroutine(app.Network.RecoverAccount("RECOVERY"));
+                    AppBoot.RunUntil(() => failures == attempt);
+                }
+            }
+        }
     }
 }

@@ -490,6 +490,7 @@ public class NetworkManager
 			Logger.WarnCh("auth", "Could not connect to start account recovery");
 			BasicDialog.AppendSequence(Lang.Tran("help-recoverynoconnect", "Cannot connect to server."), true, new BasicDialog.Button[0] );
 			OnRecoverLogin.Invoke(null);
+			AccountRecoveryInProgress = false;
             yield break;
 		}
 
