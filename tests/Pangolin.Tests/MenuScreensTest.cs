@@ -110,7 +110,9 @@ namespace Pangolin.Tests
 
             AppBoot.RunUntil(() => PlayerPrefs.GetString("NewsLastSeen", null) == "news_update");
             Assert.IsType<NewsDialog>(app.RootUI.Dialogs.CurrentDialog);
+            Assert.True(app.SequenceRunner.HasAnythingToDo());
             app.RootUI.Dialogs.CurrentDialog.Close();
+            AppBoot.RunUntil(() => !app.SequenceRunner.HasAnythingToDo());
             NewsDialog.Check();
             Assert.False(app.SequenceRunner.HasAnythingToDo());
             Assert.Empty(EngineLoop.Exceptions);

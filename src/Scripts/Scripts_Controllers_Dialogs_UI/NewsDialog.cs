@@ -36,7 +36,7 @@ namespace com.torvinex.pangolin.ui
 			NewsDialog newsDialogPrefab = Resources.Load<NewsDialog>("UIPrefabs/NewsDialog");
 			NewsDialog newsDialog = App.Instance.RootUI.Dialogs.AddDialogPrefab<NewsDialog>(newsDialogPrefab);
 			newsDialog.Setup(newsConfig);
-			while (newsDialog && newsDialog.IsClosed && !newsDialog.IsTransitioning)
+			while (newsDialog && !(newsDialog.IsClosed && !newsDialog.IsTransitioning))
 				yield return null;
 		}
 
