@@ -135,9 +135,12 @@ public class VehicleItem : IMonoBehaviour
 			// set armor level
 		SetupArmorImage();
 
-		SetupWeaponImage(VehicleGunImage, UpgradeType.MainWeapon1);
-		SetupWeaponImage(VehicleSideGun1Image, UpgradeType.SideWeapon1);
-		SetupWeaponImage(VehicleSideGun2Image, UpgradeType.SideWeapon1);
+		if (Template.weaponSystem != null)
+		{
+			SetupWeaponImage(VehicleGunImage, UpgradeType.MainWeapon1);
+			SetupWeaponImage(VehicleSideGun1Image, UpgradeType.SideWeapon1);
+			SetupWeaponImage(VehicleSideGun2Image, UpgradeType.SideWeapon1);
+		}
 
 		// set the mounting weapon position
 		if (Template.weaponSystem != null)
