@@ -277,6 +277,7 @@ public class WeaponView : MonoBehaviour, ITickable, IPoolableGameObject
     public void OnPoolSleep()
     {
         Weapons.OnHardpointFired.RemoveListener(OnHardpointFired);
+        Weapons.OnLaserBeamFired.RemoveListener(OnLaserBeamFired);
     }
 
     public class PositionRotations
