@@ -17,6 +17,7 @@ public class BulletView : MonoBehaviour, ITickable, IPoolableGameObject
 		if (prefab == null)
 		{
 			Debug.LogError("FAILED to load " + model.Definition.prefab);
+			return null;
 		}
 		var instance = pool.TryGet(prefab.gameObject, null);
 		instance.transform.SetParent(parent.transform, false);

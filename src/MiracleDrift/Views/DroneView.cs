@@ -22,6 +22,7 @@ public class DroneView : MonoBehaviour, ITickable, IPoolableGameObject
 		if (prefab == null)
 		{
 			Debug.LogError("FAILED to load " + model.Template.prefab);
+			return null;
 		}
 		var instance = pool.TryGet(prefab.gameObject, null);
 		instance.transform.SetParent(parent.transform, false);

@@ -449,7 +449,10 @@ public class ViewManager : MonoBehaviour, ITickable
 	private void OnDroneCreated(DroneModel drone)
 	{
 		var view = DroneView.MakeView(drone, DroneParent, Pool);
-		Drones.Add(view);
+		if(view != null)
+		{
+			Drones.Add(view);
+		}
 	}
 
 	private void OnDroneDestroyed(DroneModel drone)
@@ -464,13 +467,19 @@ public class ViewManager : MonoBehaviour, ITickable
 	private void OnProjectileCreated(ProjectileModel bullet)
 	{
 		var view = BulletView.MakeView(bullet, BulletParent, Pool);
-		Bullets.Add(view);
+		if(view != null)
+		{
+			Bullets.Add(view);
+		}
 	}
 	
 	private void OnProjectileDestroyed(ProjectileModel bullet)
 	{
 		var view = Bullets.Find(b => b.Model == bullet);
-		GameObjectPool.Release(view);	
+		if(view != null)
+		{
+			GameObjectPool.Release(view);	
+		}
 		Bullets.Remove(view);
 	}
 	
