@@ -210,17 +210,17 @@ public partial class LeaderboardWidget : MonoBehaviour {
     {
         entries.Sort((LeagueRoomEntryModel a, LeagueRoomEntryModel b) =>
         {
-            long scoreB;
-            if (previousSeenScores.TryGetValue(a.Clide, out scoreB) == false)
-            {
-                scoreB = a.Score;
-            }
             long scoreA;
-            if (previousSeenScores.TryGetValue(b.Clide, out scoreA) == false)
+            if (previousSeenScores.TryGetValue(a.Clide, out scoreA) == false)
             {
-                scoreA = b.Score;
+                scoreA = a.Score;
             }
-            return scoreA.CompareTo(scoreB);
+            long scoreB;
+            if (previousSeenScores.TryGetValue(b.Clide, out scoreB) == false)
+            {
+                scoreB = b.Score;
+            }
+            return scoreB.CompareTo(scoreA);
         });
     }
 
