@@ -217,12 +217,12 @@ public class UpgradePanel : IMonoBehaviour
 
     public void Set(VehicleTemplate vehicle)
     {
-        var fof = App.Instance.Profile.Garage;
+        var garage = App.Instance.Profile.Garage;
 
-        var tmpl = GameConfigHandler.Instance.GetVehicleIfOwned(fof, vehicle);
-        if(tmpl != null)
+        var ownedVehicle = GameConfigHandler.Instance.GetVehicleIfOwned(garage, vehicle);
+        if(ownedVehicle != null)
         {
-            Set(tmpl);
+            Set(ownedVehicle);
             return;
         }
         gameObject.SetActive(false);

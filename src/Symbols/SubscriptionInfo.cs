@@ -7,10 +7,10 @@ namespace UI.Subscription
 		[SerializeField] private UnityEngine.UI.Text name = null;
 
 		public void Setup(SubscriptionReward subscriptionReward){
-			var one = subscriptionReward.subscriptionConfig;
+			var subscriptionConfig = subscriptionReward.subscriptionConfig;
 
-			if (one != null && this.name && one.name != null) {
-				this.name.text = Lang.Tran(one.name);
+			if (subscriptionConfig != null && this.name && subscriptionConfig.name != null) {
+				this.name.text = Lang.Tran(subscriptionConfig.name);
 			}
 		}
 	}
