@@ -62,7 +62,6 @@ public class LeaderboardElement : MonoBehaviour, IPoolableGameObject
 
     public void SetForBoss(long score, string name, string portrait, string taunt, string gangSign, bool defeated)
     {
-        bool isBoss = true;
         Name.text = name;
         gameObject.name = "LeaderboardElement Boss " + Name.text;
         Score.text = ScoreTracker.GetCommaShortenedScore(score);
@@ -70,7 +69,7 @@ public class LeaderboardElement : MonoBehaviour, IPoolableGameObject
         ResourceCache.LoadSpriteIntoImage(portrait, ProfileImage);
         this.PlayerBG.enabled = true;
         this.ActiveStateGO.SetActive(!defeated);
-        this.DefeatedStateGO.SetActive(defeated == isBoss);
+        this.DefeatedStateGO.SetActive(defeated);
 
         ResourceCache.LoadSpriteIntoImage(gangSign, GangSignIcon);
     }
