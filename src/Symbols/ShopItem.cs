@@ -137,8 +137,7 @@ class ShopItem : MonoBehaviour {
             UITextSymbol buyButtonText = buyButtonNoCost.GetComponent<UITextSymbol>();
 
             if (hasCost == false) {
-                var iapShopItemTemplate = playerShop.GetIapChestTemplate(itemTemplate);
-                InAppPurchaseChestTemplate iapChestTemplate = iapShopItemTemplate;
+                InAppPurchaseChestTemplate iapChestTemplate = playerShop.GetIapChestTemplate(itemTemplate);
                 if (iapChestTemplate != null) {
                     buyButtonText.Text = PangolinIAP.GetPriceStr(iapChestTemplate.sku);
                 } else if (itemTemplate.IsAppleMusicUpsell) {

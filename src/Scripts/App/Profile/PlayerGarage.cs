@@ -180,8 +180,7 @@ public class PlayerGarage : IDisposable, IProfileComponent
 
     public VehicleTemplate GetCurrentVehicleTemplate()
     {
-        var vehicleTO = GameConfigHandler.Instance.Data.GetPlayerVehicleDatabaseById(CurrentVehicle.Template);
-        return vehicleTO;
+        return GameConfigHandler.Instance.Data.GetPlayerVehicleDatabaseById(CurrentVehicle.Template);
     }
 
     public int GetUpgradeLevel(VehicleProfileTO profile, UpgradeType type)
