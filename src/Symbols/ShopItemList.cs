@@ -24,13 +24,13 @@ public class ShopItemList : MonoBehaviour {
 
     void Start() {
         Refresh();
-        var profile = App.Instance.ProfileUtil.CurrentProfileBus;
-        profile.AddListener<StatUpdate>(HandleStatUpdate, gameObject);
-        profile.AddListener<BuffsChangedEvent>(HandleBuffChanged, gameObject);
-        profile.AddListener<SubscriptionAddedEvent>(HandleSubscriptionAdded, gameObject);
-        profile.AddListener<SubscriptionRemovedEvent>(HandleSubscriptionRemoved, gameObject);
-        profile.AddListener<ShopItemRemovedEvent>(HandleShopItemRemoved, gameObject);
-        profile.AddListener<ShopItemActivatedEvent>(HandleShopItemActivated, gameObject);
+        var profileBus = App.Instance.ProfileUtil.CurrentProfileBus;
+        profileBus.AddListener<StatUpdate>(HandleStatUpdate, gameObject);
+        profileBus.AddListener<BuffsChangedEvent>(HandleBuffChanged, gameObject);
+        profileBus.AddListener<SubscriptionAddedEvent>(HandleSubscriptionAdded, gameObject);
+        profileBus.AddListener<SubscriptionRemovedEvent>(HandleSubscriptionRemoved, gameObject);
+        profileBus.AddListener<ShopItemRemovedEvent>(HandleShopItemRemoved, gameObject);
+        profileBus.AddListener<ShopItemActivatedEvent>(HandleShopItemActivated, gameObject);
     }
 
     private void HandleShopItemActivated(ShopItemActivatedEvent obj) {

@@ -100,7 +100,7 @@ public class NameChangeDialog : BaseDialog
 	{
 		base.Update();
 		var ourNameConfig = GameConfigHandler.Instance.Data.NameConfig;
-		bool inputTextChanged = true;
+		bool inputTextValid = true;
 		string newInputText = InputField.text;
 		if (newInputText.Length < ourNameConfig.MinimumCharacters)
 		{
@@ -109,22 +109,22 @@ public class NameChangeDialog : BaseDialog
 				Lang.SetTran(problemExplanation, "namechange-problem-tooshort", "Name too short");
 			}
 			
-			inputTextChanged = false;
+			inputTextValid = false;
 		}
 		else if (newInputText.Length > ourNameConfig.MaximumCharacters)
 		{
 			InputField.text = newInputText.Substring(0, ourNameConfig.MaximumCharacters);
 		}
-		if (inputTextCorrect != inputTextChanged)
+		if (inputTextCorrect != inputTextValid)
 		{
-			CheckMark.enabled = inputTextChanged;
-			ReadyButton.Interactable = inputTextChanged;
+			CheckMark.enabled = inputTextValid;
+			ReadyButton.Interactable = inputTextValid;
 
-			if (inputTextChanged && problemExplanation)
+			if (inputTextValid && problemExplanation)
 			{
 				problemExplanation.text = string.Empty;
 			}
-			inputTextCorrect = inputTextChanged;
+			inputTextCorrect = inputTextValid;
 		}
 	}
 
@@ -151,8 +151,7 @@ public class NameChangeDialog : BaseDialog
 	public void Ready()
 	{
 		var ourNameConfig = GameConfigHandler.Instance.Data.NameConfig;
-		int num = ourNameConfig.MaximumCharacters;
-		string text = InputField.text.Substring(0, Mathf.Min(InputField.text.Length, num));
+		string text = InputField.text.Substring(0, Mathf.Min(InputField.text.Length, ourNameConfig.MaximumCharacters));
 
 		Profile.SetNameAndProfileImage(text, SelectedProfilePicture.Path);
 		if (Profile.RequireNewName)
