@@ -32,7 +32,7 @@ public static class AppConfig
 	public const string KINESIS_IDENTITY_POOL_ID = "YOUR_KINESIS_IDENTITY_POOL_ID";
 	#endregion
 
-	#region Jbstation
+	#region JBConsole
 	public const bool JBCONSOLE_ENABLED_WITH_PASSWORD = false;
 	public const bool JBCONSOLE_REDUCED_COMMANDS = true;
 	#endregion
