@@ -184,7 +184,7 @@ public class PickupSpawnerStrategy : IPickupSpawnerStrategy, IRoadRunner, ITicka
         if(!FeatureFlags.Transformations) 
             return;
 
-        Runner.Position = (Mathf.Sin(Time.time) * 935 * 0.5f);
+        Runner.Position = (Mathf.Sin(Time.time) * GameConstants.RoadWidth * 0.5f);
 
         var forceNextSpawn = App.CheatKeyDown(KeyCode.T);
         if (CanSpawnTransformation || forceNextSpawn) {

@@ -32,7 +32,7 @@ public class PlayerInputController : IInputController, ITickable {
 
     public void Init(GameSessionModel gameSession) {
         GameSession = gameSession;
-        MovementPerInch = Mathf.Lerp(400, 500f, PlayerPrefKeys.ControlSensitivityValueCached) * 1.25f;
+        MovementPerInch = Mathf.Lerp(GameConstants.MinMovementPerInch, GameConstants.MaxMovementPerInch, PlayerPrefKeys.ControlSensitivityValueCached) * 1.25f;
     }
 
     public void Tick(float deltaTime) {
@@ -69,7 +69,7 @@ public class PlayerInputController : IInputController, ITickable {
             var screenX = Input.mousePosition.x;
             var distance = (screenX - StartScreenX) / ScreenDPI * MovementPerInch;
 
-            var boardWidth = 935;
+            var boardWidth = GameConstants.LaneWidth * GameConstants.NumLanes;
             var oldPosition = runner.Position;
             runner.Position = Mathf.Clamp(StartModelPosition + distance, -boardWidth / 2, boardWidth / 2);
             runner.LateralSpeed = oldPosition - runner.Position;
