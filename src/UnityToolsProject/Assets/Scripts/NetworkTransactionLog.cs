@@ -102,8 +102,7 @@ public class NetworkTransactionLog
 
     public void DiscardItem(long id)
     {
-        var persistentIdForCommand = id.ToString();
-        var filename = GetTransactionFilename(persistentIdForCommand);
+        var filename = GetTransactionFilename(id.ToString());
         File.Delete(filename);
         Logger.InfoCh("comms", "Discarding from transaction log", filename);
     }

@@ -172,9 +172,9 @@ public class LeagueRoomModel {
 		var sanitizer = new Util.NameSanitizer(GameConfigHandler.Instance.Data.NameConfig);
 		foreach(var entry in oldEntries)
 			if(entry.PlayerInfo != null) {
-				string itemName = !string.IsNullOrEmpty(entry.PlayerInfo.Name) ? entry.PlayerInfo.Name : entry.Name;
-				var sanitisedName = sanitizer.Sanitize(itemName);
-				if(sanitisedName != itemName) {
+				string playerName = !string.IsNullOrEmpty(entry.PlayerInfo.Name) ? entry.PlayerInfo.Name : entry.Name;
+				var sanitisedName = sanitizer.Sanitize(playerName);
+				if(sanitisedName != playerName) {
 					entry.PlayerInfo.SanitisedName = sanitisedName;
 				}
 			}
