@@ -54,8 +54,7 @@ namespace UnityEngine
                 GameObject prefab = LoadPrefab(path, type);
                 if (prefab == null) return type == typeof(Object) ? LoadText(path) : null;
                 if (type == typeof(Object) || type == typeof(GameObject)) return prefab;
-                Component component = prefab.GetComponent(type);
-                return component;
+                return prefab.GetComponent(type);
             }
             if (type == typeof(TextAsset)) return LoadText(path);
             return LoadArt(path, type);

@@ -243,7 +243,7 @@ namespace Pangolin.Tests
                     id = batch.id,
                     responses = new[]
                     {
-                        new Response { id = batch.requests[0].id, error = new RpcError { code = 404, message = "no such config" } },
+                        new Response { id = batch.requests[0].id, error = new RpcError { code = (int)ErrorCode.NOT_FOUND, message = "no such config" } },
                         Config(batch.requests[1], "2")
                     }
                 }))
@@ -252,7 +252,7 @@ namespace Pangolin.Tests
 
                 var loaders = Fetch(server, 5000, 0, new Handle("LangConfig"), game);
 
-                Assert.Equal(404, Assert.Single(handler.Unhandled).code);
+                Assert.Equal((int)ErrorCode.NOT_FOUND, Assert.Single(handler.Unhandled).code);
                 Assert.Same(game, Assert.Single(loaders).Handle);
                 Assert.Empty(handler.Errors);
             }

@@ -229,7 +229,7 @@ namespace Pangolin.Tests
 
             for (int frame = 0; frame < 60; frame++)
             {
-                player.Buffs.Tick(1f / 60);
+                player.Buffs.Tick(EngineLoop.StepSeconds);
             }
 
             Assert.InRange(player.Health.CurrentHealth, 3, 4);
