@@ -38,7 +38,7 @@ using UnityEngine;
         {
             if (Profile == null || Profile.Events == null)
             {
-                return (PlayerMissions.MissionEntry) null;
+                return null;
             }
             return Profile.Events.ActiveMission;
         }
@@ -103,7 +103,7 @@ using UnityEngine;
             bool refillResolved = false,
             OpTypes op = OpTypes.Real)
         {
-            int num = 0;
+            int resolvedCount = 0;
             for (int index = 0; index < this.ActiveMissionCount; ++index)
             {
                 var missionCategory = ActiveMissions[index].Template.MissionCategory;
@@ -114,14 +114,14 @@ using UnityEngine;
                 if (ResolveMission(ActiveMissions[index], op) == PlayerMissions.ResolveMissionResult.Success)
                 {
                     resolvedMissions.Add(this.ActiveMissions[index]);
-                    ++num;
+                    ++resolvedCount;
                 }
             }
-            if (num <= 0 || !refillResolved )
+            if (resolvedCount <= 0 || !refillResolved )
             {
                 return;
             }
-            this.RefreshDailyMissions(true, true, num, MissionCategoryType.Daily);
+            this.RefreshDailyMissions(true, true, resolvedCount, MissionCategoryType.Daily);
         }
 
         private void OnScopeChanged(StatScopeType scope)
@@ -163,7 +163,7 @@ using UnityEngine;
 
                 if (allActiveMission.Template.Tags != null)
                 {
-                    bool tagInactive = true;
+                    bool allTagsActive = true;
                     for (int index = 0; index < allActiveMission.Template.Tags.Length; ++index)
                     {
                         MissionTagType tag = allActiveMission.Template.Tags[index];
@@ -174,12 +174,12 @@ using UnityEngine;
 
                         if (!this.Profile.Stats.IsTagActive(tag))
                         {
-                            tagInactive = false;
+                            allTagsActive = false;
                             break;
                         }
                     }
 
-                    if (!tagInactive)
+                    if (!allTagsActive)
                     {
                         continue;
                     }
@@ -353,7 +353,7 @@ using UnityEngine;
 
         public bool CheckMissionComplete(MissionEntry mission)
         {
-            return mission.Entry.Current >= mission.Entry.Start + (long) mission.Template.Amount;
+            return mission.Entry.Current >= mission.Entry.Start + mission.Template.Amount;
         }
 
         public void RefreshDailyMissions(bool autoComplete = true, bool removeResolved = true,
@@ -383,13 +383,13 @@ using UnityEngine;
                     continue;
                 }
                 
-                var array = ActiveMissions[index].Entry;
+                var entry = ActiveMissions[index].Entry;
                 MissionTemplate template = ActiveMissions[index].Template;
-                array.Start = template.Scope == StatScopeType.Global
+                entry.Start = template.Scope == StatScopeType.Global
                     ? Profile.Stats.Get(template.Stat, StatScopeType.Global)
                     : 0L;
-                array.Current = array.Start;
-                array.Active = true;
+                entry.Current = entry.Start;
+                entry.Active = true;
                 Profile.MarkDirty();
             }
 
@@ -439,11 +439,11 @@ using UnityEngine;
         {
             this.MissionRank = GameConfigHandler.Instance.Data.GetMissionRankDatabaseById(profile.MissionRank);
             this.ActiveMissions.Clear();
-            ArrayUtils.ForEach<MissionEntryTO>(profile.Missions, (Action<MissionEntryTO>) (s => {
+            ArrayUtils.ForEach<MissionEntryTO>(profile.Missions, s => {
                 this.ActiveMissions.Add(new PlayerMissions.MissionEntry(s));
-            }));
+            });
             this.CompletedMissions.Clear();
-            this.CompletedMissions.AddRange((IEnumerable<string>)profile.CompletedMissions);
+            this.CompletedMissions.AddRange(profile.CompletedMissions);
             
             JobCharger.Set(profile.JobChargeTsMs, profile.JobChargeProgress);
             float currentProgress = GetCurrentJobChargeProgress();
