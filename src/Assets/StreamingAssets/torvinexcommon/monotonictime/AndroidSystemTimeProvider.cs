@@ -22,9 +22,9 @@ namespace com.torvinex.pangolin.time
         public long GetBootTime()
         {
             long utcNow = systemClass.CallStatic<long>("currentTimeMillis");
-            long betweenNow = systemClockClass.CallStatic<long>("elapsedRealtime");
+            long elapsedSinceBoot = systemClockClass.CallStatic<long>("elapsedRealtime");
 
-            return (utcNow - betweenNow);
+            return (utcNow - elapsedSinceBoot);
         }
     }
 }

@@ -140,13 +140,13 @@ public class PurchasePanel : MonoBehaviour
 
 		CashMultiplier.text = Lang.Tran("times-number", "Number", focusedVehicle.level.ToString(), "x[Number]");
 
-		var npc50 = ArrayUtils.Find(GameConfigHandler.Instance.Data.NpcVehicleDatabase,
+		var flagshipNpc = ArrayUtils.Find(GameConfigHandler.Instance.Data.NpcVehicleDatabase,
 				(s) => { return s.level == focusedVehicle.level && s.tierFlagship; });
 		NewCarPoints.text = Lang.Tran("number-points", "Number",
-			StringUtils.AddCommasToNumber(npc50.pointsValue),
+			StringUtils.AddCommasToNumber(flagshipNpc.pointsValue),
 			"[Number]pts");
 
-		NewCarSprite.sprite = ResourceCache.Load<SpriteRenderer>(npc50.prefab).sprite;
+		NewCarSprite.sprite = ResourceCache.Load<SpriteRenderer>(flagshipNpc.prefab).sprite;
 
 		if (Pop)
 		{

@@ -208,8 +208,8 @@ namespace com.torvinex.animal.alliances
 		private static void DestroyAllSiblings (Component component) {
 			var parent = component.transform.parent;
 
-			var keepers = parent.Cast<Transform> ().Where (t => t != component.transform).ToArray ();
-			foreach (var go in keepers) {
+			var siblings = parent.Cast<Transform> ().Where (t => t != component.transform).ToArray ();
+			foreach (var go in siblings) {
 				Destroy (go.gameObject);
 			}
 		}
