@@ -92,7 +92,7 @@ public class BasePickupController : IController, IPickupController, ITickable
             }
             case HorizontalPickupMotionType.Curve:
             {
-                Model.Runner.Position = Mathf.Sin(Time.time) * 935f * 0.4f;
+                Model.Runner.Position = Mathf.Sin(Time.time) * GameConstants.RoadWidth * 0.4f;
                 break;
             }
         }

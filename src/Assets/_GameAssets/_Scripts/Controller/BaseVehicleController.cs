@@ -92,7 +92,7 @@ public class BaseVehicleController : IController, ITickable, IVehicleController
         }
         else if (other is ProjectileModel)
         {
-            if (Model.Runner.Distance > 1600f)
+            if (Model.Runner.Distance > GameConstants.VirtualScreenHeight)
                 return;
 
             var projectile = other as ProjectileModel;

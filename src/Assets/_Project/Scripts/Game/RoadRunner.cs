@@ -6,7 +6,7 @@ public class RoadRunner : IModelComponent
 	public float Distance;
 	public float LateralSpeed;
 
-	public int Lane { get { return Mathf.RoundToInt(Position / 187f); } }
+	public int Lane { get { return Mathf.RoundToInt(Position / GameSessionModel.LaneWidth); } }
 	public Vector2 Location { get { return new Vector2(Position, Distance); } }
 
 	public Vector2 Normalised
@@ -14,7 +14,7 @@ public class RoadRunner : IModelComponent
 		get
 		{
 			float maxPosition = 467.5f;
-			float bufferDistance = 1600f;
+			float bufferDistance = GameConstants.VirtualScreenHeight;
 			return new Vector2(Mathf.Clamp01((Position - -maxPosition) / (2f * maxPosition)), Mathf.Clamp01(Distance / bufferDistance));
 		}
 	}

@@ -78,7 +78,7 @@ public class WeaponSystem : ITeamMember, ITickable, IModelComponent
 							targetLoc -= Vector2.up*targetVehicle.Template.speed*0.5f; //next frame predict position
 						else
 						{
-							targetLoc.x += WeaponStateMap[hardPoint].RandomNumber * 935f * 0.5f * (hardPoint.targetMultiplier - 1f);
+							targetLoc.x += WeaponStateMap[hardPoint].RandomNumber * GameConstants.RoadWidth * 0.5f * (hardPoint.targetMultiplier - 1f);
 							targetLoc.y += hardPoint.targetOffset;
 						}
 
@@ -100,7 +100,7 @@ public class WeaponSystem : ITeamMember, ITickable, IModelComponent
 			{
 				if(GameSession != null)
 				{
-					var vectorToTarget = new Vector2(WeaponStateMap[hardPoint].RandomNumber * 935f * 0.5f * hardPoint.targetMultiplier, hardPoint.targetOffset);
+					var vectorToTarget = new Vector2(WeaponStateMap[hardPoint].RandomNumber * GameConstants.RoadWidth * 0.5f * hardPoint.targetMultiplier, hardPoint.targetOffset);
 					var normalised = vectorToTarget.normalized;
 					return new Vector2(normalised.x, normalised.y);
 				}

@@ -383,7 +383,7 @@ public class AIVehicleSpawnStrategy : IAIVehicleSpawnStrategy, ITickable
 			}
 			else if (GameSession.ActiveZoneFauna.SpawnMode == AISpawnMode.BottomLanes)
 			{
-				if (model.Runner.Distance > 1600 + model.Template.worldSize)
+				if (model.Runner.Distance > GameConstants.VirtualScreenHeight + model.Template.worldSize)
 				{
 					GameSession.DestroyVehicleModel(model);
 				}
@@ -520,7 +520,7 @@ public class AIVehicleSpawnStrategy : IAIVehicleSpawnStrategy, ITickable
 				{
 					// Outside lanes so that the center of this car matches the middle of this lane
 
-					int laneGap = 187;
+					int laneGap = GameConstants.LaneWidth;
 					float position = -(GameSessionModel.LaneCount - 3) * laneGap + lane * laneGap;
 
 					model.Runner.Position = position;
@@ -528,9 +528,9 @@ public class AIVehicleSpawnStrategy : IAIVehicleSpawnStrategy, ITickable
 				}
 				else if (GameSession.ActiveZoneFauna.SpawnMode == AISpawnMode.RightSideLanes)
 				{
-					float mergelaneWidth = 160;
+					float mergelaneWidth = GameConstants.VerticalLaneWidth;
 
-					float distance = 400.0f + lane * mergelaneWidth;
+					float distance = GameConstants.VerticalLaneStart + lane * mergelaneWidth;
 					float position = (GameSessionModel.LaneCount - 2.5f) * GameSessionModel.LaneWidth + spawnDistance;
 
 					model.Runner.Position = position;
@@ -540,7 +540,7 @@ public class AIVehicleSpawnStrategy : IAIVehicleSpawnStrategy, ITickable
 				{
 					// Outside lanes so that the center of this car matches the middle of this lane
 
-					int laneGap = 187;
+					int laneGap = GameConstants.LaneWidth;
 					float position = -(GameSessionModel.LaneCount - 3) * laneGap + lane * laneGap;
 
 					model.Runner.Position = position;
@@ -548,9 +548,9 @@ public class AIVehicleSpawnStrategy : IAIVehicleSpawnStrategy, ITickable
 				}
 				else if (GameSession.ActiveZoneFauna.SpawnMode == AISpawnMode.LeftSideLanes)
 				{
-					float mergelaneWidth = 160;
+					float mergelaneWidth = GameConstants.VerticalLaneWidth;
 
-					float distance = 400.0f + lane * mergelaneWidth;
+					float distance = GameConstants.VerticalLaneStart + lane * mergelaneWidth;
 					float position = (GameSessionModel.LaneCount - 2.5f) * GameSessionModel.LaneWidth + spawnDistance;
 
 					model.Runner.Position = -position;
@@ -733,7 +733,7 @@ public class AIVehicleSpawnStrategy : IAIVehicleSpawnStrategy, ITickable
 				model.Runner.Position = clampToLane(model.Runner.Position);
 			}
 
-			model.Runner.Distance = 1600.0f + obstacle.template.startDistance + offset;
+			model.Runner.Distance = GameConstants.VirtualScreenHeight + obstacle.template.startDistance + offset;
 			model.FollowSpeed = obstacle.followPlayerSpeed;
 			model.Buffs.AddBuff(obstacle.template.activeBuff);
 		}
@@ -841,7 +841,7 @@ public class AIVehicleSpawnStrategy : IAIVehicleSpawnStrategy, ITickable
 		bossVehicle.Health.MaxHealth = health;
 		bossVehicle.Health.CurrentHealth = health;
 		bossVehicle.Runner.Position = 0.0f;
-		bossVehicle.Runner.Distance = 1600.0f + distance;
+		bossVehicle.Runner.Distance = GameConstants.VirtualScreenHeight + distance;
 		bossVehicle.Team = Teams.Enemy;
 
 		GameSession.IsLeaguePromotionBoss = isLeagueBoss;
