@@ -113,7 +113,7 @@ public class ProjectileController : ICollidable, IController, IProjectileControl
     VehicleModel FindFurthestTarget()
     {
         var targets = GameSession.Vehicles.FindAll(s => s.Team != Model.Team);
-        VehicleModel nearestTarget = null;
+        VehicleModel furthestTarget = null;
         var distance = float.MinValue;
 
         foreach (var target in targets)
@@ -122,11 +122,11 @@ public class ProjectileController : ICollidable, IController, IProjectileControl
             if (newDistance > distance)
             {
                 distance = newDistance;
-                nearestTarget = target;
+                furthestTarget = target;
             }
         }
 
-        return nearestTarget;
+        return furthestTarget;
     }
 
     VehicleModel FindRandomTarget()

@@ -19,9 +19,9 @@ public class VehicleCollisionEvent : MonoBehaviour {
         }
 
         // Should we send these collisions
-        bool do_send = !CanCollideWith(collider.ParentVehicle);
-        bool other_send = !collider.CanCollideWith(ParentVehicle);
-        if (do_send || other_send)
+        bool thisCannotCollide = !CanCollideWith(collider.ParentVehicle);
+        bool otherCannotCollide = !collider.CanCollideWith(ParentVehicle);
+        if (thisCannotCollide || otherCannotCollide)
         {
             return;
         }

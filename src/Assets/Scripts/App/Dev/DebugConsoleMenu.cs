@@ -183,7 +183,7 @@ public class DebugConsoleMenu
             p.Stats.PopulateFromTO(to);
         });
 
-        var sevenDaysIntoPast = DateUtils.DateTimeToUnixDays(ServerTime.Instance.GetCurrentTime());
+        var today = DateUtils.DateTimeToUnixDays(ServerTime.Instance.GetCurrentTime());
 
         var pricePoints = GameConfigHandler
             .Instance
@@ -197,7 +197,7 @@ public class DebugConsoleMenu
 
         for (int i = 15; i >= 0; i--)
         {
-            var day = sevenDaysIntoPast - i;
+            var day = today - i;
             var date = DateUtils.UnixMsToDateTime(DateUtils.DaysToMillis(day));
             var dateString = date.ToString("yy-MMM-dd ddd");
 

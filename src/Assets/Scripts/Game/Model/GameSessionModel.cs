@@ -1302,7 +1302,7 @@ public class GameSessionModel : ITickable
     public static T SelectWeighted<T>(IEnumerable<T> items, Func<T, float> getWeighting)
         where T : class
     {
-        T union = null;
+        T selected = null;
 
         float totalWeight = 0;
 
@@ -1321,20 +1321,20 @@ public class GameSessionModel : ITickable
 
             if (rand < totalWeight)
             {
-                union = item;
+                selected = item;
 
                 break;
             }
         }
 
-        return union;
+        return selected;
     }
 
     // This version has predicate which if it returns false will skip the item in total
     public static T SelectWeighted<T>(int length, Func<int, float> getWeighting, Func<int, T> getItem, Predicate<T> pred = null)
         where T : class
     {
-        T union = null;
+        T selected = null;
 
         float totalWeight = 0;
 
@@ -1363,13 +1363,13 @@ public class GameSessionModel : ITickable
 
             if (rand < totalWeight)
             {
-                union = getItem(i);
+                selected = getItem(i);
 
                 break;
             }
         }
 
-        return union;
+        return selected;
     }
 
     public IEnumerable<Reward> EnumerateAndExpandRewards(IEnumerable<Reward> rewardsIn)

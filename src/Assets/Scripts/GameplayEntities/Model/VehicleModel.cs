@@ -214,17 +214,17 @@ public class VehicleModel : BaseModel<VehicleProfileTO, IVehicleController>, ICo
         {
             return level;
         }
-        var upgradeItemMaxLevel = ArrayUtils.Find(Template.upgradeOptions, s => s.upgradeType == type);
-        if (upgradeItemMaxLevel == null)
+        var upgradeItem = ArrayUtils.Find(Template.upgradeOptions, s => s.upgradeType == type);
+        if (upgradeItem == null)
         {
             return level;
         }
-        var upgradeItemLevelMaxLevel = ArrayUtils.Find(Template.upgradeOptions, s => s.upgradeType == type);
-        if (upgradeItemLevelMaxLevel == null)
+        var upgradeOption = ArrayUtils.Find(Template.upgradeOptions, s => s.upgradeType == type);
+        if (upgradeOption == null)
         {
             return level;
         }
-        level = upgradeItemMaxLevel.maxLevel;
+        level = upgradeItem.maxLevel;
         return level;
     }
 

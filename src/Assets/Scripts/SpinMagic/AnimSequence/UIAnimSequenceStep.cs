@@ -338,9 +338,9 @@ public class UIAnimSequenceStep
 			Event.Event.Invoke();
 		});
 	}
-	private void DoReset(Sequence sequence, float currentPosition, ControlTypes position)
+	private void DoReset(Sequence sequence, float currentPosition, ControlTypes controlType)
 	{
-		switch (position)
+		switch (controlType)
 		{
 			case ControlTypes.Position:
 				{

@@ -46,8 +46,8 @@ public class JobCharger
 
         JobChargeTime = targetTime;
 
-        float totalBuzzTime = (float)elapsed.TotalSeconds / rechargeTime;
-        JobChargeProgress += totalBuzzTime * multiplier;
+        float chargesElapsed = (float)elapsed.TotalSeconds / rechargeTime;
+        JobChargeProgress += chargesElapsed * multiplier;
 
         message += $" advanced to {JobChargeProgress}@{JobChargeTime}";
 

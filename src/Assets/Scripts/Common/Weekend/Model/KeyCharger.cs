@@ -46,8 +46,8 @@ public class KeyCharger
 
         KeyChargeTime = targetTime;
 
-        float totalBuzzTime = (float)elapsed.TotalSeconds / rechargeTime;
-        KeyChargeProgress += totalBuzzTime * multiplier;
+        float chargesElapsed = (float)elapsed.TotalSeconds / rechargeTime;
+        KeyChargeProgress += chargesElapsed * multiplier;
 
         message += $" advanced to {KeyChargeProgress}@{KeyChargeTime}";
 
