@@ -553,11 +553,11 @@ public class GameRunner : MonoBehaviour
         GameSession.Player.Stats.Add(StatType.DistanceToTransformation, (long)(-GameSession.DistanceTravelled));
 
         // Do the distance calcs
-        var travelled = (long)GameSession.Player.Stats.Get(StatType.DistanceTravelled, StatScopeType.Session);
+        var travelled = GameSession.Player.Stats.Get(StatType.DistanceTravelled, StatScopeType.Session);
         GameSession.Player.Stats.Set(StatType.MaxDistanceTravelled, travelled, current => travelled > current);
 
         // Kills calcs
-        var kills = (long)GameSession.Player.Stats.Get(StatType.VehiclesDestroyed, StatScopeType.Session);
+        var kills = GameSession.Player.Stats.Get(StatType.VehiclesDestroyed, StatScopeType.Session);
         GameSession.Player.Stats.Set(StatType.MaxVehiclesDestroyed, kills, current => kills > current);
     }
 

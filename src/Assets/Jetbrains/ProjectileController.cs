@@ -63,7 +63,7 @@ public class ProjectileController : ICollidable, IController, IProjectileControl
             
             case TargetType.Random:
                 Vector3 randomDirection = Model.Definition.speed*0.5f*((Model.Team == eTeam.Player) ? Vector3.up : -Vector3.up);
-                float randomPosition = Model.RandomNumber*935f*0.5f;
+                float randomPosition = Model.RandomNumber*GameConstants.RoadWidth*0.5f;
                 randomDirection.x = randomPosition - Model.Runner.Position;
                 Model.Direction = Vector3.SmoothDamp(Model.Direction, randomDirection.normalized, ref directionVelocity, 0.15f);
                 Model.Angle = Mathf.Atan2(-Model.Direction.x, Model.Direction.y)*Mathf.Rad2Deg;

@@ -958,7 +958,7 @@ public class PlayerProfile : IDisposable, IPlayerProfile {
 		var premiumCurrency = (long) Resources.Get(ResourceType.PremiumCurrency);
 		var pickupCurrency1 = (long)Resources.Get(ResourceType.PickupCurrency1);
 		var eventCurrency1 = (long)Resources.Get(ResourceType.EventCurrency1);
-		var highScore = (long)Stats.Get(StatType.HighScore, StatScopeType.Global);
+		var highScore = Stats.Get(StatType.HighScore, StatScopeType.Global);
 		var leagueTier = (long)LeagueTier;
 		counters.accum1 = softCurrency1 * highScore - softCurrency2 * level;
 		counters.accum2 = xp * softCurrency2Cap + leagueTier ^ premiumCurrency;
@@ -971,7 +971,7 @@ public class PlayerProfile : IDisposable, IPlayerProfile {
 	}
 
 	private void InitAccum8(UserCounters counters) {
-		var highScore = (long)Stats.Get(StatType.HighScore, StatScopeType.Global);
+		var highScore = Stats.Get(StatType.HighScore, StatScopeType.Global);
 		counters.accum8 = highScore * 7;
 		try {
 			using (var crypt = new MD5CryptoServiceProvider()) {

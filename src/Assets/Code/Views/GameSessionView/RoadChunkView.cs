@@ -71,7 +71,7 @@ public class RoadChunkView : MonoBehaviour, ITickable, IPoolableGameObject
 		float unityScale = Sprite.sprite.bounds.size.y * 100;	
 		float view_scale = Model.Template.length / unityScale;
 		float entity_size = 100.0f * view_scale;
-		transform.localScale = new Vector3( (float)entity_size, (float)entity_size, 1.0f );
+		transform.localScale = new Vector3( entity_size, entity_size, 1.0f );
         transform.position = Model.Runner.Location;
 	}
 

@@ -505,8 +505,7 @@ public class PlayerEvents : IDisposable, IProfileComponent
           {
             App.Instance.Network.NotifyEventMissionStart(template.id, mTemplate.id);
           }
-          var eventId = template.id;	
-          PangolinAnalytics.TrackMissionStart(mTemplate.id, eventId);
+          PangolinAnalytics.TrackMissionStart(mTemplate.id, template.id);
           this.ShowMissionIntro(mTemplate);
         }
       }

@@ -83,7 +83,7 @@ public class GameSessionModel : ITickable
    
     public const int LaneCount = GameConstants.NumLanes;
     public const float LaneWidth = GameConstants.LaneWidth;
-    public bool[] LaneVehicleDisable = new bool[5];
+    public bool[] LaneVehicleDisable = new bool[LaneCount];
 
     public string LastObstacleSpawned = "none";
 

@@ -14,8 +14,7 @@ public class SyncRpcCommand : AbstractRpcCommand<SyncReq, SyncResp>
 
     protected override void PopulateRequest(SyncReq request)
     {
-        string cinta = App.Instance.Network.ConnectionProvider.Services.Authentication.Cinta;
-        request.deviceCinta = cinta;
+        request.deviceCinta = App.Instance.Network.ConnectionProvider.Services.Authentication.Cinta;
         request.clientVersion = "1.20.1.4082";
         request.language = DeviceSettings.Language;
     }
