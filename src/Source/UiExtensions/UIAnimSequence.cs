@@ -77,9 +77,9 @@ public class UIAnimSequence : MonoBehaviour, IPointerClickHandler
 	public static void OnTriggerSequence(GameObject obj, string tag)
 	{
 		UIAnimSequence[] components = obj.GetComponents<UIAnimSequence>();
-		foreach (UIAnimSequence uIAnimSequence in components)
+		foreach (UIAnimSequence sequence in components)
 		{
-			uIAnimSequence.OnTriggerSequence(tag);
+			sequence.OnTriggerSequence(tag);
 		}
 	}
 
@@ -107,14 +107,13 @@ public class UIAnimSequence : MonoBehaviour, IPointerClickHandler
 
 	public static List<UIAnimSequence> PlaySequence(GameObject gameObject, string sequenceTag = "")
 	{
-		UIAnimSequence[] array = gameObject.GetComponents<UIAnimSequence>();
+		UIAnimSequence[] sequences = gameObject.GetComponents<UIAnimSequence>();
 		List<UIAnimSequence> list = new List<UIAnimSequence>();
-		UIAnimSequence[] array2 = array;
-		foreach (UIAnimSequence uIAnimSequence in array2)
+		foreach (UIAnimSequence sequence in sequences)
 		{
-			if (uIAnimSequence.OnTriggerSequence(sequenceTag) != null)
+			if (sequence.OnTriggerSequence(sequenceTag) != null)
 			{
-				list.Add(uIAnimSequence);
+				list.Add(sequence);
 			}
 		}
 		return list;
@@ -193,30 +192,30 @@ public class UIAnimSequence : MonoBehaviour, IPointerClickHandler
 			}
 			for (int i = 0; i < Steps.Count; i++)
 			{
-				UIAnimSequenceStep uIAnimSequenceStep = Steps[i];
-				uIAnimSequenceStep.PrepSequence(Sequence, PreparedMap);
-				uIAnimSequenceStep.DoSequence(Sequence);
+				UIAnimSequenceStep step = Steps[i];
+				step.PrepSequence(Sequence, PreparedMap);
+				step.DoSequence(Sequence);
 			}
-			float num = 0f;
-			int num2 = 0;
+			float callbackTime = 0f;
+			int groupStart = 0;
 			for (int j = 0; j < Steps.Count; j++)
 			{
-				UIAnimSequenceStep uIAnimSequenceStep2 = Steps[j];
-				if (j > 0 && uIAnimSequenceStep2.ContinueType == UIAnimSequenceStep.FlowTypes.StartWithPrevious)
+				UIAnimSequenceStep step = Steps[j];
+				if (j > 0 && step.ContinueType == UIAnimSequenceStep.FlowTypes.StartWithPrevious)
 				{
-					float num3 = 0f;
-					float num4 = 0f;
-					for (int k = num2; k < j; k++)
+					float maxDelay = 0f;
+					float maxLoopedDelay = 0f;
+					for (int k = groupStart; k < j; k++)
 					{
-						UIAnimSequenceStep uIAnimSequenceStep3 = Steps[k];
-						int num5 = (!uIAnimSequenceStep3.Loop || uIAnimSequenceStep3.LoopSettings == null) ? 1 : Mathf.Max(1, uIAnimSequenceStep3.LoopSettings.LoopCount);
-						num3 = Mathf.Max(num3, uIAnimSequenceStep3.Delay);
-						num4 = Mathf.Max(num4, uIAnimSequenceStep3.Delay * (float)num5);
+						UIAnimSequenceStep groupStep = Steps[k];
+						int loopCount = (!groupStep.Loop || groupStep.LoopSettings == null) ? 1 : Mathf.Max(1, groupStep.LoopSettings.LoopCount);
+						maxDelay = Mathf.Max(maxDelay, groupStep.Delay);
+						maxLoopedDelay = Mathf.Max(maxLoopedDelay, groupStep.Delay * loopCount);
 					}
-					num += num3 + num4;
-					num2 = j;
+					callbackTime += maxDelay + maxLoopedDelay;
+					groupStart = j;
 				}
-				uIAnimSequenceStep2.DoCallbacks(Sequence, num);
+				step.DoCallbacks(Sequence, callbackTime);
 			}
 			if (AudioSteps.Count > 0)
 			{
