@@ -95,15 +95,13 @@ public class LeagueElement : MonoBehaviour
 			ResourceCache.LoadSpriteIntoImage(template.BackgroundSprite, this.MapSprite);
 		}
 		this.CrossSprite.enabled = isDestroyed;
-		GameObject[] activeRoots = this.ActiveRoots;
-		foreach (GameObject go in activeRoots)
+		foreach (GameObject go in this.ActiveRoots)
 		{
 			go.SetActive(isActive);
 		}
-		GameObject[] completeRoots = this.CompleteRoots;
-		foreach (GameObject go2 in completeRoots)
+		foreach (GameObject go in this.CompleteRoots)
 		{
-			go2.SetActive(isDestroyed);
+			go.SetActive(isDestroyed);
 		}
 		for (int i = 0; i < this.LowerConnectorImages.Length; i++)
 		{

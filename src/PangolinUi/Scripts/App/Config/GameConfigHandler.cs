@@ -237,7 +237,7 @@ public class GameConfigHandler : ConfigHandle<GameConfig>
 
     public override void Save(byte[] bytes)
     {
-        var conf = bytes.FromBytes<GameConfig>() as GameConfig;
+        var conf = bytes.FromBytes<GameConfig>();
         if (AppConfig.IsConfigCompatibleWithApp(conf))
         {
             base.Save(bytes);
@@ -250,7 +250,7 @@ public class GameConfigHandler : ConfigHandle<GameConfig>
 
     public override void Set(byte[] bytes)
     {
-        var conf = bytes.FromBytes<GameConfig>() as GameConfig;
+        var conf = bytes.FromBytes<GameConfig>();
         if (AppConfig.IsConfigCompatibleWithApp(conf))
         {
             base.Set(bytes);

@@ -67,7 +67,7 @@ public class LangConfigHandler : ConfigHandle<com.torvinex.sharedlang.LangConfig
 
     public override void Save(byte[] bytes)
     {
-        var lang = bytes.FromBytes<LangConfig>() as LangConfig;
+        var lang = bytes.FromBytes<LangConfig>();
         if (AppConfig.IsConfigCompatibleWithApp(lang))
         {
             base.Save(bytes);
