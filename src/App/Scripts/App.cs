@@ -241,7 +241,7 @@ public class App : MonoBehaviour
       {
         if (DateTime.UtcNow - startWait > waitTime)
         {
-          Logger.ErrorCh("startup", 8, "Dev logout network flush took too long, skipping. Recent profile changes may be lost if you log in to a new account now.");
+          Logger.ErrorCh("startup", ErrorCodes.Network, "Dev logout network flush took too long, skipping. Recent profile changes may be lost if you log in to a new account now.");
           break;
         }
         yield return null;
@@ -549,7 +549,7 @@ public class App : MonoBehaviour
 
     if (string.IsNullOrEmpty(link))
     {
-      Logger.ErrorCh("DeepLinking", 31, "[NULL DEEP LINK]");
+      Logger.ErrorCh("DeepLinking", ErrorCodes.DeepLinkError, "[NULL DEEP LINK]");
       return;
     }
 
@@ -576,7 +576,7 @@ public class App : MonoBehaviour
       Dictionary<string, string> queryStrings = uri.ParseQueryString();
       if (!queryStrings.TryGetValue("af_dp", out refID))
       {
-        Logger.ErrorCh("DeepLinking", 31, "Could not find parameter af_dp in link: " + link);
+        Logger.ErrorCh("DeepLinking", ErrorCodes.DeepLinkError, "Could not find parameter af_dp in link: " + link);
         return; // Bail, not a valid deep link
       }
     }
@@ -598,7 +598,7 @@ public class App : MonoBehaviour
       }
       if (result != PlayerProfile.AwardDeepLinkRewardResult.Success)
       {
-        Logger.ErrorCh("DeepLinking", 31, "Attempted to redeem deeplink ref " + refID + " with result: " + result.ToString("G"));
+        Logger.ErrorCh("DeepLinking", ErrorCodes.DeepLinkError, "Attempted to redeem deeplink ref " + refID + " with result: " + result.ToString("G"));
       }
       else
       {
@@ -609,7 +609,7 @@ public class App : MonoBehaviour
     }
     else
     {
-      Logger.ErrorCh("DeepLinking", 31, "Profile was null.");
+      Logger.ErrorCh("DeepLinking", ErrorCodes.DeepLinkError, "Profile was null.");
     }
   }
 

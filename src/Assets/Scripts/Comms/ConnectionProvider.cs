@@ -95,7 +95,7 @@ public class ConnectionProvider : IRpcServicesHandler, INetworkLoggable, IConnec
 			ok = true;
 		}
 		else {
-			Logger.ErrorCh("comms", 36, "Unhandled status response from gateway ",
+			Logger.ErrorCh("comms", ErrorCodes.SocketGatewayError, "Unhandled status response from gateway ",
 				"responseStatus=", header.status,
 				"responseToken=", header.tokenid
 			);

@@ -145,7 +145,7 @@ public class PlayerProfile : IDisposable, IPlayerProfile {
 	
 	public bool PopulateFromTO(UserProfileTO userProfile) {
 		if (!IsDataValidToLoad(userProfile)) {
-			Logger.ErrorCh("save", 25, "ProfileTO invalid.");
+			Logger.ErrorCh("save", ErrorCodes.CannotLoadSave, "ProfileTO invalid.");
 			return false;
 		}
 		LocalClide = userProfile.LocalClide;

@@ -106,7 +106,7 @@ public class PlayerProfileUtil
     {
         if (saveBytes == null || saveBytes.Length == 0)
         {
-            Logger.ErrorCh("save", 26, "Saving profile, but got null or len 0 back from the ToBytes conversion.");
+            Logger.ErrorCh("save", ErrorCodes.CorruptSave, "Saving profile, but got null or len 0 back from the ToBytes conversion.");
             return; // Do not save, no need to check anything here. It's clearly broken and going to remain un-loadable.
         }
 
@@ -153,13 +153,13 @@ public class PlayerProfileUtil
                 string savedString = Encoding.UTF8.GetString(saveBytes);
                 string reloadString = Encoding.UTF8.GetString(reloadedBytes);
 
-                Logger.ErrorCh("save", 26, "Reading back the saved bytes readLength=", reloadedBytes.Length, " was not the same as what we savedLength=", saveBytes.Length, "\n saved=", savedString, "\n reloaded=", reloadString);
+                Logger.ErrorCh("save", ErrorCodes.CorruptSave, "Reading back the saved bytes readLength=", reloadedBytes.Length, " was not the same as what we savedLength=", saveBytes.Length, "\n saved=", savedString, "\n reloaded=", reloadString);
             }
         }
         catch (Exception ex)
         {
             string saveContent = Encoding.UTF8.GetString(saveBytes);
-            Logger.ErrorCh("save", 26, "Exception thrown when saving profile: ", ex, " savedLength=", saveBytes.Length, " save content: " + saveContent);
+            Logger.ErrorCh("save", ErrorCodes.CorruptSave, "Exception thrown when saving profile: ", ex, " savedLength=", saveBytes.Length, " save content: " + saveContent);
         }
     }
 
@@ -228,7 +228,7 @@ public class PlayerProfileUtil
                 Profile = new PlayerProfile();
                 if (!Profile.PopulateFromTO(profileTo))
                 {
-                    Logger.ErrorCh("save", 26, "Loaded save file, but failed to populate from ProfileTO. saveLength=", bytes.Length, " saveFileName=", saveFileName);
+                    Logger.ErrorCh("save", ErrorCodes.CorruptSave, "Loaded save file, but failed to populate from ProfileTO. saveLength=", bytes.Length, " saveFileName=", saveFileName);
                     Profile = null;
                 }
                 else
@@ -240,7 +240,7 @@ public class PlayerProfileUtil
             {
                 Profile = null;
                 // Failed to load the save.  Either proceed to next attempt or create a new pilot.
-                Logger.ErrorCh("save", 26, "Error while loading saved game. ", e, "saveFileName=", saveFileName);
+                Logger.ErrorCh("save", ErrorCodes.CorruptSave, "Error while loading saved game. ", e, "saveFileName=", saveFileName);
             }
         }
 
@@ -254,7 +254,7 @@ public class PlayerProfileUtil
         Profile = new PlayerProfile();
         if (!Profile.PopulateFromTO(profileTO))
         {
-            Logger.ErrorCh("save", 25, "Tried to load profile from network, but failed to populate from ProfileTO:", profileTO);
+            Logger.ErrorCh("save", ErrorCodes.CannotLoadSave, "Tried to load profile from network, but failed to populate from ProfileTO:", profileTO);
             Profile = null;
         }
 
