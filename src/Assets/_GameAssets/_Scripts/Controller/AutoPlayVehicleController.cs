@@ -173,7 +173,7 @@ public class AutoPlayVehicleController : BaseVehicleController
                 {
                     Vector2 normalizedPosition = PlayerInput.Runner.Normalised;
                     float finalInput = (normalizedPosition.x - 0.5f) * Model.Template.handlingMultiplier + 0.5f;
-                    float target = finalInput * 1600f - Model.Template.worldSize * 0.5f;
+                    float target = finalInput * GameConstants.VirtualScreenHeight - Model.Template.worldSize * 0.5f;
 
                     switch (Model.Template.handlingType)
                     {

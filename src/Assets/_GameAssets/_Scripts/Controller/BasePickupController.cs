@@ -72,7 +72,7 @@ public class BasePickupController : IController, IPickupController, ITickable
 
                 if (Model.Direction == VelocityDirection.Lateral)
                 {
-                    var roadWidth = 935;
+                    var roadWidth = GameConstants.LaneWidth * GameConstants.NumLanes;
                     var roadMin = -roadWidth / 2;
                     var roadMax = roadWidth / 2;
 

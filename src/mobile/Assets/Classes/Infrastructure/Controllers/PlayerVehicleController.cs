@@ -136,7 +136,7 @@ public class PlayerVehicleController : BaseVehicleController {
         } else if (Model.Template.handlingDirection == HandlingDirection.Vertical) {
             var norm = PlayerInput.runner.Normalised;
             var norm2 = (norm.x - 0.5f) * Model.Template.handlingMultiplier + 0.5f;
-            var pos = norm2 * 1600f - Model.Template.worldSize * 0.5f;
+            var pos = norm2 * GameConstants.VirtualScreenHeight - Model.Template.worldSize * 0.5f;
 
             switch (Model.Template.handlingType) {
                 case HandlingType.Fixed:
