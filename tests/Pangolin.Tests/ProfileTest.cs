@@ -39,7 +39,7 @@ namespace Pangolin.Tests
         }
 
         [Fact]
-        public void ABrokenSaveGivesWayToTheOneBeforeIt()
+        public void ABrokenOrUnreadableSaveGivesWayToTheOneBeforeIt()
         {
             App app = AppBoot.BootToMainMenu();
             app.ProfileUtil.SaveAndSend();
@@ -53,6 +53,14 @@ namespace Pangolin.Tests
             loaded.LoadFromDisk();
 
             Assert.Equal(app.Profile.LocalClide, loaded.Profile.LocalClide);
+            Assert.Equal(cash, loaded.Profile.Resources.Get(ResourceType.SoftCurrency1));
+
+            // Held open by another with no sharing, the save can't be read.
+            using (File.Open(save, FileMode.Open, FileAccess.Read, FileShare.None))
+            {
+                loaded = new PlayerProfileUtil();
+                loaded.LoadFromDisk();
+            }
             Assert.Equal(cash, loaded.Profile.Resources.Get(ResourceType.SoftCurrency1));
         }
 

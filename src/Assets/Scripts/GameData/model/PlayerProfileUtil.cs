@@ -221,9 +221,9 @@ public class PlayerProfileUtil
 
         if (fileExists)
         {
-            byte[] bytes = File.ReadAllBytes(saveFileName);
             try
             {
+                byte[] bytes = File.ReadAllBytes(saveFileName);
                 UserProfileTO profileTo = ProtoInput.FromBytes<UserProfileTO>(bytes);
                 Profile = new PlayerProfile();
                 if (!Profile.PopulateFromTO(profileTo))
