@@ -54,17 +54,22 @@ namespace Pangolin.Tests
         {
             App app = BootWithCrewMoney();
             PlayerAlliance alliance = app.Profile.Alliance;
-            alliance.StartCreateAlliance(new PangolinAllianceInfoTO { name = "Road Rats" }, null, null);
-            AppBoot.RunUntil(() => alliance.MyAlliance != null);
-            alliance.StartLeaveAlliance(null, null);
-            AppBoot.RunUntil(() => alliance.MyAlliance == null);
+            // Another crew comes first in what the server gives: the search must leave it out.
+            foreach (string name in new[] { "Sky Kings", "Road Rats" })
+            {
+                alliance.StartCreateAlliance(new PangolinAllianceInfoTO { name = name }, null, null);
+                AppBoot.RunUntil(() => alliance.MyAlliance != null);
+                alliance.StartLeaveAlliance(null, null);
+                AppBoot.RunUntil(() => alliance.MyAlliance == null);
+            }
 
             AppBoot.Open<NotInAllianceDialog>(app, menu => menu.OnAllianceButtonPressed()).ClickFindAlliance();
             var find = AppBoot.Current<FindAllianceDialog>(app);
             var search = find.GetComponentInChildren<InputField>();
-            search.text = "Road";
+            search.text = "road";
             search.onEndEdit.Invoke(search.text);
             AppBoot.RunUntil(() => find.GetComponentInChildren<AllianceJoinButton>() != null);
+            Assert.Single(find.GetComponentsInChildren<AllianceJoinButton>());
             find.GetComponentInChildren<AllianceJoinButton>().GetComponentInChildren<ButtonSymbol>().OnClick.Invoke();
             AppBoot.Current<BasicDialog>(app).GetComponentsInChildren<ButtonSymbol>().First().OnClick.Invoke();
 

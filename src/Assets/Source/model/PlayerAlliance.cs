@@ -323,7 +323,7 @@ namespace com.torvinex.pangolin.model
 		IEnumerator FindAlliances(string searchTermText, Action<Alliance[]> onSuccess, AllianceCommandError onError)
 		{
 			yield return App.Instance.Network.TryConnectNow(5.0f);
-			yield return App.Instance.Network.ConnectionProvider.GameService.ExecuteCoroutine(new GetABunchOfAlliancesCommand(10, onSuccess, onError));
+			yield return App.Instance.Network.ConnectionProvider.GameService.ExecuteCoroutine(new GetABunchOfAlliancesCommand(10, alliances => onSuccess(alliances.Where(a => a.Info.name.IndexOf(searchTermText, StringComparison.OrdinalIgnoreCase) >= 0).ToArray()), onError));
 		}
 		#endregion
 
