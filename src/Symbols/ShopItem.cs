@@ -177,8 +177,8 @@ class ShopItem : MonoBehaviour {
     private void UpdateBoxGachaStatus(ChestTemplate chestTemplate) {
         int boxGachaMax = Mathf.Min(RewardUtil.GetTotalBoxItems(chestTemplate) - this.ShopItemTemplate.MinBoxGacha, this.ShopItemTemplate.MaxBoxGacha - this.ShopItemTemplate.MinBoxGacha);
         int numOpened = App.Instance.Profile.RewardCounter.GetNumberOfChestItemsConsumed(chestTemplate) - this.ShopItemTemplate.MinBoxGacha;
+        this.boxGachaChestTemplate = chestTemplate;
         if (itemQuantityLabel) {
-            this.boxGachaChestTemplate = chestTemplate;
             var data = new Dictionary<string, string> { { "NumRemaining", StringUtils.AddCommasToNumber(numOpened) }, { "TotalAtStart", StringUtils.AddCommasToNumber(boxGachaMax)} };
             itemQuantityLabel.text = Lang.Tran("boxgacha-number-of-number", data, "[NumRemaining]/[TotalAtStart]");
         }
